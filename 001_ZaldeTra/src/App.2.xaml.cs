@@ -1,5 +1,5 @@
 using ZaldeTra.Components;
-using ZaldeTra.Pages.Login;
+using ZaldeTra.Forms;
 using MonkeyCache.FileStore;
 using System;
 using Xamarin.Forms;

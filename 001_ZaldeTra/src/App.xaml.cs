@@ -124,7 +124,7 @@ namespace ZaldeTra
             }
         }
 
-        public static async Task<UserDetail> UpdateUserInfoAsync(string sessionToken, bool setAnalyticsUser)
+        public static async Task<UserDetail> UpdateUserInfoAsync(string sessionToken, bool setAnalyticsUser = true)
         {
             try
             {

@@ -10,5 +10,18 @@ namespace ZaldeTra.Droid {
         {
             global::Android.Runtime.ResourceIdManager.UpdateIdValues();
         }
+        
+        public partial class Drawable {
+            
+            // aapt resource value: 0x7f080000
+            public const int gf_single_square_golfer_and_flag_icon_512x512 = 2131230720;
+            
+            static Drawable() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Drawable() {
+            }
+        }
     }
 }

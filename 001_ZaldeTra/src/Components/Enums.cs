@@ -1,5 +1,11 @@
 namespace ZaldeTra.Components
 {
+    public enum FeatureShowMarkerEnum
+    {
+        BOTH_MARKERS,
+        FRONT_MARKER,
+        BACK_MARKER
+    }
     public enum FindFriendsState
     {
         Suggestions,

@@ -1,5 +1,4 @@
 using ZaldeTra.Components;
-using ZaldeTra.Handlers;
 using ZaldeTra.Resources;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;

@@ -20,6 +20,9 @@ namespace ZaldeTra.Forms
         public EditScoreHolePage()
         {
             InitializeComponent();
+            ContentViewEquipment.Content = new StackLayout();
+            ContentViewEquipment.Content.SetBinding(BindableLayout.ItemsSourceProperty, "Equipment");
+            BindableLayout.SetItemTemplate(ContentViewEquipment.Content, new DataTemplate(LoadClubTemplate));
         }
 
         #region Initialization
@@ -87,18 +90,21 @@ namespace ZaldeTra.Forms
                     if (!string.IsNullOrEmpty(scoreInfo.Player2Name))
                     {
                         model.Player2Name = scoreInfo.Player2Name;
+                        model.Player2Handicap = Convert.ToInt32(scoreInfo.Player2Handicap);
                         model.ShowPlayer2 = true;
                     }
 
                     if (!string.IsNullOrEmpty(scoreInfo.Player3Name))
                     {
                         model.Player3Name = scoreInfo.Player3Name;
+                        model.Player3Handicap = Convert.ToInt32(scoreInfo.Player3Handicap);
                         model.ShowPlayer3 = true;
                     }
 
                     if (!string.IsNullOrEmpty(scoreInfo.Player4Name))
                     {
                         model.Player4Name = scoreInfo.Player4Name;
+                        model.Player4Handicap = Convert.ToInt32(scoreInfo.Player4Handicap);
                         model.ShowPlayer4 = true;
                     }
 

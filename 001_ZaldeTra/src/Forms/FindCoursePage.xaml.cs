@@ -25,6 +25,9 @@ namespace ZaldeTra.Forms
         public FindCoursePage()
         {
             InitializeComponent();
+            ListViewStoredCourses.ItemTemplate = (DataTemplate)LoadDataTemplate();
+            ListViewSearchCourses.ItemTemplate = CreateCourseItemTemplate();
+            ListViewLocationCourses.ItemTemplate = CourseItemTemplate;
             model = new FindCourseModel();
             // A missing preference yields Guid.Empty, so API calls then go out with an all-empty
             // token rather than failing here.
@@ -118,9 +121,9 @@ namespace ZaldeTra.Forms
 
         private void FindCoursePage_CourseDataUpdated(object sender, UpdateCourseDataResponse result)
         {
-            if (result == UpdateCourseDataResponse.Yes)
+            if (result == UpdateCourseDataResponse.Completed)
             {
-                // Only a Yes answer reloads the list, since that is the case where stored course
+                // Only a Completed answer reloads the list, since that is the case where stored course
                 // rows may have changed.
                 RefreshStoredTab();
             }

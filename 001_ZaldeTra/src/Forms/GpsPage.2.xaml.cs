@@ -23,7 +23,6 @@ namespace ZaldeTra.Forms
     /// <summary>
     /// Page to display the GPS holes
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GpsPage : ContentPage
     {
         /// <summary>

@@ -1,8 +1,6 @@
 namespace ZaldeTra.Forms
 {
     using ZaldeTra.Components;
-    using ZaldeTra.DataObjects;
-    using ZaldeTra.Enums;
     using ZaldeTra.Messages;
     using ZaldeTra.Models;
     using Microcharts;
@@ -22,7 +20,7 @@ namespace ZaldeTra.Forms
         private async void Close_Page()
         {
             var gpsStatus = await ZaldeTra.Components.Utilities.GetCurrentGpsStatus();
-            if (gpsStatus != GpsState.NOT_STARTED)
+            if (gpsStatus != GpsStatus.Disabled)
             {
                 MessagingCenter.Send<GpsStopServiceMessage>(new GpsStopServiceMessage(), "GpsStopService");
                 MessagingCenter.Unsubscribe<GpsUpdateLocationMessage>(this, "GpsUpdateLocation");

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using FFImageLoading.Forms;
 using ZaldeTra.Components;
-using ZaldeTra.Forms.Views;
-using ZaldeTra.Helpers;
 using ZaldeTra.Models;
 using ZaldeTra.Resources;
 using Microcharts;

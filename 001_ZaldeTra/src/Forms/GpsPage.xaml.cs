@@ -68,8 +68,8 @@ namespace ZaldeTra.Forms
 
 				await CheckAndRequestLocationPermission();
 
-				// The service is started for any status except Unknown, including Denied.
-				if (await Utilities.GetCurrentGpsStatus() != PermissionStatus.Unknown)
+				// The service is started only when location permission is granted.
+				if (await Utilities.GetCurrentGpsStatus() != GpsStatus.Disabled)
 				{
 
 					
@@ -151,6 +151,8 @@ namespace ZaldeTra.Forms
 		{
 			
 			InitializeComponent();
+			lvFeatureList.ItemTemplate = CreateFeatureItemTemplate();
+			lvEquipmentList.ItemTemplate = CreateTargetTemplate();
 
 			mapPosition = new MapPositionInfo();
 			currentPosition = new GpsPosition(0, 0) { Accuracy = 0 };

@@ -93,8 +93,8 @@ namespace ZaldeTra.Forms
         void UpdateTabHeaders()
         {
             // This count includes pending requests, because they share the Followers collection.
-            LabelFollowers.Text = $"{Resources.Language.followers} ({model.Followers.Count})";
-            LabelFollowing.Text = $"{Resources.Language.following} ({model.Following.Count})";
+            LabelFollowers.Text = $"{ZaldeTra.Resources.Language.followers} ({model.Followers.Count})";
+            LabelFollowing.Text = $"{ZaldeTra.Resources.Language.following} ({model.Following.Count})";
         }
 
         async void FindFriendsToolbarItem_Clicked(object sender, EventArgs e)
@@ -152,7 +152,7 @@ namespace ZaldeTra.Forms
                 FollowingItem following = (FollowingItem)currentFollowing;
 
                 // Nothing is sent unless the user confirms with yes.
-                if (await DisplayAlert(Resources.Language.unfollow, string.Format(Resources.Language.unfollow_are_you_sure, following.PersonName), Resources.Language.yes, Resources.Language.no))
+                if (await DisplayAlert(ZaldeTra.Resources.Language.unfollow, string.Format(ZaldeTra.Resources.Language.unfollow_are_you_sure, following.PersonName), ZaldeTra.Resources.Language.yes, ZaldeTra.Resources.Language.no))
                 {
                     // Disable following
                     var sessionToken = Preferences.Get("session_token", "");

@@ -34,7 +34,7 @@ namespace ZaldeTra.Forms
 
         async void ClearAgpsGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            var answer = await DisplayAlert(Resources.Language.clear_agps_data, Resources.Language.clear_agps_confirm_message, Resources.Language.ok, Resources.Language.cancel);
+            var answer = await DisplayAlert(ZaldeTra.Resources.Language.clear_agps_data, ZaldeTra.Resources.Language.clear_agps_confirm_message, ZaldeTra.Resources.Language.ok, ZaldeTra.Resources.Language.cancel);
             if (answer)
             {
                 await PopupNavigation.Instance.PushAsync(new ActivityModalPage());

@@ -1,10 +1,8 @@
 namespace ZaldeTra.Forms
 {
     using FFImageLoading.Forms;
-    using ZaldeTra.Api;
     using ZaldeTra.Components;
     using ZaldeTra.Controls;
-    using ZaldeTra.Database;
     using ZaldeTra.Models;
     using ZaldeTra.Resources;
     using Newtonsoft.Json;

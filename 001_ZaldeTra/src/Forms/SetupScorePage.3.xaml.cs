@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ZaldeTra.Forms
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SetupScorePage : ContentPage
     {
         private DataTemplate CreateTypeOfPlayItemTemplate()

@@ -6,23 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace ZaldeTra.Forms
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SetupScorePage : ContentPage
 	{
-		public SetupScorePage()
-		{
-			InitializeComponent();
-
-			BindingContext = this;
-
-
-
-			TeeList = new ObservableCollection<Tee>(Tee.Tees);
-			// Throws if Tee.Tees is empty, since the first tee is chosen as the starting
-			// selection.
-			SelectedTeeColor = TeeList[0];
-		}
-
 		private DataTemplate CreateTeeTemplate()
 		{
 			return new DataTemplate(() =>

@@ -23,6 +23,9 @@ namespace ZaldeTra.Forms
         public SetupScorePage()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(ListViewHolesPlayed, CreateHolesPlayedItemTemplate());
+            BindableLayout.SetItemTemplate(ListViewTypeOfPlay, CreateTypeOfPlayItemTemplate());
+            BindableLayout.SetItemTemplate(ListViewTees, CreateTeeTemplate());
         }
 
         /// <summary>

@@ -9,6 +9,13 @@ namespace ZaldeTra.Forms
 {
 	public partial class ViewGearPage : ContentPage
 	{
+		private Grid GridRadioButtons;
+		private Label LabelDrivingStats, LabelApproachStats;
+		private RadioButton RadioButtonDriveStatistics, RadioButtonApproachStatistics, RadioButtonEditGear;
+		private ContentView ContentViewEditGear, ContentViewDriveStatistics, ContentViewApproachStatistics;
+		private Image ImageDriveLeft, ImageDriveHit, ImageDriveRight;
+		private ChartView driveScoringChart, approachScoringChart, approachPuttingChart;
+
 		/// <summary>
 		/// The drive and approach panels start hidden and only the edit panel shows, so the first
 		/// visible tab depends on which radio button gets checked afterwards.

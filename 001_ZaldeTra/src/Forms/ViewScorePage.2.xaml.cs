@@ -9,13 +9,13 @@ using ZaldeTra.Resources;
 
 namespace ZaldeTra.Forms
 {
-        [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ViewScorePage : ContentPage
     {
-        public ViewScorePage()
-        {
-            InitializeComponent();
-        }
+        private ToolbarItem ToolbarItemEditScore, ToolbarItemScorecard;
+        private FFImageLoading.Forms.CachedImage CachedImageView;
+        private Button btnLikeScore, btnComments;
+        private Microcharts.Forms.ChartView roundScoringChart, roundPuttingChart;
+        private Image ImageDriveLeft, ImageDriveHit, ImageDriveRight;
 
         /// <summary>
         /// Builds the whole page in code; every binding path resolves against the page's
@@ -285,7 +285,7 @@ namespace ZaldeTra.Forms
 
             var statisticsList = new StackLayout { Orientation = StackOrientation.Vertical, HorizontalOptions = LayoutOptions.StartAndExpand };
             statisticsList.SetBinding(BindableLayout.ItemsSourceProperty, "RoundStatistics");
-            BindableLayout.SetItemTemplate(statisticsList, new DataTemplate(CreateRoundStatisticView));
+            BindableLayout.SetItemTemplate(statisticsList, CreateStatRowTemplate());
             statisticsLayout.Children.Add(statisticsList);
             content.Children.Add(statisticsLayout);
 

@@ -75,54 +75,54 @@ namespace ZaldeTra.Forms
 
                 // The score row is always added first. The rows below follow a fixed order, each
                 // one shown only when its user flag is on.
-                model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = Resources.Language.score, RoundValue = model.ScoreDetail.ScoreInfo.TotalScore.ToString("0"), CareerValue = model.ScoreDetail.UserStats.TotalScoreDisplay });
+                model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = ZaldeTra.Resources.Language.score, RoundValue = model.ScoreDetail.ScoreInfo.TotalScore.ToString("0"), CareerValue = model.ScoreDetail.UserStats.TotalScoreDisplay });
 
                 if (model.ScoreDetail.UserInfo.ShowStatPutts)
                 {
-                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = Resources.Language.putts, RoundValue = model.ScoreDetail.ScoreInfo.PuttsPerHoleDisplay, CareerValue = model.ScoreDetail.UserStats.PuttsDisplay });
+                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = ZaldeTra.Resources.Language.putts, RoundValue = model.ScoreDetail.ScoreInfo.PuttsPerHoleDisplay, CareerValue = model.ScoreDetail.UserStats.PuttsDisplay });
                 }
 
                 if (model.ScoreDetail.UserInfo.ShowStatChipping)
                 {
-                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = Resources.Language.chips_per_hole, RoundValue = model.ScoreDetail.ScoreInfo.ChipPitchSandPerHoleDisplay, CareerValue = model.ScoreDetail.UserStats.ChipPitchSandDisplay });
+                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = ZaldeTra.Resources.Language.chips_per_hole, RoundValue = model.ScoreDetail.ScoreInfo.ChipPitchSandPerHoleDisplay, CareerValue = model.ScoreDetail.UserStats.ChipPitchSandDisplay });
                 }
 
                 if (model.ScoreDetail.UserInfo.ShowStatStableford)
                 {
-                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = Resources.Language.stableford_pts, RoundValue = model.ScoreDetail.ScoreInfo.TotalPoints.ToString("0"), CareerValue = model.ScoreDetail.UserStats.StablefordDisplay });
+                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = ZaldeTra.Resources.Language.stableford_pts, RoundValue = model.ScoreDetail.ScoreInfo.TotalPoints.ToString("0"), CareerValue = model.ScoreDetail.UserStats.StablefordDisplay });
                 }
 
                 if (model.ScoreDetail.UserInfo.ShowStatFairways)
                 {
-                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = Resources.Language.fairways, RoundValue = model.ScoreDetail.ScoreInfo.Fairways.ToString("0"), CareerValue = model.ScoreDetail.UserStats.FairwaysDisplay });
+                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = ZaldeTra.Resources.Language.fairways, RoundValue = model.ScoreDetail.ScoreInfo.Fairways.ToString("0"), CareerValue = model.ScoreDetail.UserStats.FairwaysDisplay });
                 }
 
                 if (model.ScoreDetail.UserInfo.ShowStatGIR)
                 {
-                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = Resources.Language.gir, RoundValue = model.ScoreDetail.ScoreInfo.Greens.ToString("0"), CareerValue = model.ScoreDetail.UserStats.GreensDisplay });
+                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = ZaldeTra.Resources.Language.gir, RoundValue = model.ScoreDetail.ScoreInfo.Greens.ToString("0"), CareerValue = model.ScoreDetail.UserStats.GreensDisplay });
                 }
 
                 if (model.ScoreDetail.UserInfo.ShowStatSandSaves)
                 {
-                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = Resources.Language.sand_save_pct, RoundValue = model.ScoreDetail.ScoreInfo.SandSavesDisplay, CareerValue = model.ScoreDetail.UserStats.SandSavesDisplay });
+                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = ZaldeTra.Resources.Language.sand_save_pct, RoundValue = model.ScoreDetail.ScoreInfo.SandSavesDisplay, CareerValue = model.ScoreDetail.UserStats.SandSavesDisplay });
                 }
 
                 // The chipping flag adds a second row here for up-and-downs, so with this flag on
                 // a chip row and an up-and-down row both appear.
                 if (model.ScoreDetail.UserInfo.ShowStatChipping)
                 {
-                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = Resources.Language.up_downs, RoundValue = model.ScoreDetail.ScoreInfo.UpAndDowns.ToString("0"), CareerValue = model.ScoreDetail.UserStats.UpAndDownsDisplay });
+                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = ZaldeTra.Resources.Language.up_downs, RoundValue = model.ScoreDetail.ScoreInfo.UpAndDowns.ToString("0"), CareerValue = model.ScoreDetail.UserStats.UpAndDownsDisplay });
                 }
 
                 if (model.ScoreDetail.UserInfo.ShowStatPenaltys)
                 {
-                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = Resources.Language.no_penalty_strokes, RoundValue = model.ScoreDetail.ScoreInfo.PenaltyStrokes.ToString("0"), CareerValue = model.ScoreDetail.UserStats.PenaltyStrokesDisplay });
+                    model.RoundStatistics.Add(new Models.UserRoundStatistic() { Name = ZaldeTra.Resources.Language.no_penalty_strokes, RoundValue = model.ScoreDetail.ScoreInfo.PenaltyStrokes.ToString("0"), CareerValue = model.ScoreDetail.UserStats.PenaltyStrokesDisplay });
                 }
 
                 // Generate charts
                 int fontSize = Components.Utilities.GetChartFontSize();
                 model.RoundScoringChart = Components.Utilities.GetScoringBreakdownChart(
-                    model.ScoreDetail.ScoreInfo.TotalScore, Resources.Language.score, 10, // use a bigger top font size as there are fewer entries
+                    model.ScoreDetail.ScoreInfo.TotalScore, ZaldeTra.Resources.Language.score, 10, // use a bigger top font size as there are fewer entries
                     model.ScoreDetail.ScoreInfo.Eagles, model.ScoreDetail.ScoreInfo.Birdies,
                     model.ScoreDetail.ScoreInfo.Pars, model.ScoreDetail.ScoreInfo.Bogeys,
                     model.ScoreDetail.ScoreInfo.DoubleBogeys, model.ScoreDetail.ScoreInfo.Others,
@@ -132,7 +132,7 @@ namespace ZaldeTra.Forms
                 model.RoundScoringChart.HoleText = null;
 
                 model.RoundPuttingChart = Components.Utilities.GetPuttingBreakdownChart(
-                    model.ScoreDetail.ScoreInfo.TotalPutts, Resources.Language.putts_per_hole, 10, // use a bigger top font size as there are fewer entries
+                    model.ScoreDetail.ScoreInfo.TotalPutts, ZaldeTra.Resources.Language.putts_per_hole, 10, // use a bigger top font size as there are fewer entries
                     model.ScoreDetail.ScoreInfo.PuttsLess2, model.ScoreDetail.ScoreInfo.PuttsEqual2, model.ScoreDetail.ScoreInfo.PuttsGreater2,
                     model.ScoreDetail.ScoreInfo.TotalHoles, fontSize);
 

@@ -5,12 +5,17 @@ namespace ZaldeTra.Forms
 {
     public partial class ViewScorecardPage : ContentPage
     {
+        private Label LabelScorecardFront, LabelScorecardBack;
+        private RadioButton RadioButtonScorecardFront, RadioButtonScorecardBack;
+        private FlexLayout StackLayoutScorecardFront, StackLayoutScorecardBack;
+        private ContentView ContentViewScorecardFront, ContentViewScorecardBack;
+
         /// <summary>
         /// Builds the page in code; front tab starts checked, sharing group "Tabs" with back.
         /// </summary>
         private void InitializeComponent()
         {
-            var scorecardListViewTemplate = new DataTemplate(LoadScorecardListViewTemplate);
+            var scorecardListViewTemplate = new DataTemplate(CreateScorecardRow);
             var pageResources = new ResourceDictionary();
             pageResources.Add("ScorecardListViewTemplate", scorecardListViewTemplate);
             Resources = pageResources;

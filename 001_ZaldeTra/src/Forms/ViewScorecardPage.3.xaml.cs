@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace ZaldeTra.Forms
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ViewScorecardPage : ContentPage
     {
-        public ViewScorecardPage()
-        {
-            InitializeComponent();
-        }
-
         private static Grid CreateScorecardRow()
         {
             var grid = new Grid();

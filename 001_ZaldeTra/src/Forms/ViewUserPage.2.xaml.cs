@@ -12,25 +12,14 @@ using ZaldeTra.Resources;
 
 namespace ZaldeTra.Forms
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ViewUserPage : ContentPage
     {
-        ViewUserModel viewModel;
-
         Button ButtonToggleFollowUser;
         ChartView chartView;
         ChartView chartViewPutting;
         Image ImageDriveLeft;
         Image ImageDriveHit;
         Image ImageDriveRight;
-
-        public ViewUserPage()
-        {
-            InitializeComponent();
-            // Must run after InitializeComponent, which creates the model and sets BindingContext;
-            // reading it any earlier would leave viewModel null.
-            viewModel = (ViewUserModel)BindingContext;
-        }
 
         private void InitializeComponent()
         {
@@ -428,52 +417,6 @@ namespace ZaldeTra.Forms
             };
             label.SetBinding(Label.TextProperty, path);
             return label;
-        }
-
-        public async void ButtonToggleFollowUser_Clicked(object sender, EventArgs e)
-        {
-            var changed = new Thread(async () => {
-                var success = await viewModel.ToggleFollowUser(viewModel.Id);
-                if (success)
-                {
-                    // The callback runs on the thread started above, so the navigation and
-                    // rebinding are marshalled back to the UI thread.
-                    Device.BeginInvokeOnMainThread(async () =>
-                    {
-                        // The refresh runs only after the pop completes, so the two never overlap.
-                        await Navigation.PopAsync();
-                        await RefreshPage();
-                    });
-                }
-            });
-            changed.Start();
-
-        }
-
-        protected override async void OnAppearing()
-        {
-            // The refresh is awaited before the base call, so base.OnAppearing runs only after all
-            // three fetches finish.
-            await RefreshPage();
-            base.OnAppearing();
-        }
-
-        protected async Task RefreshPage()
-        {
-            // The indicator stays on across all three fetches, which run one after another.
-            App.RestClient.ShowNetworkIndicator = true;
-            await viewModel.GetPlayer(viewModel.Id);
-            await viewModel.GetCareerStatistics(viewModel.Id);
-            await viewModel.GetMostRecentRounds(viewModel.Id);
-            App.RestClient.ShowNetworkIndicator = false;
-        }
-
-        async void TapGestureRecognizer_Tapped(System.Object sender, System.EventArgs e)
-        {
-            // Records a path keyed by this player's Id, with their name, before opening the
-            // filtered rounds page.
-            App.CurrentStack.Push("/users?u=" + viewModel.Id, viewModel.Name);
-            await Navigation.PushAsync(new FilteredRoundsPage());
         }
 
     }

@@ -68,19 +68,19 @@ namespace ZaldeTra.Forms
                     // Chipping display is gated by ShowStatChipping, which is also used for
                     // up-and-downs below, so both rows appear or disappear together.
                     if (profileDetail.UserInfo.ShowStatChipping == true)
-                        model.CareerStatistics.Add(new UserStatistic() { Name = Resources.Language.chips_per_hole, Value = profileDetail.UserStats.ChipPitchSandDisplay });
+                        model.CareerStatistics.Add(new UserStatistic() { Name = ZaldeTra.Resources.Language.chips_per_hole, Value = profileDetail.UserStats.ChipPitchSandDisplay });
                     if (profileDetail.UserInfo.ShowStatStableford == true)
-                        model.CareerStatistics.Add(new UserStatistic() { Name = Resources.Language.stableford_pts, Value = profileDetail.UserStats.StablefordDisplay });
+                        model.CareerStatistics.Add(new UserStatistic() { Name = ZaldeTra.Resources.Language.stableford_pts, Value = profileDetail.UserStats.StablefordDisplay });
                     if (profileDetail.UserInfo.ShowStatFairways == true)
-                        model.CareerStatistics.Add(new UserStatistic() { Name = Resources.Language.fairways, Value = profileDetail.UserStats.FairwaysDisplay });
+                        model.CareerStatistics.Add(new UserStatistic() { Name = ZaldeTra.Resources.Language.fairways, Value = profileDetail.UserStats.FairwaysDisplay });
                     if (profileDetail.UserInfo.ShowStatGIR == true)
-                        model.CareerStatistics.Add(new UserStatistic() { Name = Resources.Language.gir, Value = profileDetail.UserStats.GreensDisplay });
+                        model.CareerStatistics.Add(new UserStatistic() { Name = ZaldeTra.Resources.Language.gir, Value = profileDetail.UserStats.GreensDisplay });
                     if (profileDetail.UserInfo.ShowStatSandSaves == true)
-                        model.CareerStatistics.Add(new UserStatistic() { Name = Resources.Language.sand_save_pct, Value = profileDetail.UserStats.SandSavesDisplay });
+                        model.CareerStatistics.Add(new UserStatistic() { Name = ZaldeTra.Resources.Language.sand_save_pct, Value = profileDetail.UserStats.SandSavesDisplay });
                     if (profileDetail.UserInfo.ShowStatChipping == true)
-                        model.CareerStatistics.Add(new UserStatistic() { Name = Resources.Language.up_downs, Value = profileDetail.UserStats.UpAndDownsDisplay });
+                        model.CareerStatistics.Add(new UserStatistic() { Name = ZaldeTra.Resources.Language.up_downs, Value = profileDetail.UserStats.UpAndDownsDisplay });
                     if (profileDetail.UserInfo.ShowStatPenaltys == true)
-                        model.CareerStatistics.Add(new UserStatistic() { Name = Resources.Language.no_penalty_strokes, Value = profileDetail.UserStats.PenaltyStrokesDisplay });
+                        model.CareerStatistics.Add(new UserStatistic() { Name = ZaldeTra.Resources.Language.no_penalty_strokes, Value = profileDetail.UserStats.PenaltyStrokesDisplay });
 
                     model.ShowStatFairways = profileDetail.UserInfo.ShowStatFairways;
                     model.ShowStatPutts = profileDetail.UserInfo.ShowStatPutts;
@@ -90,11 +90,11 @@ namespace ZaldeTra.Forms
                     model.FairwaysNotSpecified = profileDetail.UserStats.FairwaysNotSpecifiedDisplay;
 
                     int chartFontSize = Utilities.GetChartFontSize();
-                    model.CareerStatisticsChart = Utilities.GetScoringBreakdownChart((float)profileDetail.UserStats.TotalScore, Resources.Language.avg_score, 10,
+                    model.CareerStatisticsChart = Utilities.GetScoringBreakdownChart((float)profileDetail.UserStats.TotalScore, ZaldeTra.Resources.Language.avg_score, 10,
                         profileDetail.UserStats.Eagles, profileDetail.UserStats.Birdies, profileDetail.UserStats.Pars, profileDetail.UserStats.Bogeys,
                         profileDetail.UserStats.DoubleBogeys, profileDetail.UserStats.Others, profileDetail.UserStats.NotRecorded, profileDetail.UserStats.TotalHoles, chartFontSize);
 
-                    model.PuttingStatisticsChart = Utilities.GetPuttingBreakdownChart(profileDetail.UserStats.Putts, Resources.Language.putts_per_hole, 5,
+                    model.PuttingStatisticsChart = Utilities.GetPuttingBreakdownChart(profileDetail.UserStats.Putts, ZaldeTra.Resources.Language.putts_per_hole, 5,
                         profileDetail.UserStats.PuttsLess2, profileDetail.UserStats.PuttsEqual2, profileDetail.UserStats.PuttsGreater2, profileDetail.UserStats.PuttsHoles, chartFontSize);
                 }
                 
@@ -125,7 +125,7 @@ namespace ZaldeTra.Forms
             {
                 // Confirmation is asked only when following or pending; following a new player
                 // goes straight to the request, and answering no leaves everything unchanged.
-                if (!await this.DisplayAlert(Resources.Language.unfollow, string.Format(Resources.Language.unfollow_are_you_sure, model.Name), Resources.Language.yes, Resources.Language.no))
+                if (!await this.DisplayAlert(ZaldeTra.Resources.Language.unfollow, string.Format(ZaldeTra.Resources.Language.unfollow_are_you_sure, model.Name), ZaldeTra.Resources.Language.yes, ZaldeTra.Resources.Language.no))
                     return;
             }
 

@@ -8,62 +8,16 @@ using Microcharts.Forms;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using FFImageLoading.Forms;
-using ZaldeTra.ViewModels;
 using System.Timers;
-using ZaldeTra.Classes;
 using ZaldeTra.Resources;
 
 namespace ZaldeTra.Forms
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ViewUserProfilePage : ContentPage
     {
-        #region [5 = FriendButton Processing]
-
-        public ViewUserProfilePage()
-        {
-            InitializeComponent();
-
-            // This must run after InitializeComponent, which creates chartViewScoring and
-            // chartViewPutting. Each chart starts empty, so something can be drawn before a
-            // binding context exists. The "CareerStatisticsChart" and "PuttingStatisticsChart"
-            // bindings replace these charts once a context supplies them.
-            chartViewScoring.Chart = new RadarChart()
-            {
-                Entries = new List<ChartEntry>(),
-                LabelOrientation = Orientation.Horizontal,
-                LabelTextSize = 16f,
-                BackgroundColor = Color.White.ToSKColor()
-            };
-
-            chartViewPutting.Chart = new RadarChart()
-            {
-                Entries = new List<ChartEntry>(),
-                LabelOrientation = Orientation.Horizontal,
-                LabelTextSize = 16f,
-                BackgroundColor = Color.White.ToSKColor()
-            };
-
-            // The drive images are created in InitializeComponent, so their sources can only be
-            // set after it runs. In the driving grid each image spans all four rows, and the count
-            // and caption labels sit on top of it in rows 1 and 2.
-            ImageDriveLeft.Source = Logics.MediaLogic.DRIVELEFT_IMAGE;
-            ImageDriveHit.Source = Logics.MediaLogic.DRIVEHIT_IMAGE;
-            ImageDriveRight.Source = Logics.MediaLogic.DRIVERIGHT_IMAGE;
-        }
-
-        /// <summary>
-        /// This pushes onto MainPage cast as a NavigationPage. If MainPage is any other page type,
-        /// the cast yields null and the call throws.
-        /// </summary>
-        private void ToolbarItemFindFriends_Clicked(object sender, EventArgs e)
-        {
-            var detailPage = new SearchUsersPage();
-            detailPage.Title = "SEARCH USERS";
-            detailPage.BindingContext = new SearchUsersViewModel();
-            (MobileApp.Instance.MainPage as NavigationPage).PushAsync(detailPage);
-        }
-        #endregion
+        private Button btnEditProfile;
+        private ChartView chartViewScoring, chartViewPutting;
+        private Image ImageDriveLeft, ImageDriveHit, ImageDriveRight;
 
         private void InitializeComponent()
         {
@@ -520,95 +474,6 @@ namespace ZaldeTra.Forms
             };
             label.SetBinding(Label.TextProperty, path);
             return label;
-        }
-
-        private void FollowersGestureRecognizer_Tapped(object sender, EventArgs e)
-        {
-            NavigateToUserAssociationsPage(true);
-        }
-
-        private void FollowingGestureRecognizer_Tapped(object sender, EventArgs e)
-        {
-            NavigateToUserAssociationsPage(false);
-        }
-
-        /// <summary>
-        /// true opens the Followers query and title, and false opens Following.
-        /// </summary>
-        private void NavigateToUserAssociationsPage(bool followers)
-        {
-            var page = new UserAssociationsPage()
-            {
-                BindingContext = new UserAssociationsViewModel(followers ? UserAssociationsQueryType.Followers : UserAssociationsQueryType.Following),
-                Title = followers ? "Followers" : "Following"
-            };
-
-            // If Navigation is null, the push is silently skipped and no page opens.
-            MobileApp.Instance.MainPage.Navigation?.PushAsync(page);
-        }
-
-        private void btnEditProfile_Clicked(object sender, EventArgs e)
-        {
-            var page = new EditUserProfilePage();
-            page.BindingContext = new EditUserProfileViewModel();
-            MobileApp.Instance.MainPage.Navigation?.PushAsync(page);
-        }
-
-        private void ViewHandicapGestureRecognizer_Tapped(object sender, EventArgs e)
-        {
-            var viewModel = new HandicapChartPageViewModel();
-
-            var page = new HandicapChartPage()
-            {
-                BindingContext = viewModel
-            };
-
-            MobileApp.Instance.MainPage.Navigation?.PushAsync(page);
-        }
-
-        private void ViewGameAnalysisGestureRecognizer_Tapped(object sender, EventArgs e)
-        {
-            var viewModel = new GameAnalysisPageViewModel();
-
-            var page = new GameAnalysisPage()
-            {
-                BindingContext = viewModel
-            };
-
-            MobileApp.Instance.MainPage.Navigation?.PushAsync(page);
-        }
-
-        private void ImageTitle_SizeChanged(object sender, EventArgs e)
-        {
-            // A width of -1 means the image has not been laid out yet, and 0 means it has no
-            // width. The width is only passed to the title once layout gives a real size.
-            if ((sender as Image).BindingContext is CareerStatisticsTitle && (sender as Image).Width != -1)
-            {
-                if ((sender as Image).Width != -1 && (sender as Image).Width != 0)
-                {
-                    var careerStatisticsTitle = (CareerStatisticsTitle)(sender as Image).BindingContext;
-
-                    try
-                    {
-                        // ChartWidth takes a string, so the width is stored as its text form. For
-                        // example, 84.5 becomes "84.5". Any exception the setter throws is
-                        // swallowed.
-                        careerStatisticsTitle.ChartWidth = (sender as Image).Width.ToString();
-                    }
-                    catch
-                    {
-                        //Do Nothing
-                    }
-                }
-            }
-        }
-
-        private void FairwaysGestureRecognizer_Tapped(object sender, EventArgs e)
-        {
-            var page = new FairwaysPage();
-            var viewModel = new GameAnalysisPageViewModel(false, false);
-            page.BindingContext = viewModel;
-            MobileApp.Instance.MainPage.Navigation?.PushAsync(page);
         }
     }
 }

@@ -2,8 +2,6 @@ using Rg.Plugins.Popup.Pages;
 using System;
 using System.Collections.Generic;
 using ZaldeTra.Components;
-using ZaldeTra.Pages;
-using ZaldeTra.ViewModels;
 using SQLite;
 using Xamarin.Forms;
 

@@ -25,6 +25,10 @@ namespace ZaldeTra.Models
 
         public int? CourseHandicap { get; set; }
 
+        public int? Player2Handicap { get; set; }
+        public int? Player3Handicap { get; set; }
+        public int? Player4Handicap { get; set; }
+
         #region Editable Scoring Fields
 
         private int? _score { get; set; }
@@ -93,6 +97,7 @@ namespace ZaldeTra.Models
             {
                 _score = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Score)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(StablefordPointsTitle)));
             }
         }
 
@@ -425,6 +430,7 @@ namespace ZaldeTra.Models
             {
                 _player2score = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Player2Score)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Player2NetScore)));
             }
         }
 
@@ -462,6 +468,7 @@ namespace ZaldeTra.Models
             {
                 _player3score = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Player3Score)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Player3NetScore)));
             }
         }
 
@@ -499,6 +506,7 @@ namespace ZaldeTra.Models
             {
                 _player4score = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Player4Score)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Player4NetScore)));
             }
         }
 
@@ -514,6 +522,17 @@ namespace ZaldeTra.Models
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Player4Putts)));
             }
         }
+
+        public string ParNumber => string.Format("{0} {1}", Language.par, ScoreHole?.Par);
+
+        /// <summary>
+        /// Stableford points for the net of the score being edited, as SaveScore will store them.
+        /// </summary>
+        public string StablefordPointsTitle => StablefordInfo == null ? "" : string.Format("{0} {1}", Forms.EditScoreHolePage.Get_StablefordPoints(StablefordInfo, ScoreHole?.Par ?? 0, NetScore(_score, CourseHandicap) ?? 0), Language.stableford_pts);
+
+        public int? Player2NetScore => NetScore(_player2score, Player2Handicap);
+        public int? Player3NetScore => NetScore(_player3score, Player3Handicap);
+        public int? Player4NetScore => NetScore(_player4score, Player4Handicap);
 
         /// <summary>
         /// This is computed from two flags that raise no events, so bindings read it once at bind
@@ -533,6 +552,11 @@ namespace ZaldeTra.Models
         #endregion
 
         #region Methods
+
+        private int? NetScore(int? score, int? courseHandicap)
+        {
+            return score == null || ScoreHole == null ? (int?)null : Forms.EditScoreHolePage.Calculate_NetScore(courseHandicap, TotalHoles, new ScoreListItem { Handicap = ScoreHole.Handicap, Score = score }, HandicapList);
+        }
 
         /// <summary>
         /// Rebuilds the club list from scratch on each call. The first entry is always "none" with

@@ -6,46 +6,7 @@ namespace ZaldeTra.Resources {
     // class via a tool like ResGen or Visual Studio.
     // To add or remove a member, edit your .ResX file then rerun ResGen
     // with the /str option, or rebuild your VS project.
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "15.0.0.0")]
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    public class Language {
-        
-        private static global::System.Resources.ResourceManager resourceMan;
-        
-        private static global::System.Globalization.CultureInfo resourceCulture;
-        
-        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal Language() {
-        }
-        
-        /// <summary>
-        ///   Returns the cached ResourceManager instance used by this class.
-        /// </summary>
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        public static global::System.Resources.ResourceManager ResourceManager {
-            get {
-                if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("ZaldeTra.Resources.Language", typeof(Language).Assembly);
-                    resourceMan = temp;
-                }
-                return resourceMan;
-            }
-        }
-        
-        /// <summary>
-        ///   Overrides the current thread's CurrentUICulture property for all
-        ///   resource lookups using this strongly typed resource class.
-        /// </summary>
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        public static global::System.Globalization.CultureInfo Culture {
-            get {
-                return resourceCulture;
-            }
-            set {
-                resourceCulture = value;
-            }
-        }
+    internal partial class Language {
         
         public static string about_this_course_line_2 {
             get {
@@ -83,21 +44,9 @@ namespace ZaldeTra.Resources {
             }
         }
         
-        public static string add_course_review {
-            get {
-                return ResourceManager.GetString("add_course_review", resourceCulture);
-            }
-        }
-        
         public static string address {
             get {
                 return ResourceManager.GetString("address", resourceCulture);
-            }
-        }
-        
-        public static string amenities {
-            get {
-                return ResourceManager.GetString("amenities", resourceCulture);
             }
         }
         
@@ -179,18 +128,6 @@ namespace ZaldeTra.Resources {
             }
         }
         
-        public static string comments {
-            get {
-                return ResourceManager.GetString("comments", resourceCulture);
-            }
-        }
-        
-        public static string conditions {
-            get {
-                return ResourceManager.GetString("conditions", resourceCulture);
-            }
-        }
-        
         public static string create_new_frontier {
             get {
                 return ResourceManager.GetString("create_new_frontier", resourceCulture);
@@ -269,12 +206,6 @@ namespace ZaldeTra.Resources {
             }
         }
         
-        public static string login {
-            get {
-                return ResourceManager.GetString("login", resourceCulture);
-            }
-        }
-        
         public static string login_header {
             get {
                 return ResourceManager.GetString("login_header", resourceCulture);
@@ -305,39 +236,9 @@ namespace ZaldeTra.Resources {
             }
         }
         
-        public static string ok {
-            get {
-                return ResourceManager.GetString("ok", resourceCulture);
-            }
-        }
-        
-        public static string overall {
-            get {
-                return ResourceManager.GetString("overall", resourceCulture);
-            }
-        }
-        
-        public static string playability {
-            get {
-                return ResourceManager.GetString("playability", resourceCulture);
-            }
-        }
-        
         public static string please_note {
             get {
                 return ResourceManager.GetString("please_note", resourceCulture);
-            }
-        }
-        
-        public static string price {
-            get {
-                return ResourceManager.GetString("price", resourceCulture);
-            }
-        }
-        
-        public static string profile {
-            get {
-                return ResourceManager.GetString("profile", resourceCulture);
             }
         }
         
@@ -359,21 +260,9 @@ namespace ZaldeTra.Resources {
             }
         }
         
-        public static string sign_up {
-            get {
-                return ResourceManager.GetString("sign_up", resourceCulture);
-            }
-        }
-        
         public static string Sorry_No_Yardage {
             get {
                 return ResourceManager.GetString("Sorry_No_Yardage", resourceCulture);
-            }
-        }
-        
-        public static string submit {
-            get {
-                return ResourceManager.GetString("submit", resourceCulture);
             }
         }
         

@@ -8,7 +8,7 @@ namespace ZaldeTra.Resources {
     // with the /str option, or rebuild your VS project.
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    internal class Language {
+    internal partial class Language {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -184,6 +184,12 @@ namespace ZaldeTra.Resources {
             }
         }
         
+        internal static string approach_club_all_caps {
+            get {
+                return ResourceManager.GetString("approach_club_all_caps", resourceCulture);
+            }
+        }
+        
         internal static string approve {
             get {
                 return ResourceManager.GetString("approve", resourceCulture);
@@ -349,6 +355,12 @@ namespace ZaldeTra.Resources {
         internal static string center {
             get {
                 return ResourceManager.GetString("center", resourceCulture);
+            }
+        }
+        
+        internal static string chip_pitch_sand_all_caps {
+            get {
+                return ResourceManager.GetString("chip_pitch_sand_all_caps", resourceCulture);
             }
         }
         
@@ -610,6 +622,12 @@ namespace ZaldeTra.Resources {
             }
         }
         
+        internal static string drive_club_all_caps {
+            get {
+                return ResourceManager.GetString("drive_club_all_caps", resourceCulture);
+            }
+        }
+        
         internal static string drive_dist {
             get {
                 return ResourceManager.GetString("drive_dist", resourceCulture);
@@ -619,6 +637,12 @@ namespace ZaldeTra.Resources {
         internal static string drive_distance {
             get {
                 return ResourceManager.GetString("drive_distance", resourceCulture);
+            }
+        }
+        
+        internal static string drive_distance_all_caps {
+            get {
+                return ResourceManager.GetString("drive_distance_all_caps", resourceCulture);
             }
         }
         
@@ -766,6 +790,12 @@ namespace ZaldeTra.Resources {
             }
         }
         
+        internal static string fairway_all_caps {
+            get {
+                return ResourceManager.GetString("fairway_all_caps", resourceCulture);
+            }
+        }
+        
         internal static string fairway_wood {
             get {
                 return ResourceManager.GetString("fairway_wood", resourceCulture);
@@ -805,6 +835,12 @@ namespace ZaldeTra.Resources {
         internal static string first_putt_dist {
             get {
                 return ResourceManager.GetString("first_putt_dist", resourceCulture);
+            }
+        }
+        
+        internal static string first_putt_distance_all_caps {
+            get {
+                return ResourceManager.GetString("first_putt_distance_all_caps", resourceCulture);
             }
         }
         
@@ -1378,6 +1414,12 @@ namespace ZaldeTra.Resources {
             }
         }
         
+        internal static string match_all_caps {
+            get {
+                return ResourceManager.GetString("match_all_caps", resourceCulture);
+            }
+        }
+        
         internal static string match_play {
             get {
                 return ResourceManager.GetString("match_play", resourceCulture);
@@ -1483,6 +1525,12 @@ namespace ZaldeTra.Resources {
         internal static string name_is_required {
             get {
                 return ResourceManager.GetString("name_is_required", resourceCulture);
+            }
+        }
+        
+        internal static string netscore {
+            get {
+                return ResourceManager.GetString("netscore", resourceCulture);
             }
         }
         
@@ -1633,6 +1681,12 @@ namespace ZaldeTra.Resources {
         internal static string password {
             get {
                 return ResourceManager.GetString("password", resourceCulture);
+            }
+        }
+        
+        internal static string penalty_strokes_all_caps {
+            get {
+                return ResourceManager.GetString("penalty_strokes_all_caps", resourceCulture);
             }
         }
         
@@ -1822,6 +1876,12 @@ namespace ZaldeTra.Resources {
             }
         }
         
+        internal static string putts_all_caps {
+            get {
+                return ResourceManager.GetString("putts_all_caps", resourceCulture);
+            }
+        }
+        
         internal static string putts_per_hole {
             get {
                 return ResourceManager.GetString("putts_per_hole", resourceCulture);
@@ -1930,6 +1990,12 @@ namespace ZaldeTra.Resources {
             }
         }
         
+        internal static string sand_save_all_caps {
+            get {
+                return ResourceManager.GetString("sand_save_all_caps", resourceCulture);
+            }
+        }
+        
         internal static string sand_save_pct {
             get {
                 return ResourceManager.GetString("sand_save_pct", resourceCulture);
@@ -1945,6 +2011,12 @@ namespace ZaldeTra.Resources {
         internal static string score {
             get {
                 return ResourceManager.GetString("score", resourceCulture);
+            }
+        }
+        
+        internal static string score_net_suffix {
+            get {
+                return ResourceManager.GetString("score_net_suffix", resourceCulture);
             }
         }
         

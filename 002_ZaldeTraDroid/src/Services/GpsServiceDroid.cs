@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Locations;
 using Android.OS;
 using ZaldeTra.Messages;
-using ZaldeTra.Services;
 using Newtonsoft.Json;
 using System;
 using Xamarin.Forms;

@@ -1,0 +1,7 @@
+namespace ZaldeTra.Models
+{
+    public class AppleAuthInfo
+    {
+        public string AuthCode { get; set; }
+    }
+}
