@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using ApiServer;
 using DeviceStandIn;
 using Microsoft.AspNetCore.Builder;
@@ -36,6 +38,30 @@ namespace ZaldeTra.Tests
         }
 
         public string Run(string command) => Phone.Run(command);
+
+        // The number of the first input element on the screen whose line contains text.
+        public int Number(string text)
+        {
+            var line = Phone.Screen.Split('\n').FirstOrDefault(l => l.Contains(text) && Regex.IsMatch(l, @"\[\d+\]"));
+            Assert.True(line != null, $"no element '{text}' on the screen:\n{Phone.Screen}");
+            return int.Parse(Regex.Match(line, @"\[(\d+)\]").Groups[1].Value);
+        }
+
+        public string Tap(string text) => Run($"tap {Number(text)}");
+
+        public string Type(string text, string value) => Run($"type {Number(text)} {value}");
+
+        // Signs up a new account through LoginPage as a user does; the tabs open.
+        public string SignUp(string email, string firstName = "Ann", string lastName = "Lee", string password = "secret1")
+        {
+            Start();
+            Tap("button: Sign up");
+            Type("entry (Email)", email);
+            Type("entry (First name)", firstName);
+            Type("entry (Last name)", lastName);
+            Type("entry (Password)", password);
+            return Tap("button: Create account");
+        }
 
         public void Dispose()
         {
