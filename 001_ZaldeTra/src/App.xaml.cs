@@ -118,9 +118,9 @@ namespace ZaldeTra
             if (success)
             {
                 Analytics.LogEvent("deeplink_view_score", "score_id", roundId.ToString());
-                // Navigation is only assigned when a saved session exists, so this push relies on
-                // the tab landing page having been created.
-                await Navigation.PushAsync(page);
+                // Pushed on the current main page: the tabs once signed in, by a saved session or
+                // a fresh sign-in.
+                await MainPage.Navigation.PushAsync(page);
             }
         }
 
