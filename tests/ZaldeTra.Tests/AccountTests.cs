@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using ApiServer;
 using DeviceStandIn;
@@ -11,6 +12,10 @@ namespace ZaldeTra.Tests
 {
     public class AccountTests
     {
+        // A shared score link on the app-link host that MainActivity declares.
+        static string ScoreLink(object roundId) =>
+            $"link https://{typeof(ZaldeTra.Droid.MainActivity).GetCustomAttribute<Android.App.IntentFilterAttribute>().DataHost}/game/viewscore/{roundId}";
+
         // Runs change on the server's store, as another device's calls would.
         static T OnServer<T>(PhoneFixture phone, Func<Store, T> change)
         {
@@ -159,7 +164,7 @@ namespace ZaldeTra.Tests
                 });
                 phone.SignUp("ann@example.com");
 
-                var screen = phone.Run($"link https://brarivia.com/game/viewscore/{round.RoundId}");
+                var screen = phone.Run(ScoreLink(round.RoundId));
                 Assert.StartsWith("page: ViewScorePage", screen);
                 Assert.Contains("label: Old Links", screen);
                 Assert.Contains("page: NewsFeedPage", phone.Run("back"));
@@ -195,8 +200,8 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 phone.SignUp("ann@example.com");
-                phone.Run($"link https://brarivia.com/game/viewscore/{Guid.NewGuid()}");
-                Assert.Contains("page: NewsFeedPage", phone.Run("link https://brarivia.com/game/viewscore/not-a-round"));
+                phone.Run(ScoreLink(Guid.NewGuid()));
+                Assert.Contains("page: NewsFeedPage", phone.Run(ScoreLink("not-a-round")));
                 Assert.DoesNotContain(phone.Phone.Output, line => line.StartsWith("crash"));
             }
         }
