@@ -171,6 +171,16 @@ namespace DeviceStandIn
                 case "photo":
                     PhoneStandIn.NextPhotoFile = Path.GetFullPath(Rest(command, 1));
                     break;
+                case "contact":
+                    if (words.Length < 4)
+                        throw new ArgumentException("contact EMAIL|- PHONE|- NAME");
+                    var contact = new Contact { DisplayName = Rest(command, 3) };
+                    if (words[1] != "-")
+                        contact.Emails.Add(new ContactEmail { EmailAddress = words[1] });
+                    if (words[2] != "-")
+                        contact.Phones.Add(new ContactPhone { PhoneNumber = words[2] });
+                    PhoneStandIn.Contacts.Add(contact);
+                    break;
                 case "link":
                     Act(() => AndroidStandIn.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(Rest(command, 1)))));
                     break;
@@ -189,6 +199,8 @@ namespace DeviceStandIn
                 case "pan":
                     var panned = (View)TargetOf(words).Item;
                     double dx = Number(words[2]), dy = Number(words[3]);
+                    if (panned is ListView list && dy > 0)
+                        Act(list.BeginRefresh);
                     foreach (var pan in panned.GestureRecognizers.OfType<IPanGestureController>())
                         Act(() =>
                         {

@@ -279,6 +279,8 @@ namespace DeviceStandIn
 
         void List(ListView list)
         {
+            if (list.IsPullToRefreshEnabled)
+                Line("list (pull to refresh)" + (list.IsRefreshing ? ": refreshing" : ""), list);
             if (list.Header is View header)
                 View(header);
             var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;

@@ -164,6 +164,7 @@ namespace ZaldeTra.Forms
         private async void RefreshFollowingNewsAsync()
         {
             model.FollowingPageNumber = 1;
+            model.FollowingLoadMore = true;
 
             model.FollowingNewsItems.Clear();
             // Get the round list
@@ -195,6 +196,7 @@ namespace ZaldeTra.Forms
             // Same steps as the following refresh, for feed 1.
             model.PersonalNewsItems.Clear();
             model.PersonalPageNumber = 1;
+            model.PersonalLoadMore = true;
 
             // Get the round list
             List<NewsFeedItem> newsFeedItems = await ApiClient.GetNewsFeedAsync(model.SessionToken, model.PersonalPageNumber, 1);

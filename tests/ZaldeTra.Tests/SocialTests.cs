@@ -1,0 +1,472 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using ApiServer;
+using SkiaSharp;
+using Xamarin.Essentials;
+using Xunit;
+
+namespace ZaldeTra.Tests
+{
+    public class SocialTests
+    {
+        // Another golfer, using the web API from their own phone.
+        sealed class Golfer
+        {
+            static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri(ApiServerHost.Setting("ApiPath")) };
+            public readonly Guid Id;
+            public readonly string Email;
+            readonly string token;
+
+            public Golfer(string firstName, string lastName)
+            {
+                Email = firstName.ToLowerInvariant() + "@example.com";
+                var login = Send("api/register", new { email = Email, firstName, lastName, password = "secret1" });
+                token = login.GetProperty("token").GetString();
+                Id = login.GetProperty("userID").GetGuid();
+            }
+
+            JsonElement Send(string path, object body) => Send(path, JsonContent.Create(body));
+
+            JsonElement Send(string path, HttpContent content)
+            {
+                var request = new HttpRequestMessage(HttpMethod.Post, path) { Content = content };
+                request.Headers.Add("Authorization", "Bearer " + token);
+                var response = Http.Send(request);
+                response.EnsureSuccessStatusCode();
+                return JsonDocument.Parse(response.Content.ReadAsStream()).RootElement;
+            }
+
+            // A 9-hole round, par 4 everywhere: pars and bogeys in turn (40), one and two putts in turn, 5 fairways hit, 3 left, 1 right.
+            public Guid Round(DateTime date) => Guid.Parse(Send("api/score", new
+            {
+                scoreInformation = new
+                {
+                    courseId = "6f1c2a5e-3b7d-4c8e-9a10-2d4b6e8f0a11", courseName = "Kestrel Hollow Golf Club", courseCity = "Dublin", courseRegion = "Ohio",
+                    roundDate = date, holeTypeCode = "F9", playTypeCode = "ST", courseRating = 35.5, slope = 125, handicapEligible = true,
+                    scores = Enumerable.Range(0, 9).Select(i => new
+                    {
+                        holeNumber = i + 1, holeOrder = i + 1, par = 4, handicap = i + 1, score = 4 + i % 2, putts = 1 + i % 2, fairway = i < 5 ? 1 : i < 8 ? 2 : 3, green = i % 2
+                    })
+                }
+            }).GetString());
+
+            public void Follow(Golfer other) => Send("api/togglefollow", new { followId = other.Id, unfollow = false });
+            public void Approve(Golfer follower) => Send("api/followerapprove", new { followerId = follower.Id });
+            public void Like(Guid round) => Send("api/togglelike", new { roundId = round });
+            public void Photo(Guid round, byte[] image) => Send("api/photograph?RoundId=" + round, new MultipartFormDataContent { { new ByteArrayContent(image), "Photograph", "Photograph" } });
+        }
+
+        static T Read<T>(PhoneFixture phone, Func<Store, T> read)
+        {
+            phone.Store.Gate.Wait();
+            try
+            {
+                return read(phone.Store);
+            }
+            finally
+            {
+                phone.Store.Gate.Release();
+            }
+        }
+
+        static void Change(PhoneFixture phone, Golfer golfer, Action<User> change) => Read(phone, s => { change(s.Users[golfer.Id]); return 0; });
+
+        static string SignIn(PhoneFixture phone, Golfer golfer)
+        {
+            phone.Start();
+            Press(phone, @"button: Sign in\n");
+            phone.Type("entry (Email or username)", golfer.Email);
+            phone.Type("entry (Password)", "secret1");
+            return phone.Tap("button: Login");
+        }
+
+        // The number of the nearest numbered element at or above the first line with text: the row, tap area or radio that holds it.
+        static int Over(PhoneFixture phone, string text)
+        {
+            var lines = phone.Phone.Screen.Split('\n');
+            var above = lines.Take(Array.FindIndex(lines, l => l.Contains(text)) + 1).Last(l => Regex.IsMatch(l, @"\[\d+\]"));
+            return int.Parse(Regex.Match(above, @"\[(\d+)\]").Groups[1].Value);
+        }
+
+        static string TapOver(PhoneFixture phone, string text) => phone.Run($"tap {Over(phone, text)}");
+
+        // Taps the numbered element whose text matches pattern (a tab, or a button whose text begins another's).
+        static string Press(PhoneFixture phone, string pattern) => phone.Run("tap " + Regex.Match(phone.Phone.Screen, @"\[(\d+)\] " + pattern).Groups[1].Value);
+
+        // Profile tab → Find friends, then the tab named (Suggestions, Search, Contacts).
+        static string FindFriends(PhoneFixture phone, string tab)
+        {
+            Press(phone, "Profile");
+            phone.Tap("toolbar: Find friends");
+            return phone.Run($"toggle {Over(phone, "label: " + tab)}");
+        }
+
+        static int Count(string screen, string text) => Regex.Matches(screen, Regex.Escape(text)).Count;
+
+        static SKColor Pixel(PhoneFixture phone, int canvas, int x, int y)
+        {
+            var file = Path.Combine(phone.DataDirectory, "snap.png");
+            phone.Run($"snap {canvas} {file}");
+            using (var bitmap = SKBitmap.Decode(file))
+                return bitmap.GetPixel(x, y);
+        }
+
+        [Fact]
+        public void NewsFeedListsFollowedRoundsNewestFirstLoadsMoreOnScrollAndRefreshes()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
+                for (int day = 1; day <= 11; day++)
+                    bob.Round(new DateTime(2025, 5, day));
+                ann.Follow(bob);
+
+                var screen = SignIn(phone, ann);
+                Assert.Equal(11, Count(screen, "row:"));
+                Assert.True(screen.IndexOf("11 May 2025") < screen.IndexOf("01 May 2025"));
+                Assert.Contains("label: Kestrel Hollow Golf Club\n    label: Dublin, Ohio\n    label: 40\n", screen);
+
+                Assert.Contains("label: You have no rounds in your feed yet.", phone.Run($"toggle {phone.Number("radio: ( )")}"));
+                phone.Run($"toggle {phone.Number("radio: ( )")}");
+                bob.Round(new DateTime(2025, 6, 1));
+                screen = phone.Run($"pan {phone.Number("list (pull to refresh)")} 0 300");
+                Assert.Equal(12, Count(screen, "row:"));
+                Assert.True(screen.IndexOf("01 Jun 2025") < screen.IndexOf("11 May 2025"));
+                Assert.DoesNotContain("No news", screen);
+            }
+        }
+
+        [Fact]
+        public void TappingAFeedCardShowsTheRoundAgainstCareerStatistics()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                var bob = new Golfer("Bob", "Ray");
+                bob.Round(new DateTime(2025, 5, 1));
+                SignIn(phone, bob);
+
+                var screen = TapOver(phone, "label: Kestrel Hollow Golf Club");
+                Assert.Contains("page: ViewScorePage", screen);
+                Assert.Contains("label: Round\nlabel: Career\nlabel: Score\nlabel: 40\nlabel: 80.0\n", screen);
+                Assert.Contains("chart DonutChart: Eagles and birdies 0.0%, Pars 55.6%, Bogeys 44.4%, Double bogeys 0.0%, Others 0.0%", screen);
+                Assert.Contains("chart DonutChart: Less than 2 putts 55.6%, 2 putts 44.4%, 2+ putts 0.0%", screen);
+                Assert.Contains("label: 33.3%\nlabel: 55.6%\nlabel: 11.1%\nlabel: Left\nlabel: Hit\nlabel: Right\n", screen);
+                Assert.Matches(@"button: 0 \(image glyph f164\)\n\[\d+\] button: 0 \(image glyph f075\)", screen);
+            }
+        }
+
+        [Fact]
+        public void RoundPhotoOpensFullScreenAndFollowsPinchAndPan()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                var bob = new Golfer("Bob", "Ray");
+                var round = bob.Round(new DateTime(2025, 5, 1));
+                using (var photo = new SKBitmap(40, 20))
+                {
+                    photo.Erase(SKColors.Red, new SKRectI(0, 0, 20, 20));
+                    photo.Erase(SKColors.Blue, new SKRectI(20, 0, 40, 20));
+                    bob.Photo(round, photo.Encode(SKEncodedImageFormat.Png, 100).ToArray());
+                }
+                SignIn(phone, bob);
+                TapOver(phone, "label: Kestrel Hollow Golf Club");
+
+                Assert.Contains("popup: ViewImageModalPage", phone.Tap("/photos/Medium/"));
+                var canvas = phone.Number("canvas 360x726 (pan, pinch, tap)");
+                // Fitted to the width: 360x180 in the middle (y 273-453), red on the left.
+                Assert.Equal(SKColors.Red, Pixel(phone, canvas, 90, 300));
+                Assert.Equal(SKColors.Blue, Pixel(phone, canvas, 270, 300));
+                Assert.Equal(0, Pixel(phone, canvas, 90, 200).Alpha);
+                phone.Run($"pinch {canvas} 2");
+                Assert.Equal(SKColors.Red, Pixel(phone, canvas, 90, 200));
+                Assert.Equal(0, Pixel(phone, canvas, 250, 560).Alpha);
+                phone.Run($"pan {canvas} 100 50");
+                Assert.Equal(SKColors.Red, Pixel(phone, canvas, 250, 560));
+            }
+        }
+
+        [Fact]
+        public void LikingARoundShowsTheServersCountOnTheFeedAndTheScorePage()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray"), cid = new Golfer("Cid", "Moe");
+                var round = bob.Round(new DateTime(2025, 5, 1));
+                ann.Follow(bob);
+                SignIn(phone, ann);
+                cid.Like(round);
+
+                Assert.Contains("button: 2 (image glyph f164)", phone.Tap("button: 0 (image glyph f164)"));
+                Assert.True(Read(phone, s => s.Likes.Any(l => l.RoundID == round && l.SubmitID == ann.Id)));
+                TapOver(phone, "label: Kestrel Hollow Golf Club");
+                Assert.Contains("button: 1 (image glyph f164)", phone.Tap("button: 2 (image glyph f164)"));
+                Assert.False(Read(phone, s => s.Likes.Any(l => l.SubmitID == ann.Id)));
+            }
+        }
+
+        [Fact]
+        public void TheLikeButtonOnYourOwnRoundListsWhoLikedIt()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
+                ann.Like(bob.Round(new DateTime(2025, 5, 1)));
+                SignIn(phone, bob);
+
+                var screen = phone.Tap("button: 1 (image glyph f164)");
+                Assert.Contains("page: LikesPage", screen);
+                Assert.Contains("label: Ann Lee", screen);
+                Assert.Equal(1, Read(phone, s => s.Likes.Count));
+            }
+        }
+
+        [Fact]
+        public void ANewCommentIsListedAndTheScorePageCountFollows()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
+                bob.Round(new DateTime(2025, 5, 1));
+                ann.Follow(bob);
+                SignIn(phone, ann);
+                TapOver(phone, "label: Kestrel Hollow Golf Club");
+                phone.Tap("button: 0 (image glyph f075)");
+                phone.Tap("toolbar: Comments");
+                phone.Type("editor (Enter comment)", "Nice round");
+
+                Assert.Contains("label: Ann Lee\n  label: " + DateTime.Today.ToString("dd MMM yyyy") + "\n  label: Nice round", phone.Tap("button: Submit"));
+                Assert.Contains("button: 1 (image glyph f075)", phone.Run("back"));
+            }
+        }
+
+        [Fact]
+        public void APrivateProfileStaysHiddenUntilTheFollowIsApproved()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                Golfer ann = new Golfer("Ann", "Lee"), cid = new Golfer("Cid", "Moe");
+                cid.Round(new DateTime(2025, 5, 1));
+                Change(phone, cid, u => u.Private = true);
+                SignIn(phone, ann);
+                FindFriends(phone, "Search");
+                phone.Run($"search {phone.Number("search (Search by name)")} Cid");
+
+                var screen = TapOver(phone, "label: Cid Moe");
+                Assert.Contains("label: This account is private", screen);
+                Assert.DoesNotContain("chart", screen);
+                screen = phone.Tap("button: Follow");
+                Assert.Contains("button: Pending", screen);
+                Assert.Contains("label: This account is private", screen);
+
+                cid.Approve(ann);
+                phone.Run("back");
+                screen = TapOver(phone, "label: Cid Moe");
+                Assert.Contains("button: Unfollow", screen);
+                Assert.Contains("chart DonutChart: Eagles and birdies 0.0%, Pars 55.6%", screen);
+                Assert.DoesNotContain("This account is private", screen);
+            }
+        }
+
+        [Fact]
+        public void FollowFromFindFriendsAndUnfollowFromTheFollowingList()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
+                SignIn(phone, ann);
+                FindFriends(phone, "Search");
+                phone.Run($"search {phone.Number("search (Search by name)")} Bob");
+
+                Assert.DoesNotContain("Bob Ray", phone.Tap("button: Follow"));
+                Assert.True(Read(phone, s => s.FindFollow(ann.Id, bob.Id) is { Pending: false }));
+                phone.Run("back");
+                var screen = TapOver(phone, "label: Following");
+                Assert.Contains("label: Following (1)", screen);
+                Assert.Contains("alert: Unfollow", phone.Tap("button: Unfollow"));
+                screen = phone.Run("answer Yes");
+                Assert.Contains("label: Following (0)", screen);
+                Assert.DoesNotContain("Bob Ray", screen);
+                Assert.Null(Read(phone, s => s.FindFollow(ann.Id, bob.Id)));
+            }
+        }
+
+        [Fact]
+        public void FollowersListShowsPendingFollowersFirst()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray"), cid = new Golfer("Cid", "Moe");
+                Change(phone, ann, u => u.Private = true);
+                bob.Follow(ann);
+                ann.Approve(bob);
+                cid.Follow(ann);
+                ann.Follow(bob);
+                SignIn(phone, ann);
+                Press(phone, "Profile");
+
+                var screen = TapOver(phone, "label: Followers");
+                Assert.Contains("page: ManageFollowersPage", screen);
+                Assert.Contains("label: Followers (2)", screen);
+                Assert.Contains("label: Following (1)", screen);
+                Assert.Matches(@"label: Cid Moe\n\s*\[\d+\] button: Approve\n\[\d+\] row:\n.*\n\s*label: Bob Ray\n\s*\[\d+\] button: Options", screen);
+                Assert.Contains("label: Bob Ray\n  [" , phone.Run($"toggle {Over(phone, "label: Following (1)")}"));
+            }
+        }
+
+        [Fact]
+        public void ApprovingAPendingFollowerMakesThemAFollower()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
+                Change(phone, ann, u => u.Private = true);
+                bob.Follow(ann);
+                SignIn(phone, ann);
+                Press(phone, "Profile");
+                TapOver(phone, "label: Followers");
+
+                Assert.Contains("button: Options", phone.Tap("button: Approve"));
+                Assert.True(Read(phone, s => s.FindFollow(bob.Id, ann.Id) is { Pending: false }));
+            }
+        }
+
+        [Fact]
+        public void FollowerOptionsAreSavedOnTheServer()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
+                bob.Follow(ann);
+                SignIn(phone, ann);
+                Press(phone, "Profile");
+                TapOver(phone, "label: Followers");
+                var screen = phone.Tap("button: Options");
+                Assert.Contains("popup: ManageFollowerModalPage", screen);
+                Assert.Contains("[1] check box: [x]\nlabel: Notify", screen);
+                foreach (var box in new[] { 1, 2, 3 })
+                    phone.Run($"toggle {box}");
+                phone.Tap("button: Save");
+
+                var follow = Read(phone, s => s.FindFollow(bob.Id, ann.Id));
+                Assert.Equal((false, true, true), (follow.Notify, follow.PostScore, follow.Muted));
+            }
+        }
+
+        [Fact]
+        public void FindFriendsSuggestsGolfersOnceThePhoneHasALocation()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
+                Change(phone, ann, u => u.CountryCode = "US");
+                Change(phone, bob, u => (u.CountryCode, u.CountryName) = ("US", "United States"));
+                SignIn(phone, ann);
+
+                Assert.DoesNotContain("row:", FindFriends(phone, "Suggestions"));
+                phone.Run("back");
+                phone.Run("geo fix 40.1 -83.1");
+                var screen = FindFriends(phone, "Suggestions");
+                Assert.Contains("label: Bob Ray\n  label: United States\n  [", screen);
+                Assert.Contains("button: Follow", screen);
+            }
+        }
+
+        [Fact]
+        public void FindFriendsByName()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
+                new Golfer("Cid", "Moe");
+                SignIn(phone, ann);
+                FindFriends(phone, "Search");
+
+                var screen = phone.Run($"search {phone.Number("search (Search by name)")} bob");
+                Assert.Equal(1, Count(screen, "row:"));
+                Assert.Contains("label: Bob Ray\n  [", screen);
+            }
+        }
+
+        [Fact]
+        public void InvitingAContactComposesAnEmailOrAnSms()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                SignIn(phone, new Golfer("Ann", "Lee"));
+                phone.Run("contact dee@example.com +15550100 Dee Fox");
+                phone.Run("contact - +15550101 Eve Hart");
+                FindFriends(phone, "Contacts");
+
+                Assert.Contains("buttons: Email: dee@example.com | SMS: +15550100 | Cancel", TapOver(phone, "label: Dee Fox"));
+                phone.Run("answer Email: dee@example.com");
+                TapOver(phone, "label: Eve Hart");
+                Assert.Contains("email to dee@example.com: Join me on ZaldeTra / I use ZaldeTra for golf GPS and scoring. Join me!", phone.Phone.Output);
+                Assert.Contains("sms to +15550101: I use ZaldeTra for golf GPS and scoring. Join me!", phone.Phone.Output);
+            }
+        }
+
+        [Fact]
+        public void EmptyNameSearchAndEmptyCommentDoNothing()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
+                bob.Round(new DateTime(2025, 5, 1));
+                ann.Follow(bob);
+                SignIn(phone, ann);
+                FindFriends(phone, "Search");
+                Assert.DoesNotContain("row:", phone.Run($"search {phone.Number("search (Search by name)")} "));
+
+                phone.Run("back");
+                Press(phone, "Feed");
+                TapOver(phone, "label: Kestrel Hollow Golf Club");
+                phone.Tap("button: 0 (image glyph f075)");
+                phone.Tap("toolbar: Comments");
+                Assert.DoesNotContain("row:", phone.Tap("button: Submit"));
+                Assert.Empty(Read(phone, s => s.Comments));
+            }
+        }
+
+        [Fact]
+        public void FeedLeavesOutPendingFollowsAndOnlyOthersNamesOpenAProfile()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray"), cid = new Golfer("Cid", "Moe");
+                Change(phone, cid, u => u.Private = true);
+                ann.Round(new DateTime(2025, 5, 1));
+                bob.Round(new DateTime(2025, 5, 2));
+                cid.Round(new DateTime(2025, 5, 3));
+                ann.Follow(bob);
+                ann.Follow(cid);
+
+                var screen = SignIn(phone, ann);
+                Assert.Equal(2, Count(screen, "row:"));
+                Assert.DoesNotContain("Cid Moe", screen);
+                Assert.Contains("page: NewsFeedPage", TapOver(phone, "label: Ann Lee"));
+                Assert.Contains("page: ViewUserPage \"Profile\"\nimage: https://portraits.example/Stock/Thumb/StockUserMA.png\nlabel: Bob Ray", TapOver(phone, "label: Bob Ray"));
+            }
+        }
+
+        [Fact]
+        public void DeniedContactsPermissionLeavesTheListEmptyAndAsksAgainOnEachVisit()
+        {
+            using (var phone = new PhoneFixture())
+            {
+                SignIn(phone, new Golfer("Ann", "Lee"));
+                phone.Run("contact dee@example.com - Dee Fox");
+                PhoneStandIn.ContactsPermission = PermissionStatus.Denied;
+
+                Assert.DoesNotContain("Dee Fox", FindFriends(phone, "Contacts"));
+                phone.Run($"toggle {Over(phone, "label: Search")}");
+                Assert.DoesNotContain("Dee Fox", phone.Run($"toggle {Over(phone, "label: Contacts")}"));
+                Assert.Equal(2, phone.Phone.Output.Count(l => l == "permission ContactsRead: Denied"));
+            }
+        }
+    }
+}
