@@ -33,7 +33,6 @@ namespace ZaldeTra.Forms
             // token rather than failing here.
             model.SessionToken = new Guid(Preferences.Get("session_token", Guid.Empty.ToString()));
             model.CurrentLocation = new Location(0, 0);
-            model.MeasurementUnit = Preferences.Get("measurement_unit", "YD");
             // Fire-and-forget: the constructor does not wait, so UpdateCount may still be zero
             // when OnAppearing first runs, and the update prompt only appears on a later
             // appearance.
@@ -97,6 +96,7 @@ namespace ZaldeTra.Forms
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            model.MeasurementUnit = Preferences.Get("measurement_unit", "YD");
             RefreshStoredTab();
             ScoreDBRecord scoreRecord = Utilities.GetCurrentScore();
             if (scoreRecord != null)
