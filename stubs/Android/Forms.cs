@@ -129,7 +129,7 @@ namespace Xamarin.Forms
                 if (text == null && !input)
                     return new SizeRequest(new Size(40, 40));
                 double width = Math.Max(1, (text?.Length ?? 0) * fontSize * 0.55) + (input ? 32 : 0);
-                double lines = double.IsInfinity(widthConstraint) || width <= widthConstraint ? 1 : Math.Ceiling(width / widthConstraint);
+                double lines = double.IsInfinity(widthConstraint) || widthConstraint <= 0 || width <= widthConstraint ? 1 : Math.Ceiling(width / widthConstraint);
                 return new SizeRequest(new Size(Math.Min(width, widthConstraint), Math.Max(lines * fontSize * 1.3, input ? 48 : 0)));
             }
         }

@@ -109,10 +109,9 @@ namespace ZaldeTra.Models
             }
             set
             {
-                // This setter raises events for the icon and label only, not for MatchResult
-                // itself.
                 _matchresult = value;
 
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(MatchResult)));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(MatchResultIcon)));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(MatchResultLabel)));
             }
@@ -177,8 +176,7 @@ namespace ZaldeTra.Models
         }
 
         /// <summary>
-        /// Fairway is a non-nullable int, so a new model reads 0, which is shown as a miss. The
-        /// setter announces only FairwayIcon and FairwayLabel.
+        /// Fairway is a non-nullable int, so a new model reads 0, which is shown as a miss.
         /// </summary>
         public int Fairway
         {
@@ -190,6 +188,7 @@ namespace ZaldeTra.Models
             {
                 _fairway = value;
 
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Fairway)));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(FairwayIcon)));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(FairwayLabel)));
             }
@@ -241,8 +240,7 @@ namespace ZaldeTra.Models
         }
 
         /// <summary>
-        /// Like Fairway, this defaults to 0, which means miss. Change events go to the icon and
-        /// label only.
+        /// Like Fairway, this defaults to 0, which means miss.
         /// </summary>
         public int GreenInReg
         {
@@ -254,6 +252,7 @@ namespace ZaldeTra.Models
             {
                 _greeninreg = value;
 
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(GreenInReg)));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(GreenInRegIcon)));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(GreenInRegLabel)));
             }
@@ -345,10 +344,9 @@ namespace ZaldeTra.Models
             }
             set
             {
-                // As with the other coded fields, only SandSaveIcon and SandSaveLabel are
-                // announced.
                 _sandsave = value;
 
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SandSave)));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SandSaveIcon)));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SandSaveLabel)));
             }

@@ -193,6 +193,8 @@ namespace ZaldeTra.Models
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Notes"));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("RoundDate"));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("BackgroundPhotoUri"));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("HasBackgroundPhoto"));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("HasNotes"));
 
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("FairwaysLeft"));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("FairwaysHit"));
