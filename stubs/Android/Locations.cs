@@ -56,6 +56,7 @@ namespace Android.Locations
         {
             if (!AndroidStandIn.LocationListeners.Contains(listener))
                 AndroidStandIn.LocationListeners.Add(listener);
+            AndroidStandIn.Print($"{provider} updates every {minTimeMs} ms");
         }
 
         public void RemoveUpdates(ILocationListener listener) => AndroidStandIn.LocationListeners.Remove(listener);

@@ -53,7 +53,9 @@ namespace ZaldeTra.Forms
                 // chosen hole order.
                 if (selectedHole.Detect)
                 {
-                    holeNumber = GetClosestHole();
+                    // The closest hole number becomes its order in the round, the first at or after the current one.
+                    int closestHole = GetClosestHole();
+                    holeNumber = holeSequence.Where(h => h.HoleNumber == closestHole).OrderBy(h => h.HoleOrder < GetSelectedHole().HoleOrder).Select(h => h.HoleOrder).FirstOrDefault();
                 }
                 else
                 {
