@@ -119,8 +119,11 @@ namespace Xamarin.Essentials
 
     public static class Geolocation
     {
-        public static Task<Location> GetLastKnownLocationAsync() => Task.FromResult(PhoneStandIn.LastKnownLocation);
-        public static Task<Location> GetLocationAsync(GeolocationRequest request) => Task.FromResult(PhoneStandIn.LastKnownLocation);
+        public static Task<Location> GetLastKnownLocationAsync() => GetLocationAsync(null);
+
+        // As the package does, a location needs the location permission; without it the call fails.
+        public static Task<Location> GetLocationAsync(GeolocationRequest request) => PhoneStandIn.LocationPermission == PermissionStatus.Granted
+            ? Task.FromResult(PhoneStandIn.LastKnownLocation) : Task.FromException<Location>(new UnauthorizedAccessException("Location permission was not granted"));
     }
 
     public class MapLaunchOptions
