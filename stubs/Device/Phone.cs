@@ -43,7 +43,7 @@ namespace DeviceStandIn
         }
 
         public string AppDataDirectory { get; }
-        public TimeSpan QuietTime { get; set; } = TimeSpan.FromMilliseconds(200);
+        public TimeSpan QuietTime { get; set; } = TimeSpan.FromMilliseconds(50);
         public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(30);
         public event Action<string> OutputWritten;
 
