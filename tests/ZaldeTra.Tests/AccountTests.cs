@@ -1,7 +1,5 @@
 using System;
-using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using ApiServer;
 using DeviceStandIn;
 using Xamarin.Essentials;
@@ -16,38 +14,7 @@ namespace ZaldeTra.Tests
         static string ScoreLink(object roundId) =>
             $"link https://{typeof(ZaldeTra.Droid.MainActivity).GetCustomAttribute<Android.App.IntentFilterAttribute>().DataHost}/game/viewscore/{roundId}";
 
-        // Runs change on the server's store, as another device's calls would.
-        static T OnServer<T>(PhoneFixture phone, Func<Store, T> change)
-        {
-            phone.Store.Gate.Wait();
-            try
-            {
-                return change(phone.Store);
-            }
-            finally
-            {
-                phone.Store.Gate.Release();
-            }
-        }
-
-        static User Account(PhoneFixture phone, string email) => OnServer(phone, s => s.AddUser(email, "Cal", "Ode", "secret1"));
-
-        // Taps the numbered element at or above the first place a line or tab ends with text (the fixture's Tap takes the first line containing it).
-        static string Press(PhoneFixture phone, string text)
-        {
-            var screen = phone.Phone.Screen;
-            var end = Regex.Match(screen, Regex.Escape(text) + @"(?= \[|$)", RegexOptions.Multiline).Index;
-            return phone.Run("tap " + Regex.Matches(screen.Substring(0, end), @"\[(\d+)\]").Last().Groups[1].Value);
-        }
-
-        static string SignIn(PhoneFixture phone, string email, string password)
-        {
-            phone.Start();
-            Press(phone, "button: Sign in");
-            phone.Type("entry (Email or username)", email);
-            phone.Type("entry (Password)", password);
-            return phone.Tap("button: Login");
-        }
+        static User Account(PhoneFixture phone, string email) => phone.OnServer(s => s.AddUser(email, "Cal", "Ode", "secret1"));
 
         // The phone switched off and on with the same app data; the server keeps running.
         static Phone Restart(PhoneFixture phone)
@@ -67,7 +34,7 @@ namespace ZaldeTra.Tests
 
                 Assert.Contains("page: NewsFeedPage", screen);
                 var token = Guid.Parse(phone.Phone.Invoke(() => Preferences.Get("session_token", "")));
-                Assert.Equal("ann@example.com", OnServer(phone, s => s.Users[s.Sessions[token]].Email));
+                Assert.Equal("ann@example.com", phone.OnServer(s => s.Users[s.Sessions[token]].Email));
                 Assert.Equal("ann@example.com", phone.Phone.Invoke(() => Utilities.GetUserDetail().UserInfo.Email));
             }
         }
@@ -78,7 +45,7 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 Account(phone, "cal@example.com");
-                Assert.Contains("page: NewsFeedPage", SignIn(phone, "cal@example.com", "secret1"));
+                Assert.Contains("page: NewsFeedPage", phone.SignIn("cal@example.com"));
             }
         }
 
@@ -88,12 +55,12 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 var account = Account(phone, "cal@example.com");
-                OnServer(phone, s => account.HandicapNumber = "1234567");
+                phone.OnServer(s => account.HandicapNumber = "1234567");
                 phone.Start();
                 phone.Tap("Sign in with GHIN");
                 phone.Type("entry (GHIN number)", "1234567");
                 phone.Type("entry (GHIN password)", "secret1");
-                Assert.Contains("page: NewsFeedPage", Press(phone, "button: Sign in"));
+                Assert.Contains("page: NewsFeedPage", phone.Press("button: Sign in"));
             }
         }
 
@@ -106,7 +73,7 @@ namespace ZaldeTra.Tests
             {
                 phone.Start();
                 phone.Tap(button);
-                Assert.Contains("label: " + name, Press(phone, "Profile"));
+                Assert.Contains("label: " + name, phone.Press("Profile"));
             }
         }
 
@@ -116,7 +83,7 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 phone.Start();
-                Press(phone, "button: Sign in");
+                phone.Press("button: Sign in");
                 phone.Tap("Forgot password");
                 Assert.Contains($"browser: {ApiServerHost.Setting("ApiPath")}/Home/ForgotPassword", phone.Phone.Output);
             }
@@ -128,7 +95,7 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 phone.SignUp("ann@example.com");
-                OnServer(phone, s => s.FindEmail("ann@example.com").FirstName = "Anna");
+                phone.OnServer(s => s.FindEmail("ann@example.com").FirstName = "Anna");
                 using (var again = Restart(phone))
                 {
                     Assert.StartsWith("tabs:", again.Screen);
@@ -143,8 +110,8 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 phone.SignUp("ann@example.com");
-                phone.Tap("toolbar: Settings");
-                Assert.StartsWith("page: LoginPage", Press(phone, "label: Logout"));
+                phone.Settings();
+                Assert.StartsWith("page: LoginPage", phone.TapNear("label: Logout"));
                 using (var again = Restart(phone))
                     Assert.StartsWith("page: LoginPage", again.Screen);
             }
@@ -156,7 +123,7 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 var owner = Account(phone, "cal@example.com");
-                var round = OnServer(phone, s =>
+                var round = phone.OnServer(s =>
                 {
                     var r = new ScoreInformation { RoundId = Guid.NewGuid(), PersonId = owner.UserId, CourseName = "Old Links", RoundDate = DateTime.Today };
                     s.Compute(r);
@@ -183,7 +150,7 @@ namespace ZaldeTra.Tests
 
                 phone.Run("answer OK");
                 phone.Tap("label: Back");
-                Press(phone, "button: Sign in");
+                phone.Press("button: Sign in");
                 phone.Type("entry (Email or username)", "cal@example.com");
                 phone.Type("entry (Password)", "wrong");
                 screen = phone.Tap("button: Login");

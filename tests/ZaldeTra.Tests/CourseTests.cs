@@ -7,6 +7,7 @@ using SQLite;
 using Xamarin.Essentials;
 using Xunit;
 using ZaldeTra.Models;
+using static ZaldeTra.Tests.PhoneFixture;
 
 namespace ZaldeTra.Tests
 {
@@ -14,50 +15,14 @@ namespace ZaldeTra.Tests
     // [8] Location [9] search bar.
     public class CourseTests
     {
-        static T OnServer<T>(PhoneFixture p, Func<Store, T> change)
-        {
-            p.Store.Gate.Wait();
-            try
-            {
-                return change(p.Store);
-            }
-            finally
-            {
-                p.Store.Gate.Release();
-            }
-        }
-
         static Course Seed(Store s, string name) => s.Courses.First(c => c.Information.CourseName == name);
-
-        static string Search(PhoneFixture p, string phrase)
-        {
-            p.Run("tap 2");
-            p.Run("tap 7");
-            return p.Run("search 9 " + phrase);
-        }
-
-        // Taps the list row that shows text.
-        static string Row(PhoneFixture p, string text)
-        {
-            string row = null;
-            foreach (var line in p.Phone.Screen.Split('\n'))
-            {
-                if (line.Contains("] row:"))
-                    row = Regex.Match(line, @"\[(\d+)\]").Groups[1].Value;
-                else if (row != null && line.Contains(text))
-                    return p.Run("tap " + row);
-            }
-            throw new ArgumentException($"no row '{text}' on the screen:\n{p.Phone.Screen}");
-        }
 
         static string Download(PhoneFixture p, string phrase, string name)
         {
-            Search(p, phrase);
-            Row(p, name);
+            p.FindCourse(phrase);
+            p.TapNear(name);
             return p.Run("answer Add to stored courses");
         }
-
-        static int Rows(string screen) => Regex.Matches(screen, @"\] row:").Count;
 
         [Fact]
         public void SearchByNameListsNameLocationAndClosedFlag()
@@ -65,8 +30,8 @@ namespace ZaldeTra.Tests
             using (var p = new PhoneFixture())
             {
                 p.SignUp("ann@example.com");
-                OnServer(p, s => s.Courses.First(c => c.Information.City == "Delaware").Information.PermanentlyClosed = true);
-                var screen = Search(p, "ohio");
+                p.OnServer(s => s.Courses.First(c => c.Information.City == "Delaware").Information.PermanentlyClosed = true);
+                var screen = p.FindCourse("ohio");
                 Assert.Equal(3, Rows(screen));
                 Assert.Matches(@"label: Kestrel Hollow Golf Club\n\s+label: Dublin, Ohio\n\[\d+\] row:", screen);
                 Assert.Matches(@"label: Larkspur Ridge Golf Course\n\s+label: Delaware, Ohio\n\s+label: Permanently closed\n", screen);
@@ -80,13 +45,12 @@ namespace ZaldeTra.Tests
             using (var p = new PhoneFixture())
             {
                 p.SignUp("ann@example.com");
-                OnServer(p, s =>
+                p.OnServer(s =>
                 {
                     for (int i = 1; i <= 25; i++)
                         s.Courses.Add(new Course { CourseId = Guid.NewGuid(), Information = new ApiServer.CourseInformation { CourseName = $"Zed {i:00}", City = "Testville", RegionName = "Ohio" } });
-                    return 0;
                 });
-                Assert.Equal(0, Rows(Search(p, "")));
+                Assert.Equal(0, Rows(p.FindCourse("")));
                 var screen = p.Run("search 9 Testville");
                 Assert.Equal(25, Rows(screen));
                 Assert.Equal(0, Rows(p.Run("search 9 Nowhere")));
@@ -160,7 +124,7 @@ namespace ZaldeTra.Tests
             {
                 p.SignUp("ann@example.com");
                 Download(p, "Dublin", "Kestrel Hollow Golf Club");
-                var id = OnServer(p, s => Seed(s, "Kestrel Hollow Golf Club").CourseId.ToString());
+                var id = p.OnServer(s => Seed(s, "Kestrel Hollow Golf Club").CourseId.ToString());
                 // Hole 1's stencil row and cached image, as the GPS page keeps them.
                 Func<bool> holeOneKept = () =>
                 {
@@ -177,11 +141,11 @@ namespace ZaldeTra.Tests
                     Barrel.Current.Add(id + "_1", new byte[] { 1 }, TimeSpan.FromDays(30));
                     return 0;
                 });
-                OnServer(p, s => Seed(s, "Kestrel Hollow Golf Club").Information.CourseName = "Kestrel Hollow GC");
+                p.OnServer(s => Seed(s, "Kestrel Hollow Golf Club").Information.CourseName = "Kestrel Hollow GC");
                 p.Run("tap 6");
-                Row(p, "Kestrel Hollow Golf Club");
+                p.TapNear("Kestrel Hollow Golf Club");
                 Assert.Contains("label: Kestrel Hollow GC\n", p.Run("answer Update course"));
-                Row(p, "Kestrel Hollow GC");
+                p.TapNear("Kestrel Hollow GC");
                 var screen = p.Run("answer Remove course");
                 Assert.Contains("label: No stored courses", screen);
                 Assert.Equal(0, Rows(screen));
@@ -196,7 +160,7 @@ namespace ZaldeTra.Tests
             {
                 p.SignUp("ann@example.com");
                 Download(p, "Hilliard", "Millbrook Nine");
-                OnServer(p, s => Seed(s, "Millbrook Nine").CourseMapChangeDate = new DateTime(2025, 1, 1));
+                p.OnServer(s => Seed(s, "Millbrook Nine").CourseMapChangeDate = new DateTime(2025, 1, 1));
                 p.Phone.Dispose();
                 p.Start();
                 p.Run("tap 1");
@@ -215,7 +179,7 @@ namespace ZaldeTra.Tests
             {
                 p.SignUp("ann@example.com");
                 Download(p, "Hilliard", "Millbrook Nine");
-                OnServer(p, s => Seed(s, "Millbrook Nine").CourseMapChangeDate = new DateTime(2025, 1, 1));
+                p.OnServer(s => Seed(s, "Millbrook Nine").CourseMapChangeDate = new DateTime(2025, 1, 1));
                 p.Phone.Dispose();
                 p.Start();
                 p.Run("tap 1");
@@ -233,8 +197,8 @@ namespace ZaldeTra.Tests
             using (var p = new PhoneFixture())
             {
                 p.SignUp("ann@example.com");
-                Search(p, "Dublin");
-                Row(p, "Kestrel Hollow Golf Club");
+                p.FindCourse("Dublin");
+                p.TapNear("Kestrel Hollow Golf Club");
                 Assert.StartsWith("tabs:", p.Run("answer Call course"));
                 Assert.Contains("dial: (614) 555-0142", p.Phone.Output);
             }
@@ -246,8 +210,8 @@ namespace ZaldeTra.Tests
             using (var p = new PhoneFixture())
             {
                 p.SignUp("ann@example.com");
-                Search(p, "Dublin");
-                Row(p, "Kestrel Hollow Golf Club");
+                p.FindCourse("Dublin");
+                p.TapNear("Kestrel Hollow Golf Club");
                 p.Run("answer Get directions");
                 Assert.Contains("map: 40.11548,-83.1731 United States", p.Phone.Output);
             }
@@ -259,16 +223,16 @@ namespace ZaldeTra.Tests
             using (var p = new PhoneFixture())
             {
                 p.SignUp("ann@example.com");
-                Search(p, "Dublin");
-                Row(p, "Kestrel Hollow Golf Club");
+                p.FindCourse("Dublin");
+                p.TapNear("Kestrel Hollow Golf Club");
                 Assert.StartsWith("popup: AddCourseReviewModalPage", p.Run("answer Add course review"));
                 foreach (var star in new[] { 3, 7, 14, 19, 24 })
                     p.Run($"tap {star}");
                 Assert.Contains("[21] button: ★\n[22] button: ★\n[23] button: ★\n[24] button: ★\n[25] button: ☆", p.Run("type 26 Fast greens"));
                 Assert.StartsWith("tabs:", p.Tap("button: Submit"));
-                var review = OnServer(p, s => s.Reviews.Single().Review);
+                var review = p.OnServer(s => s.Reviews.Single().Review);
                 Assert.Equal((3, 2, 4, 4, 4, "Fast greens"), (review.Amenities, review.Price, review.Playability, review.Conditions, review.Overall, review.Comments));
-                Assert.Equal(4, OnServer(p, s => Seed(s, "Kestrel Hollow Golf Club").Information.Rating));
+                Assert.Equal(4, p.OnServer(s => Seed(s, "Kestrel Hollow Golf Club").Information.Rating));
             }
         }
 
@@ -278,16 +242,15 @@ namespace ZaldeTra.Tests
             using (var p = new PhoneFixture())
             {
                 p.SignUp("ann@example.com");
-                Search(p, "Hilliard");
-                Row(p, "Millbrook Nine");
+                p.FindCourse("Hilliard");
+                p.TapNear("Millbrook Nine");
                 Assert.StartsWith("alert: Background location consent", p.Run("answer Play golf"));
                 Assert.Contains("page: FindCoursePage", p.Run("answer Cancel"));
-                Row(p, "Millbrook Nine");
+                p.TapNear("Millbrook Nine");
                 p.Run("answer Play golf");
                 Assert.Contains("page: GpsPage", p.Run("answer Consent"));
-                p.Tap("button: Back");
-                p.Run("answer Yes");
-                Row(p, "Millbrook Nine");
+                p.CloseGps();
+                p.TapNear("Millbrook Nine");
                 Assert.Contains("page: GpsPage", p.Run("answer Play golf"));
             }
         }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using ApiServer;
@@ -14,49 +13,23 @@ namespace ZaldeTra.Tests
     {
         const string Hole1 = "geo fix 40.1166 -83.1726 4";
 
-        // The number of the nearest element above the first line containing text (a row or radio button and its label).
-        static int Above(PhoneFixture phone, string text)
-        {
-            var lines = phone.Phone.Screen.Split('\n');
-            int i = Array.FindIndex(lines, l => l.Contains(text));
-            Assert.True(i > 0, $"no '{text}' on the screen:\n{phone.Phone.Screen}");
-            return int.Parse(lines.Take(i).Select(l => Regex.Match(l, @"\[(\d+)\]").Groups[1].Value).Last(n => n != ""));
-        }
-
-        static string TapAbove(PhoneFixture phone, string text) => phone.Run($"tap {Above(phone, text)}");
-
         // From the tabs: the settings given, then the course found by name on the Play tab and played as chosen; GpsPage opens.
         static string Play(PhoneFixture phone, string unit = null, string course = "Kestrel", string choice = "Play golf")
         {
             if (unit != null)
             {
-                phone.Tap("toolbar: Settings");
+                phone.Settings();
                 phone.Run($"pick {Regex.Match(phone.Phone.Screen, @"\[(\d+)\] picker \(\): (meters|yards)").Groups[1].Value} {unit}");
                 phone.Run("back");
             }
-            phone.Run("tap 2");
-            TapAbove(phone, "label: Search");
-            phone.Run($"search {phone.Number("search (")} {course}");
+            phone.FindCourse(course);
             phone.Tap("row:");
             phone.Run($"answer {choice}");
             return phone.Run("answer Consent");
         }
 
-        static string Menu(PhoneFixture phone, string view)
-        {
-            phone.Tap("button: Menu");
-            return phone.Run("answer " + view);
-        }
-
         static Color AccuracyLine(PhoneFixture phone) =>
             phone.Phone.Invoke(() => Application.Current.MainPage.Navigation.NavigationStack.Last().FindByName<BoxView>("LineGpsAccuracy").BackgroundColor);
-
-        static byte[] Snap(PhoneFixture phone)
-        {
-            var file = Path.Combine(phone.DataDirectory, "snap.png");
-            phone.Run($"snap {phone.Number("canvas")} {file}");
-            return File.ReadAllBytes(file);
-        }
 
         [Fact]
         public void PlayGolfOpensHoleOneAndStartsTheService()
@@ -79,12 +52,8 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 phone.SignUp("ann@example.com");
-                phone.Run("tap 2");
-                TapAbove(phone, "label: Search");
-                phone.Run($"search {phone.Number("search (")} Kestrel");
-                phone.Store.Gate.Wait();
-                phone.Store.Courses.RemoveAt(0);
-                phone.Store.Gate.Release();
+                phone.FindCourse("Kestrel");
+                phone.OnServer(s => s.Courses.RemoveAt(0));
                 phone.Tap("row:");
                 phone.Run("answer Play golf");
 
@@ -101,7 +70,7 @@ namespace ZaldeTra.Tests
             {
                 phone.SignUp("ann@example.com");
                 Play(phone, unit: "yards");
-                Menu(phone, "Equipment view");
+                phone.Menu("Equipment view");
 
                 var screen = phone.Run(Hole1);
                 Assert.Contains("label: 180\nlabel: 195\nlabel: 210\n", screen);
@@ -128,7 +97,7 @@ namespace ZaldeTra.Tests
                 Assert.Contains("label: Middle\nlabel: Back\n", phone.Tap("button: View"));
                 Assert.Contains("canvas 360x680 (tap, pinch, pan)", phone.Tap("button: View"));
 
-                Assert.Contains("  label: Fairway bunker right", Menu(phone, "List view"));
+                Assert.Contains("  label: Fairway bunker right", phone.Menu("List view"));
                 phone.Run("back");
                 phone.Run("answer Yes");
                 phone.Tap("row:");
@@ -147,11 +116,11 @@ namespace ZaldeTra.Tests
                 Assert.Contains("button: Hole #18", phone.Tap("button: Prev"));
                 Assert.Contains("button: Hole #1\n", phone.Tap("button: Next"));
                 phone.Tap("button: Hole #");
-                Assert.Contains("button: Hole #5", TapAbove(phone, "label: Hole 5 - Par 4"));
+                Assert.Contains("button: Hole #5", phone.TapNear("label: Hole 5 - Par 4"));
 
                 phone.Run("geo fix 40.11104 -83.17849");
                 phone.Tap("button: Hole #");
-                Assert.Contains("button: Hole #12", TapAbove(phone, "label: Auto detect"));
+                Assert.Contains("button: Hole #12", phone.TapNear("label: Auto detect"));
             }
         }
 
@@ -162,15 +131,15 @@ namespace ZaldeTra.Tests
             {
                 phone.SignUp("ann@example.com");
                 Play(phone, course: "Millbrook", choice: "Play golf with scoring");
-                TapAbove(phone, "label: 9 holes twice");
-                TapAbove(phone, "White");
+                phone.TapNear("label: 9 holes twice");
+                phone.TapNear("White");
                 phone.Tap("toolbar: Save");
                 phone.Tap("button: Hole #");
-                TapAbove(phone, "label: Hole 2 (11) - Par 3");
+                phone.TapNear("label: Hole 2 (11) - Par 3");
 
                 phone.Run("geo fix 40.08544 -83.15221");
                 phone.Tap("button: Hole #");
-                Assert.Contains("button: Hole #3", TapAbove(phone, "label: Auto detect"));
+                Assert.Contains("button: Hole #3", phone.TapNear("label: Auto detect"));
                 Assert.Equal(12, phone.Phone.Invoke(() => Preferences.Get("gps_current_hole", 0)));
             }
         }
@@ -207,16 +176,16 @@ namespace ZaldeTra.Tests
                 Play(phone);
                 phone.Run(Hole1);
 
-                var fit = Snap(phone);
+                int canvas = phone.Number("canvas");
+                var fit = phone.Snap(canvas);
                 using (var map = SKBitmap.Decode(fit))
                     Assert.Contains(map.Pixels, p => p == SKColors.Red);
-                int canvas = phone.Number("canvas");
                 phone.Run($"pinch {canvas} 2");
-                Assert.NotEqual(fit, Snap(phone));
+                Assert.NotEqual(fit, phone.Snap(canvas));
                 phone.Run($"tap {canvas}");
-                Assert.Equal(fit, Snap(phone));
+                Assert.Equal(fit, phone.Snap(canvas));
                 phone.Run($"pan {canvas} 100 0");
-                Assert.NotEqual(fit, Snap(phone));
+                Assert.NotEqual(fit, phone.Snap(canvas));
             }
         }
 
@@ -227,7 +196,7 @@ namespace ZaldeTra.Tests
             {
                 phone.SignUp("ann@example.com");
                 Play(phone);
-                Menu(phone, "Home view");
+                phone.Menu("Home view");
 
                 Assert.Contains("label: Fairway bunker right (2/3)", phone.Tap("glyph f077"));
                 Assert.Contains("label: Greenside bunker left (3/3)", phone.Tap("glyph f077"));
@@ -243,7 +212,7 @@ namespace ZaldeTra.Tests
             {
                 phone.SignUp("ann@example.com");
                 Play(phone, unit: "meters");
-                Menu(phone, "List view");
+                phone.Menu("List view");
 
                 var screen = phone.Run(Hole1);
                 Assert.Contains("  label: 192\n  label: Back\n  label: --\n", screen);
@@ -260,9 +229,7 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 phone.SignUp("ann@example.com");
-                var store = phone.Store;
-                store.Gate.Wait();
-                try
+                phone.OnServer(store =>
                 {
                     var user = store.FindEmail("ann@example.com");
                     store.UpdateBag(user, new[] { ("e0000000-0000-4000-8000-000000000001", "10.5 degree", 200), ("e0000000-0000-4000-8000-00000000000b", "7 iron", 150) }
@@ -270,14 +237,10 @@ namespace ZaldeTra.Tests
                     var round = new ScoreInformation { RoundId = Guid.NewGuid(), PersonId = user.UserId, CourseId = store.Courses[0].CourseId };
                     round.Scores.Add(new ScoreListItem { HoleNumber = 2, HoleOrder = 2, Par = 4, Score = 4, ApproachClub = 2, Green = 1, PuttDistance = 12 });
                     store.Rounds[round.RoundId] = round;
-                }
-                finally
-                {
-                    store.Gate.Release();
-                }
+                });
                 phone.Run("tap 3");
                 Play(phone, unit: "meters");
-                Menu(phone, "Equipment view");
+                phone.Menu("Equipment view");
                 phone.Tap("button: Next");
 
                 var screen = phone.Run("geo fix 40.1190 -83.1708");
@@ -294,7 +257,7 @@ namespace ZaldeTra.Tests
             {
                 phone.SignUp("ann@example.com");
                 Play(phone, unit: "meters", choice: "Play golf with scoring");
-                TapAbove(phone, "White");
+                phone.TapNear("White");
                 phone.Tap("toolbar: Save");
 
                 phone.Run("geo fix 40.11512 -83.17342");

@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Net.Http.Json;
-using System.Text.Json;
 using System.Text.RegularExpressions;
 using ApiServer;
 using SkiaSharp;
@@ -13,96 +8,6 @@ using Xunit;
 
 namespace ZaldeTra.Tests
 {
-    // Accounts, rounds, follows and bags made through the web-API replacement, as another device would.
-    static class Api
-    {
-        public const string Kestrel = "6f1c2a5e-3b7d-4c8e-9a10-2d4b6e8f0a11", Millbrook = "a3d5e7f9-1b2c-4d6e-8f01-3a5c7e9b1d22";
-        static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri(ApiServerHost.Setting("ApiPath") + "/api/") };
-
-        public static JsonElement Post(string path, object body, string token = null)
-        {
-            var m = new HttpRequestMessage(HttpMethod.Post, path) { Content = JsonContent.Create(body) };
-            m.Headers.Authorization = token == null ? null : new AuthenticationHeaderValue("Bearer", token);
-            var r = Http.Send(m).EnsureSuccessStatusCode();
-            return JsonDocument.Parse(r.Content.ReadAsStream()).RootElement;
-        }
-
-        // Registers an account (password "secret1"); returns its session token and user id.
-        public static (string Token, Guid Id) Register(string email, string firstName = "Ann")
-        {
-            var r = Post("register", new { email, firstName, lastName = "Lee", password = "secret1" });
-            return (r.GetProperty("token").GetString(), r.GetProperty("userID").GetGuid());
-        }
-
-        // An 18-hole round rated 71.5 / 125 (9-hole: 35.5 / 125) with par 4 holes filled in by hole(h).
-        public static void Round(string token, int daysAgo, Func<int, object> hole, string course = Kestrel, int holes = 18)
-        {
-            Post("score", new
-            {
-                scoreInformation = new
-                {
-                    courseId = course, courseName = course == Kestrel ? "Kestrel Hollow Golf Club" : "Millbrook Nine", roundDate = DateTime.Now.AddDays(-daysAgo),
-                    holeTypeCode = holes == 18 ? "18" : "9O", playTypeCode = "ST", scoreTypeCode = "FL", courseRating = holes == 18 ? 71.5 : 35.5, slope = 125,
-                    handicapEligible = true, scores = Enumerable.Range(1, holes).Select(hole).ToList()
-                }
-            }, token);
-        }
-
-        // Hole h: par 4, score 4 + over, 2 putts from 12, fairway hit on odd holes and missed left on even ones, green hit on odd holes.
-        public static object Hole(int h, int over, int driveClub = 0, int approachClub = 0) => new
-        {
-            holeNumber = h, holeOrder = h, par = 4, handicap = h, score = 4 + over, putts = 2, fairway = 2 - h % 2, green = h % 2, driveClub, approachClub,
-            driveDistance = driveClub == 0 ? (int?)null : 250, puttDistance = 12
-        };
-
-        // Puts clubs of the server's catalogue (by the end of their id) into the bag: (id end, description, distance, retired).
-        public static void Bag(string token, params (string Id, string Description, int Distance, bool Retired)[] clubs)
-        {
-            Post("equipment", clubs.Select(c => new { equipmentID = "e0000000-0000-4000-8000-000000000" + c.Id, equipmentSubType = c.Description, distance = c.Distance, deleted = c.Retired }).ToList(), token);
-        }
-
-        // Signs an existing account in through LoginPage; the tabs open.
-        public static string SignIn(PhoneFixture phone, string email)
-        {
-            phone.Start();
-            Press(phone, "button: Sign in");
-            phone.Type("entry (Email or username)", email);
-            phone.Type("entry (Password)", "secret1");
-            return phone.Tap("button: Login");
-        }
-
-        // Reads the server's store as a request would, under its gate.
-        public static T Read<T>(PhoneFixture phone, Func<Store, T> read)
-        {
-            phone.Store.Gate.Wait();
-            try
-            {
-                return read(phone.Store);
-            }
-            finally
-            {
-                phone.Store.Gate.Release();
-            }
-        }
-
-        // Taps the element whose whole text (a tab title, a button without image) is text.
-        public static string Press(PhoneFixture phone, string text)
-        {
-            var m = Regex.Match(phone.Phone.Screen, @"\[(\d+)\] " + Regex.Escape(text) + @"(?=\*?(\n| \[|$))");
-            Assert.True(m.Success, $"no '{text}' on the screen:\n{phone.Phone.Screen}");
-            return phone.Run("tap " + m.Groups[1].Value);
-        }
-
-        // Taps the list row, tap area or radio button that holds text.
-        public static string TapRow(PhoneFixture phone, string text)
-        {
-            var screen = phone.Phone.Screen;
-            Assert.Contains(text, screen);
-            var row = Regex.Matches(screen.Substring(0, screen.IndexOf(text)), @"\[(\d+)\] (row|tap|radio):").Last();
-            return phone.Run("tap " + row.Groups[1].Value);
-        }
-    }
-
     public class ProfileTests
     {
         [Fact]
@@ -117,9 +22,9 @@ namespace ZaldeTra.Tests
                 {
                     Api.Round(ann.Token, 10 + i, h => Api.Hole(h, h % 2));
                 }
-                Api.SignIn(phone, "ann@example.com");
+                phone.SignIn("ann@example.com");
 
-                var screen = Api.Press(phone, "Profile");
+                var screen = phone.Press("Profile");
 
                 Assert.Contains("label: Ann Lee", screen);
                 Assert.Contains("label: Followers\n  label: 1", screen);
@@ -140,8 +45,8 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 Api.Register("ann@example.com");
-                Api.SignIn(phone, "ann@example.com");
-                Api.Press(phone, "Profile");
+                phone.SignIn("ann@example.com");
+                phone.Press("Profile");
                 phone.Tap("button: Edit profile");
                 phone.Type("entry (Last name)", "Smith");
                 phone.Run($"pick {phone.Number("picker (Country)")} Ireland");
@@ -162,11 +67,11 @@ namespace ZaldeTra.Tests
                 Assert.Contains("label: Ann Smith", screen);
                 Assert.Contains("label: Handicap\n  label: 12.5", screen);
                 Assert.DoesNotContain("label: Putting", screen);
-                var u = Api.Read(phone, s => s.FindEmail("ann@example.com"));
+                var u = phone.OnServer(s => s.FindEmail("ann@example.com"));
                 Assert.Equal(("IE", "IE-L", "Leinster", "Dublin", "Weekend golfer", true), (u.CountryCode, u.RegionCode, u.RegionName, u.City, u.Summary, u.Private));
                 Assert.Equal(("OV", "1234567", "ghinpw", true, false), (u.HandicapMode, u.HandicapNumber, u.GhinPassword, u.PostScoresToGhin, u.ShowStatPutts));
                 Assert.Equal(new DateTime(2025, 3, 1), u.HandicapStartDate);
-                screen = Api.TapRow(phone, "label: Handicap");
+                screen = phone.TapNear("label: Handicap");
                 Assert.Contains("label: 12.5\nlabel: Handicap is overridden", screen);
             }
         }
@@ -177,22 +82,15 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 Api.Register("ann@example.com");
-                Api.SignIn(phone, "ann@example.com");
-                Api.Press(phone, "Profile");
-                var file = Path.Combine(phone.DataDirectory, "me.png");
-                using (var bitmap = new SKBitmap(300, 200))
-                using (var stream = File.Create(file))
-                {
-                    bitmap.Erase(SKColors.Red);
-                    bitmap.Encode(stream, SKEncodedImageFormat.Png, 90);
-                }
+                phone.SignIn("ann@example.com");
+                phone.Press("Profile");
                 phone.Tap("image: https://portraits.example");
-                phone.Run("photo " + file);
+                phone.Run(phone.Photo(300, 200, SKColors.Red));
                 phone.Tap("glyph f87c");
                 phone.Tap("glyph f2f9");
                 var screen = phone.Tap("button: Save");
 
-                var (key, bytes) = Api.Read(phone, s => (s.FindEmail("ann@example.com").PortraitKey, s.Portraits.GetValueOrDefault(s.FindEmail("ann@example.com").PortraitKey)));
+                var (key, bytes) = phone.OnServer(s => (s.FindEmail("ann@example.com").PortraitKey, s.Portraits.GetValueOrDefault(s.FindEmail("ann@example.com").PortraitKey)));
                 Assert.Contains("/images/Portraits/Thumb/" + key + " (tap)", screen);
                 using (var png = SKBitmap.Decode(bytes))
                 {
@@ -220,9 +118,9 @@ namespace ZaldeTra.Tests
                 {
                     Api.Round(bob.Token, days, h => Api.Hole(h, h <= over ? 1 : 0));
                 }
-                Api.SignIn(phone, "bob@example.com");
-                Api.Press(phone, "Profile");
-                var screen = Api.TapRow(phone, "label: Handicap");
+                phone.SignIn("bob@example.com");
+                phone.Press("Profile");
+                var screen = phone.TapNear("label: Handicap");
 
                 Assert.Contains("label: Current handicap index\nlabel: 4.9", screen);
                 Assert.Equal(new[] { "14", "5.9*", "11.3", "8.6" }, Diffs(screen));
@@ -230,8 +128,8 @@ namespace ZaldeTra.Tests
                 phone.Tap("toolbar: Find friends");
                 phone.Tap("radio: ( )");
                 phone.Run($"search {phone.Number("search")} Ann");
-                Api.TapRow(phone, "Ann Lee");
-                screen = Api.TapRow(phone, "label: Handicap");
+                phone.TapNear("Ann Lee");
+                screen = phone.TapNear("label: Handicap");
                 Assert.Contains("label: Current handicap index\nlabel: 6.6", screen);
                 Assert.Equal(new[] { "8.6*", "8.6", "8.6" }, Diffs(screen));
             }
@@ -246,17 +144,17 @@ namespace ZaldeTra.Tests
                 Api.Round(ann.Token, 5, h => Api.Hole(h, h % 2));
                 Api.Round(ann.Token, 60, h => Api.Hole(h, 0));
                 Api.Round(ann.Token, 3, h => Api.Hole(h, 1), Api.Millbrook, 9);
-                Api.SignIn(phone, "ann@example.com");
-                Api.Press(phone, "Profile");
-                Api.TapRow(phone, "label: Game analysis");
+                phone.SignIn("ann@example.com");
+                phone.Press("Profile");
+                phone.TapNear("label: Game analysis");
                 phone.Run($"pick {phone.Number("picker (): All courses")} Kestrel Hollow Golf Club");
                 phone.Run($"pick {phone.Number("picker (): Last 10")} Last month");
                 var screen = phone.Tap("toolbar: Submit");
 
                 // Only the Kestrel round of 5 days ago: the "All" row and one month.
                 Assert.Contains("row:\n  label: All\n  label: 1\n  label: 81.0\n  label: 8.6\n  label: 0.0\n  label: 36.0", screen);
-                Assert.Equal(2, Regex.Matches(screen, @"\] row:").Count);
-                screen = Api.TapRow(phone, "label: All");
+                Assert.Equal(2, PhoneFixture.Rows(screen));
+                screen = phone.TapNear("label: All");
                 Assert.Contains("popup: ScoringSummaryModalPage", screen);
                 Assert.Contains("label: Count\nlabel: 1\nlabel: Par\nlabel: 72.0", screen);
                 Assert.Contains("chart DonutChart: Eagles and birdies 0.0%, Pars 50.0%, Bogeys 50.0%, Double bogeys 0.0%, Others 0.0%", screen);

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using SkiaSharp;
 using Xunit;
@@ -13,30 +11,6 @@ namespace ZaldeTra.Tests
 {
     public class ScoringTests
     {
-        // Taps the nearest input element on or above (step -1) or below (step 1) the first line containing text.
-        static string TapNear(PhoneFixture phone, string text, int step = -1)
-        {
-            var lines = phone.Phone.Screen.Split('\n').ToList();
-            int i = lines.FindIndex(l => l.Contains(text));
-            Assert.True(i >= 0, $"no '{text}' on the screen:\n{phone.Phone.Screen}");
-            while (!Regex.IsMatch(lines[i], @"\[\d+\]"))
-                i += step;
-            return phone.Run("tap " + Regex.Match(lines[i], @"\[(\d+)\]").Groups[1].Value);
-        }
-
-        static string Tab(PhoneFixture phone, string name) => phone.Run("tap " + Regex.Match(phone.Phone.Screen, $@"\[(\d+)\] {name}").Groups[1].Value);
-
-        // From the Play tab: finds the course by text and opens its scoring setup through the course action sheet.
-        static string OpenSetup(PhoneFixture phone, string course)
-        {
-            Tab(phone, "Play");
-            TapNear(phone, "label: Search");
-            phone.Run($"search {phone.Number("search (")} {course}");
-            phone.Tap("row:");
-            var screen = phone.Run("answer Play golf with scoring");
-            return screen.Contains("alert: Background location consent") ? phone.Run("answer Consent") : screen;
-        }
-
         // Scores every hole left through the GPS page's next hole, at the proposed values, until the GPS page is left.
         static string ScoreEveryHole(PhoneFixture phone)
         {
@@ -47,18 +21,6 @@ namespace ZaldeTra.Tests
                 screen = phone.Tap("button: Save");
             }
             return screen;
-        }
-
-        // A picture in the phone's storage, as the photo picker returns it.
-        static string Photo(PhoneFixture phone)
-        {
-            var file = Path.Combine(phone.DataDirectory, "photo.png");
-            using (var bitmap = new SKBitmap(64, 48))
-            {
-                bitmap.Erase(SKColors.SeaGreen);
-                File.WriteAllBytes(file, SKImage.FromBitmap(bitmap).Encode().ToArray());
-            }
-            return "photo " + file;
         }
 
         static ScoreInformation Current(PhoneFixture phone) => phone.Phone.Invoke(() =>
@@ -73,10 +35,10 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 phone.SignUp("ann@example.com");
-                Assert.Contains("label: Mens White - 70.1/126", OpenSetup(phone, "Dublin"));
-                Assert.Contains("label: Mens White - 35/127", TapNear(phone, "label: Back 9"));
-                TapNear(phone, "label: Match play");
-                TapNear(phone, "label: Custom tee");
+                Assert.Contains("label: Mens White - 70.1/126", phone.PlayCourse("Dublin"));
+                Assert.Contains("label: Mens White - 35/127", phone.TapNear("label: Back 9"));
+                phone.TapNear("label: Match play");
+                phone.TapNear("label: Custom tee");
                 phone.Type("entry ()", "Blue");
                 phone.Run($"type {phone.Number("entry ()") + 1} 34.2");
                 phone.Run($"type {phone.Number("entry ()") + 2} 121");
@@ -100,16 +62,15 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 phone.SignUp("ann@example.com");
-                OpenSetup(phone, "Hilliard");
+                phone.PlayCourse("Hilliard");
                 Assert.Contains("No tee is selected. Submit anyway?", phone.Tap("toolbar: Save"));
                 Assert.Contains("page: GpsPage", phone.Run("answer Continue"));
                 var round = Current(phone);
                 Assert.Equal(("9O", "None", null, 54), (round.HoleTypeCode, round.TeeName, round.CourseRating, round.CourseHandicap));
 
-                phone.Tap("button: Back");
-                phone.Run("answer Yes");
+                phone.CloseGps();
                 // The 18-hole course offers no "9 holes once", the choice remembered from the last round.
-                Assert.DoesNotContain("(o)", OpenSetup(phone, "Dublin").Split("label: Type of play")[0]);
+                Assert.DoesNotContain("(o)", phone.PlayCourse("Dublin").Split("label: Type of play")[0]);
                 Assert.Contains("alert: Submit\n  Please select the holes played.", phone.Tap("toolbar: Save"));
                 Assert.Contains("page: SetupScorePage", phone.Run("answer OK"));
                 Assert.Equal("9O", Current(phone).HoleTypeCode);
@@ -122,21 +83,21 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 phone.SignUp("ann@example.com");
-                var store = phone.Store;
-                store.Gate.Wait();
-                var ann = store.FindEmail("ann@example.com");
-                var bob = store.AddUser("bob@example.com", "Bob", "Ray", "secret1");
-                store.Follows.Add(new ApiServer.Follow { Follower = ann.UserId, Followee = bob.UserId });
-                store.Gate.Release();
-                Assert.DoesNotContain("Player 2", OpenSetup(phone, "Dublin"));
+                phone.OnServer(store =>
+                {
+                    var ann = store.FindEmail("ann@example.com");
+                    var bob = store.AddUser("bob@example.com", "Bob", "Ray", "secret1");
+                    store.Follows.Add(new ApiServer.Follow { Follower = ann.UserId, Followee = bob.UserId });
+                });
+                Assert.DoesNotContain("Player 2", phone.PlayCourse("Dublin"));
 
                 phone.Run("back");
-                store.SetLicenseLevel("ann@example.com", 1);
+                phone.Store.SetLicenseLevel("ann@example.com", 1);
                 // The Profile tab refreshes the signed-in user the app keeps.
-                Tab(phone, "Profile");
-                OpenSetup(phone, "Dublin");
+                phone.Press("Profile");
+                phone.PlayCourse("Dublin");
                 Assert.Contains("label: Bob Ray", phone.Run($"tap {phone.Number("entry (Player 2)") + 2}"));
-                Assert.Contains("entry (Player 2): Bob Ray", TapNear(phone, "label: Bob Ray"));
+                Assert.Contains("entry (Player 2): Bob Ray", phone.TapNear("label: Bob Ray"));
                 phone.Tap("toolbar: Save");
                 phone.Run("answer Continue");
                 var round = Current(phone);
@@ -151,25 +112,22 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 phone.SignUp("ann@example.com");
-                var store = phone.Store;
-                store.Gate.Wait();
-                store.UpdateBag(store.FindEmail("ann@example.com"), new List<ApiServer.SelectedEquipmentItem>
+                phone.OnServer(store => store.UpdateBag(store.FindEmail("ann@example.com"), new List<ApiServer.SelectedEquipmentItem>
                 {
                     new ApiServer.SelectedEquipmentItem { EquipmentID = new Guid("e0000000-0000-4000-8000-000000000001"), EquipmentSubType = "10.5 degree" },
                     new ApiServer.SelectedEquipmentItem { EquipmentID = new Guid("e0000000-0000-4000-8000-00000000000b"), EquipmentSubType = "7 Iron" }
-                });
-                store.Gate.Release();
-                Tab(phone, "Profile");
-                OpenSetup(phone, "Hilliard");
-                TapNear(phone, "label: Mens White");
+                }));
+                phone.Press("Profile");
+                phone.PlayCourse("Hilliard");
+                phone.TapNear("label: Mens White");
                 phone.Tap("toolbar: Save");
                 Assert.Contains("label: Edit score - Hole #1", phone.Tap("button: Next"));
                 // Course handicap 25 (index 54, half for nine holes) gives hole 1 (stroke index 3) three strokes: net 2 on a par 4.
                 Assert.Contains("label: 4 Stableford pts", phone.Tap("button: +"));
                 Assert.Contains("button: Hit", phone.Tap("button: Miss"));
                 phone.Type("entry ()", "240");
-                TapNear(phone, "Talon 460");
-                TapNear(phone, "Players Cavity", 1);
+                phone.TapNear("Talon 460");
+                phone.TapNear("Players Cavity", 1);
                 Assert.Contains("button: Hole #2", phone.Tap("button: Save"));
                 var hole = Current(phone).Scores[0];
                 Assert.Equal((5, 2, 1, 240, 1, 2, 4, true), (hole.Score, hole.Putts, hole.Fairway, hole.DriveDistance, hole.DriveClub, hole.ApproachClub, hole.StablefordPoints, hole.Entered));
@@ -188,19 +146,18 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 phone.SignUp("ann@example.com");
-                OpenSetup(phone, "Dublin");
+                phone.PlayCourse("Dublin");
                 phone.Tap("toolbar: Save");
                 phone.Run("answer Continue");
                 phone.Tap("button: Next");
                 phone.Tap("button: Save");
-                phone.Tap("button: Menu");
-                var screen = phone.Run("answer Scorecard");
+                var screen = phone.Menu("Scorecard");
 
                 Assert.Contains("page: ViewScorecardPage \"Kestrel Hollow Golf Club", screen);
                 Assert.Contains("label:  Hole\nlabel: 1\n", screen);
                 Assert.Contains("label:  Score\nlabel: 54\nlabel: 4\n", screen);
                 Assert.Contains("label: Out\n", screen);
-                screen = TapNear(phone, "label: Back");
+                screen = phone.TapNear("label: Back");
                 Assert.Contains("label:  Hole\nlabel: 10\n", screen);
                 Assert.Contains("label: In\n", screen);
                 Assert.Contains("screen orientation: Unspecified", phone.Phone.Output);
@@ -213,7 +170,7 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 phone.SignUp("ann@example.com");
-                OpenSetup(phone, "Hilliard");
+                phone.PlayCourse("Hilliard");
                 phone.Tap("toolbar: Save");
                 phone.Run("answer Continue");
                 phone.Tap("button: Next");
@@ -242,19 +199,18 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 phone.SignUp("ann@example.com");
-                OpenSetup(phone, "Hilliard");
-                TapNear(phone, "label: Mens White");
+                phone.PlayCourse("Hilliard");
+                phone.TapNear("label: Mens White");
                 phone.Tap("toolbar: Save");
                 phone.Tap("button: Next");
                 phone.Tap("button: Save");
-                phone.Tap("button: Menu");
-                var screen = phone.Run("answer Submit score");
+                var screen = phone.Menu("Submit score");
                 Assert.Contains("label: No score entered for some holes\n[9] tap:\n  label: Hole 2 - Par 3\n", screen);
                 Assert.Contains("label: Hole 9 - Par 4\nlabel: Course review", screen);
 
                 phone.Type("entry (): 112", "113");
                 phone.Type("editor (Enter notes)", "Windy day");
-                phone.Run(Photo(phone));
+                phone.Run(phone.Photo(64, 48, SKColors.SeaGreen));
                 phone.Tap("button: Choose photo");
                 phone.Tap("image button: glyph f87c");
                 Assert.Contains("image: stream", phone.Tap("button: Save"));
@@ -268,12 +224,12 @@ namespace ZaldeTra.Tests
                 Assert.Contains("label: Windy day", screen);
                 Assert.DoesNotContain("ZaldeTra GPS", screen);
                 Assert.Null(Current(phone));
-                var store = phone.Store;
-                store.Gate.Wait();
-                var round = store.Rounds.Values.Single();
-                Assert.Equal(("White", 32.4, 113, "Windy day", 4, 1), (round.TeeName, round.CourseRating, round.Slope, round.Notes, round.TotalScore, store.Photos.Count));
-                Assert.Equal(5, store.Reviews.Single().Review.Overall);
-                store.Gate.Release();
+                phone.OnServer(store =>
+                {
+                    var round = store.Rounds.Values.Single();
+                    Assert.Equal(("White", 32.4, 113, "Windy day", 4, 1), (round.TeeName, round.CourseRating, round.Slope, round.Notes, round.TotalScore, store.Photos.Count));
+                    Assert.Equal(5, store.Reviews.Single().Review.Overall);
+                });
             }
         }
 
@@ -283,26 +239,25 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 phone.SignUp("ann@example.com");
-                OpenSetup(phone, "Hilliard");
-                TapNear(phone, "label: Mens White");
+                phone.PlayCourse("Hilliard");
+                phone.TapNear("label: Mens White");
                 phone.Tap("toolbar: Save");
                 phone.Tap("button: Next");
                 phone.Tap("button: Save");
-                phone.Tap("button: Menu");
-                phone.Run("answer Submit score");
+                phone.Menu("Submit score");
                 phone.Tap("toolbar: Submit");
                 phone.Run("answer Continue");
-                TapNear(phone, "label: Millbrook Nine");
+                phone.TapNear("label: Millbrook Nine");
                 var screen = phone.Tap("toolbar: Edit");
                 Assert.Contains("page: EditScorePage", screen);
 
                 phone.Run($"pick {phone.Number("date picker")} 2024-05-01");
                 phone.Type("entry (): 112", "116");
                 phone.Type("editor (Enter notes)", "Second nine was wet");
-                TapNear(phone, "label: Hole 1 - Par 4");
+                phone.TapNear("label: Hole 1 - Par 4");
                 phone.Tap("button: +");
                 Assert.Contains("label: Hole 1 - Par 4\n  label: 5\n", phone.Tap("button: Save"));
-                phone.Run(Photo(phone));
+                phone.Run(phone.Photo(64, 48, SKColors.SeaGreen));
                 phone.Tap("button: Choose photo");
                 phone.Tap("image button: glyph f87c");
                 phone.Tap("button: Save");
@@ -312,11 +267,11 @@ namespace ZaldeTra.Tests
                 Assert.Contains("label: 5\n[3] image: http://127.0.0.1", screen);
                 Assert.Contains("label: Second nine was wet\nlabel: Date\nlabel: 01 May 2024\n", screen);
                 Assert.Contains("label: Slope\nlabel: 116\n", screen);
-                var store = phone.Store;
-                store.Gate.Wait();
-                var round = store.Rounds.Values.Single();
-                Assert.Equal((116, 5, 1), (round.Slope, round.TotalScore, store.Photos.Count));
-                store.Gate.Release();
+                phone.OnServer(store =>
+                {
+                    var round = store.Rounds.Values.Single();
+                    Assert.Equal((116, 5, 1), (round.Slope, round.TotalScore, store.Photos.Count));
+                });
                 Assert.Contains("label:  Score\nlabel: 25\nlabel: 5\n", phone.Tap("toolbar: Scorecard"));
             }
         }

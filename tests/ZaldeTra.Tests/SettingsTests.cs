@@ -1,5 +1,4 @@
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using SkiaSharp;
 using Xamarin.Essentials;
@@ -13,33 +12,13 @@ namespace ZaldeTra.Tests
     {
         const string Tee = "geo fix 40.11512 -83.17342", Green = "geo fix 40.11800 -83.17180";
 
-        static string Settings(PhoneFixture p) => p.Run("tap 5");
-
-        // Kestrel Hollow's action sheet from the Play tab's search, answered with choice (and the background consent).
-        static string Course(PhoneFixture p, string choice)
-        {
-            p.Run("tap 2");
-            p.Run("tap 7");
-            p.Run("search 9 Kestrel");
-            p.Run("tap 10");
-            var screen = p.Run("answer " + choice);
-            return screen.StartsWith("alert: Background location consent") ? p.Run("answer Consent") : screen;
-        }
-
-        static void CloseGps(PhoneFixture p)
-        {
-            p.Tap("button: Back");
-            p.Run("answer Yes");
-        }
-
         // Sets up a scored round on Kestrel Hollow and submits it from the GPS menu; the feed opens.
         static string SubmitRound(PhoneFixture p)
         {
-            Course(p, "Play golf with scoring");
+            p.PlayCourse("Kestrel");
             p.Run("tap 1");
             p.Run("answer Continue");
-            p.Tap("button: Menu");
-            p.Run("answer Submit score");
+            p.Menu("Submit score");
             p.Tap("toolbar: Submit");
             return p.Run("answer Continue");
         }
@@ -49,9 +28,7 @@ namespace ZaldeTra.Tests
         // The pure red pixels of the GPS canvas as drawn: the hole overlay's centreline, green circle and tee box.
         static int RedPixels(PhoneFixture p)
         {
-            var file = Path.Combine(p.DataDirectory, "snap.png");
-            p.Run($"snap {p.Number("canvas")} {file}");
-            using (var bitmap = SKBitmap.Decode(file))
+            using (var bitmap = SKBitmap.Decode(p.Snap(p.Number("canvas"))))
             {
                 return bitmap.Pixels.Count(c => c == SKColors.Red);
             }
@@ -63,10 +40,10 @@ namespace ZaldeTra.Tests
             using (var p = new PhoneFixture())
             {
                 p.SignUp("ann@example.com");
-                Settings(p);
+                p.Settings();
                 Assert.Contains("[1] picker (): Very frequent", p.Run("pick 1 Very frequent"));
                 p.Run("back");
-                Assert.Contains("page: GpsPage", Course(p, "Play golf"));
+                Assert.Contains("page: GpsPage", p.PlayCourse("Kestrel", "Play golf"));
                 Assert.Contains("gps updates: every 1000 ms", p.Phone.Output);
             }
         }
@@ -77,18 +54,18 @@ namespace ZaldeTra.Tests
             using (var p = new PhoneFixture())
             {
                 p.SignUp("ann@example.com");
-                Course(p, "Play golf");
+                p.PlayCourse("Kestrel", "Play golf");
                 Assert.Contains("label: Move to next hole", p.Run(Green));
                 Assert.NotEqual(0, RedPixels(p));
-                CloseGps(p);
+                p.CloseGps();
                 Assert.DoesNotContain("keep screen on: True", p.Phone.Output);
 
-                Settings(p);
+                p.Settings();
                 p.Run("toggle 2");
                 p.Run("toggle 3");
                 Assert.Contains("[2] switch: off\n", p.Run("toggle 4"));
                 p.Run("back");
-                Course(p, "Play golf");
+                p.PlayCourse("Kestrel", "Play golf");
                 Assert.DoesNotContain("Move to next hole", p.Run(Green));
                 Assert.Equal(0, RedPixels(p));
                 Assert.Contains("keep screen on: True", p.Phone.Output);
@@ -104,12 +81,12 @@ namespace ZaldeTra.Tests
                 p.Run(Tee);
                 p.Run("tap 2");
                 Assert.Contains("label: 4.4 km", p.Run("tap 8"));
-                Assert.Contains("picker (): meters", Settings(p));
+                Assert.Contains("picker (): meters", p.Settings());
                 p.Run($"pick {p.Number("picker (): meters")} yards");
                 p.Run("back");
                 p.Run("tap 6");
                 Assert.Contains("label: 2.7 miles", p.Run("tap 8"));
-                Course(p, "Play golf");
+                p.PlayCourse("Kestrel", "Play golf");
                 Assert.Contains("Hole 1 - Par 4 - Middle 391", p.Run(Tee));
             }
         }
@@ -124,7 +101,7 @@ namespace ZaldeTra.Tests
                 using (var p = new PhoneFixture())
                 {
                     p.SignUp("ann@example.com");
-                    Assert.Contains("picker (): yards", Settings(p));
+                    Assert.Contains("picker (): yards", p.Settings());
                 }
             }
             finally
@@ -139,13 +116,11 @@ namespace ZaldeTra.Tests
             using (var p = new PhoneFixture())
             {
                 p.SignUp("ann@example.com");
-                p.Run("tap 2");
-                p.Run("tap 7");
-                p.Run("search 9 Kestrel");
+                p.FindCourse("Kestrel");
                 p.Run("tap 10");
                 Assert.StartsWith("alert: Background location consent", p.Run("answer Play golf"));
                 Assert.Contains("page: FindCoursePage", p.Run("answer Cancel"));
-                Assert.Contains("[6] switch: off", Settings(p));
+                Assert.Contains("[6] switch: off", p.Settings());
                 Assert.Contains("[6] switch: on", p.Run("toggle 6"));
                 p.Run("back");
                 p.Run("tap 10");
@@ -159,7 +134,7 @@ namespace ZaldeTra.Tests
             using (var p = new PhoneFixture())
             {
                 p.SignUp("ann@example.com");
-                Settings(p);
+                p.Settings();
                 Assert.Contains("Clear the assisted GPS data now?", p.Run("tap 7"));
                 p.Run("answer Cancel");
                 Assert.DoesNotContain(p.Phone.Output, l => l.StartsWith("gps command"));
@@ -176,7 +151,7 @@ namespace ZaldeTra.Tests
             using (var p = new PhoneFixture())
             {
                 p.SignUp("ann@example.com");
-                Assert.Contains("label: Application version\nlabel: 1.0\n", Settings(p) + "\n");
+                Assert.Contains("label: Application version\nlabel: 1.0\n", p.Settings() + "\n");
             }
         }
 
@@ -186,24 +161,21 @@ namespace ZaldeTra.Tests
             using (var p = new PhoneFixture())
             {
                 p.SignUp("ann@example.com");
-                Course(p, "Add to stored courses");
+                p.PlayCourse("Kestrel", "Add to stored courses");
                 p.Run("tap 6");
                 p.Run("tap 9");
                 Assert.StartsWith("popup: ReportProblemModalPage", p.Run("answer Report a problem"));
                 p.Type("editor", "Green on 3 moved");
                 Assert.Contains("page: FindCoursePage", p.Tap("button: Submit"));
 
-                Course(p, "Play golf with scoring");
+                p.PlayCourse("Kestrel");
                 p.Run("tap 1");
                 p.Run("answer Continue");
-                p.Tap("button: Menu");
-                p.Run("answer Report a problem");
+                p.Menu("Report a problem");
                 p.Type("editor", "Bunker missing");
                 Assert.Contains("page: GpsPage", p.Tap("button: Submit"));
 
-                p.Store.Gate.Wait();
-                var reports = p.Store.Reports.Select(r => r.Report.CourseName + ": " + r.Report.Message).ToList();
-                p.Store.Gate.Release();
+                var reports = p.OnServer(s => s.Reports.Select(r => r.Report.CourseName + ": " + r.Report.Message).ToList());
                 Assert.Equal(new[] { "Kestrel Hollow Golf Club: Green on 3 moved", "Kestrel Hollow Golf Club: Bunker missing" }, reports);
             }
         }
@@ -256,13 +228,12 @@ namespace ZaldeTra.Tests
                 p.Run("back");
                 p.Run("tap 1");
                 p.Run("toggle 7");
-                Course(p, "Play golf with scoring");
+                p.PlayCourse("Kestrel");
                 p.Run("toggle 7");
                 p.Run("toggle 13");
                 p.Run("tap 1");
                 p.Run("answer Continue");
-                p.Tap("button: Menu");
-                p.Run("answer List view");
+                p.Menu("List view");
                 p.Tap("button: Next");
 
                 p.Phone.Dispose();
@@ -271,9 +242,9 @@ namespace ZaldeTra.Tests
                 screen = p.Tap("button: Resume");
                 Assert.Contains("button: Hole #2", screen);
                 Assert.Contains("label: Middle", screen);
-                CloseGps(p);
+                p.CloseGps();
                 Assert.Contains("[7] radio: (o)", p.Run("tap 1"));
-                screen = Course(p, "Play golf with scoring");
+                screen = p.PlayCourse("Kestrel");
                 Assert.Contains("[7] radio: (o)\n  label: Front 9", screen);
                 Assert.Contains("[13] radio: (o)\n  label: Match play", screen);
                 p.Run("back");

@@ -1,14 +1,12 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Json;
 using System.Text.Json;
-using System.Text.RegularExpressions;
 using ApiServer;
 using SkiaSharp;
 using Xamarin.Essentials;
 using Xunit;
+using static ZaldeTra.Tests.PhoneFixture;
 
 namespace ZaldeTra.Tests
 {
@@ -17,7 +15,6 @@ namespace ZaldeTra.Tests
         // Another golfer, using the web API from their own phone.
         sealed class Golfer
         {
-            static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri(ApiServerHost.Setting("ApiPath")) };
             public readonly Guid Id;
             public readonly string Email;
             readonly string token;
@@ -25,28 +22,17 @@ namespace ZaldeTra.Tests
             public Golfer(string firstName, string lastName)
             {
                 Email = firstName.ToLowerInvariant() + "@example.com";
-                var login = Send("api/register", new { email = Email, firstName, lastName, password = "secret1" });
-                token = login.GetProperty("token").GetString();
-                Id = login.GetProperty("userID").GetGuid();
+                (token, Id) = Api.Register(Email, firstName, lastName);
             }
 
-            JsonElement Send(string path, object body) => Send(path, JsonContent.Create(body));
-
-            JsonElement Send(string path, HttpContent content)
-            {
-                var request = new HttpRequestMessage(HttpMethod.Post, path) { Content = content };
-                request.Headers.Add("Authorization", "Bearer " + token);
-                var response = Http.Send(request);
-                response.EnsureSuccessStatusCode();
-                return JsonDocument.Parse(response.Content.ReadAsStream()).RootElement;
-            }
+            JsonElement Send(string path, object body) => Api.Post(path, body, token);
 
             // A 9-hole round, par 4 everywhere: pars and bogeys in turn (40), one and two putts in turn, 5 fairways hit, 3 left, 1 right.
-            public Guid Round(DateTime date) => Guid.Parse(Send("api/score", new
+            public Guid Round(DateTime date) => Guid.Parse(Send("score", new
             {
                 scoreInformation = new
                 {
-                    courseId = "6f1c2a5e-3b7d-4c8e-9a10-2d4b6e8f0a11", courseName = "Kestrel Hollow Golf Club", courseCity = "Dublin", courseRegion = "Ohio",
+                    courseId = Api.Kestrel, courseName = "Kestrel Hollow Golf Club", courseCity = "Dublin", courseRegion = "Ohio",
                     roundDate = date, holeTypeCode = "F9", playTypeCode = "ST", courseRating = 35.5, slope = 125, handicapEligible = true,
                     scores = Enumerable.Range(0, 9).Select(i => new
                     {
@@ -55,64 +41,25 @@ namespace ZaldeTra.Tests
                 }
             }).GetString());
 
-            public void Follow(Golfer other) => Send("api/togglefollow", new { followId = other.Id, unfollow = false });
-            public void Approve(Golfer follower) => Send("api/followerapprove", new { followerId = follower.Id });
-            public void Like(Guid round) => Send("api/togglelike", new { roundId = round });
-            public void Photo(Guid round, byte[] image) => Send("api/photograph?RoundId=" + round, new MultipartFormDataContent { { new ByteArrayContent(image), "Photograph", "Photograph" } });
+            public void Follow(Golfer other) => Send("togglefollow", new { followId = other.Id, unfollow = false });
+            public void Approve(Golfer follower) => Send("followerapprove", new { followerId = follower.Id });
+            public void Like(Guid round) => Send("togglelike", new { roundId = round });
+            public void Photo(Guid round, byte[] image) => Send("photograph?RoundId=" + round, new MultipartFormDataContent { { new ByteArrayContent(image), "Photograph", "Photograph" } });
         }
 
-        static T Read<T>(PhoneFixture phone, Func<Store, T> read)
-        {
-            phone.Store.Gate.Wait();
-            try
-            {
-                return read(phone.Store);
-            }
-            finally
-            {
-                phone.Store.Gate.Release();
-            }
-        }
-
-        static void Change(PhoneFixture phone, Golfer golfer, Action<User> change) => Read(phone, s => { change(s.Users[golfer.Id]); return 0; });
-
-        static string SignIn(PhoneFixture phone, Golfer golfer)
-        {
-            phone.Start();
-            Press(phone, @"button: Sign in\n");
-            phone.Type("entry (Email or username)", golfer.Email);
-            phone.Type("entry (Password)", "secret1");
-            return phone.Tap("button: Login");
-        }
-
-        // The number of the nearest numbered element at or above the first line with text: the row, tap area or radio that holds it.
-        static int Over(PhoneFixture phone, string text)
-        {
-            var lines = phone.Phone.Screen.Split('\n');
-            var above = lines.Take(Array.FindIndex(lines, l => l.Contains(text)) + 1).Last(l => Regex.IsMatch(l, @"\[\d+\]"));
-            return int.Parse(Regex.Match(above, @"\[(\d+)\]").Groups[1].Value);
-        }
-
-        static string TapOver(PhoneFixture phone, string text) => phone.Run($"tap {Over(phone, text)}");
-
-        // Taps the numbered element whose text matches pattern (a tab, or a button whose text begins another's).
-        static string Press(PhoneFixture phone, string pattern) => phone.Run("tap " + Regex.Match(phone.Phone.Screen, @"\[(\d+)\] " + pattern).Groups[1].Value);
+        static void Change(PhoneFixture phone, Golfer golfer, Action<User> change) => phone.OnServer(s => change(s.Users[golfer.Id]));
 
         // Profile tab → Find friends, then the tab named (Suggestions, Search, Contacts).
         static string FindFriends(PhoneFixture phone, string tab)
         {
-            Press(phone, "Profile");
+            phone.Press("Profile");
             phone.Tap("toolbar: Find friends");
-            return phone.Run($"toggle {Over(phone, "label: " + tab)}");
+            return phone.Run($"toggle {phone.Near("label: " + tab)}");
         }
-
-        static int Count(string screen, string text) => Regex.Matches(screen, Regex.Escape(text)).Count;
 
         static SKColor Pixel(PhoneFixture phone, int canvas, int x, int y)
         {
-            var file = Path.Combine(phone.DataDirectory, "snap.png");
-            phone.Run($"snap {canvas} {file}");
-            using (var bitmap = SKBitmap.Decode(file))
+            using (var bitmap = SKBitmap.Decode(phone.Snap(canvas)))
                 return bitmap.GetPixel(x, y);
         }
 
@@ -126,8 +73,8 @@ namespace ZaldeTra.Tests
                     bob.Round(new DateTime(2025, 5, day));
                 ann.Follow(bob);
 
-                var screen = SignIn(phone, ann);
-                Assert.Equal(11, Count(screen, "row:"));
+                var screen = phone.SignIn(ann.Email);
+                Assert.Equal(11, Rows(screen));
                 Assert.True(screen.IndexOf("11 May 2025") < screen.IndexOf("01 May 2025"));
                 Assert.Contains("label: Kestrel Hollow Golf Club\n    label: Dublin, Ohio\n    label: 40\n", screen);
 
@@ -135,7 +82,7 @@ namespace ZaldeTra.Tests
                 phone.Run($"toggle {phone.Number("radio: ( )")}");
                 bob.Round(new DateTime(2025, 6, 1));
                 screen = phone.Run($"pan {phone.Number("list (pull to refresh)")} 0 300");
-                Assert.Equal(12, Count(screen, "row:"));
+                Assert.Equal(12, Rows(screen));
                 Assert.True(screen.IndexOf("01 Jun 2025") < screen.IndexOf("11 May 2025"));
                 Assert.DoesNotContain("No news", screen);
             }
@@ -148,9 +95,9 @@ namespace ZaldeTra.Tests
             {
                 var bob = new Golfer("Bob", "Ray");
                 bob.Round(new DateTime(2025, 5, 1));
-                SignIn(phone, bob);
+                phone.SignIn(bob.Email);
 
-                var screen = TapOver(phone, "label: Kestrel Hollow Golf Club");
+                var screen = phone.TapNear("label: Kestrel Hollow Golf Club");
                 Assert.Contains("page: ViewScorePage", screen);
                 Assert.Contains("label: Round\nlabel: Career\nlabel: Score\nlabel: 40\nlabel: 80.0\n", screen);
                 Assert.Contains("chart DonutChart: Eagles and birdies 0.0%, Pars 55.6%, Bogeys 44.4%, Double bogeys 0.0%, Others 0.0%", screen);
@@ -173,8 +120,8 @@ namespace ZaldeTra.Tests
                     photo.Erase(SKColors.Blue, new SKRectI(20, 0, 40, 20));
                     bob.Photo(round, photo.Encode(SKEncodedImageFormat.Png, 100).ToArray());
                 }
-                SignIn(phone, bob);
-                TapOver(phone, "label: Kestrel Hollow Golf Club");
+                phone.SignIn(bob.Email);
+                phone.TapNear("label: Kestrel Hollow Golf Club");
 
                 Assert.Contains("popup: ViewImageModalPage", phone.Tap("/photos/Medium/"));
                 var canvas = phone.Number("canvas 360x726 (pan, pinch, tap)");
@@ -198,14 +145,14 @@ namespace ZaldeTra.Tests
                 Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray"), cid = new Golfer("Cid", "Moe");
                 var round = bob.Round(new DateTime(2025, 5, 1));
                 ann.Follow(bob);
-                SignIn(phone, ann);
+                phone.SignIn(ann.Email);
                 cid.Like(round);
 
                 Assert.Contains("button: 2 (image glyph f164)", phone.Tap("button: 0 (image glyph f164)"));
-                Assert.True(Read(phone, s => s.Likes.Any(l => l.RoundID == round && l.SubmitID == ann.Id)));
-                TapOver(phone, "label: Kestrel Hollow Golf Club");
+                Assert.True(phone.OnServer(s => s.Likes.Any(l => l.RoundID == round && l.SubmitID == ann.Id)));
+                phone.TapNear("label: Kestrel Hollow Golf Club");
                 Assert.Contains("button: 1 (image glyph f164)", phone.Tap("button: 2 (image glyph f164)"));
-                Assert.False(Read(phone, s => s.Likes.Any(l => l.SubmitID == ann.Id)));
+                Assert.False(phone.OnServer(s => s.Likes.Any(l => l.SubmitID == ann.Id)));
             }
         }
 
@@ -216,12 +163,12 @@ namespace ZaldeTra.Tests
             {
                 Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
                 ann.Like(bob.Round(new DateTime(2025, 5, 1)));
-                SignIn(phone, bob);
+                phone.SignIn(bob.Email);
 
                 var screen = phone.Tap("button: 1 (image glyph f164)");
                 Assert.Contains("page: LikesPage", screen);
                 Assert.Contains("label: Ann Lee", screen);
-                Assert.Equal(1, Read(phone, s => s.Likes.Count));
+                Assert.Equal(1, phone.OnServer(s => s.Likes.Count));
             }
         }
 
@@ -233,8 +180,8 @@ namespace ZaldeTra.Tests
                 Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
                 bob.Round(new DateTime(2025, 5, 1));
                 ann.Follow(bob);
-                SignIn(phone, ann);
-                TapOver(phone, "label: Kestrel Hollow Golf Club");
+                phone.SignIn(ann.Email);
+                phone.TapNear("label: Kestrel Hollow Golf Club");
                 phone.Tap("button: 0 (image glyph f075)");
                 phone.Tap("toolbar: Comments");
                 phone.Type("editor (Enter comment)", "Nice round");
@@ -252,11 +199,11 @@ namespace ZaldeTra.Tests
                 Golfer ann = new Golfer("Ann", "Lee"), cid = new Golfer("Cid", "Moe");
                 cid.Round(new DateTime(2025, 5, 1));
                 Change(phone, cid, u => u.Private = true);
-                SignIn(phone, ann);
+                phone.SignIn(ann.Email);
                 FindFriends(phone, "Search");
                 phone.Run($"search {phone.Number("search (Search by name)")} Cid");
 
-                var screen = TapOver(phone, "label: Cid Moe");
+                var screen = phone.TapNear("label: Cid Moe");
                 Assert.Contains("label: This account is private", screen);
                 Assert.DoesNotContain("chart", screen);
                 screen = phone.Tap("button: Follow");
@@ -265,7 +212,7 @@ namespace ZaldeTra.Tests
 
                 cid.Approve(ann);
                 phone.Run("back");
-                screen = TapOver(phone, "label: Cid Moe");
+                screen = phone.TapNear("label: Cid Moe");
                 Assert.Contains("button: Unfollow", screen);
                 Assert.Contains("chart DonutChart: Eagles and birdies 0.0%, Pars 55.6%", screen);
                 Assert.DoesNotContain("This account is private", screen);
@@ -278,20 +225,20 @@ namespace ZaldeTra.Tests
             using (var phone = new PhoneFixture())
             {
                 Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
-                SignIn(phone, ann);
+                phone.SignIn(ann.Email);
                 FindFriends(phone, "Search");
                 phone.Run($"search {phone.Number("search (Search by name)")} Bob");
 
                 Assert.DoesNotContain("Bob Ray", phone.Tap("button: Follow"));
-                Assert.True(Read(phone, s => s.FindFollow(ann.Id, bob.Id) is { Pending: false }));
+                Assert.True(phone.OnServer(s => s.FindFollow(ann.Id, bob.Id) is { Pending: false }));
                 phone.Run("back");
-                var screen = TapOver(phone, "label: Following");
+                var screen = phone.TapNear("label: Following");
                 Assert.Contains("label: Following (1)", screen);
                 Assert.Contains("alert: Unfollow", phone.Tap("button: Unfollow"));
                 screen = phone.Run("answer Yes");
                 Assert.Contains("label: Following (0)", screen);
                 Assert.DoesNotContain("Bob Ray", screen);
-                Assert.Null(Read(phone, s => s.FindFollow(ann.Id, bob.Id)));
+                Assert.Null(phone.OnServer(s => s.FindFollow(ann.Id, bob.Id)));
             }
         }
 
@@ -306,15 +253,15 @@ namespace ZaldeTra.Tests
                 ann.Approve(bob);
                 cid.Follow(ann);
                 ann.Follow(bob);
-                SignIn(phone, ann);
-                Press(phone, "Profile");
+                phone.SignIn(ann.Email);
+                phone.Press("Profile");
 
-                var screen = TapOver(phone, "label: Followers");
+                var screen = phone.TapNear("label: Followers");
                 Assert.Contains("page: ManageFollowersPage", screen);
                 Assert.Contains("label: Followers (2)", screen);
                 Assert.Contains("label: Following (1)", screen);
                 Assert.Matches(@"label: Cid Moe\n\s*\[\d+\] button: Approve\n\[\d+\] row:\n.*\n\s*label: Bob Ray\n\s*\[\d+\] button: Options", screen);
-                Assert.Contains("label: Bob Ray\n  [" , phone.Run($"toggle {Over(phone, "label: Following (1)")}"));
+                Assert.Contains("label: Bob Ray\n  [" , phone.Run($"toggle {phone.Near("label: Following (1)")}"));
             }
         }
 
@@ -326,12 +273,12 @@ namespace ZaldeTra.Tests
                 Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
                 Change(phone, ann, u => u.Private = true);
                 bob.Follow(ann);
-                SignIn(phone, ann);
-                Press(phone, "Profile");
-                TapOver(phone, "label: Followers");
+                phone.SignIn(ann.Email);
+                phone.Press("Profile");
+                phone.TapNear("label: Followers");
 
                 Assert.Contains("button: Options", phone.Tap("button: Approve"));
-                Assert.True(Read(phone, s => s.FindFollow(bob.Id, ann.Id) is { Pending: false }));
+                Assert.True(phone.OnServer(s => s.FindFollow(bob.Id, ann.Id) is { Pending: false }));
             }
         }
 
@@ -342,9 +289,9 @@ namespace ZaldeTra.Tests
             {
                 Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
                 bob.Follow(ann);
-                SignIn(phone, ann);
-                Press(phone, "Profile");
-                TapOver(phone, "label: Followers");
+                phone.SignIn(ann.Email);
+                phone.Press("Profile");
+                phone.TapNear("label: Followers");
                 var screen = phone.Tap("button: Options");
                 Assert.Contains("popup: ManageFollowerModalPage", screen);
                 Assert.Contains("[1] check box: [x]\nlabel: Notify", screen);
@@ -352,7 +299,7 @@ namespace ZaldeTra.Tests
                     phone.Run($"toggle {box}");
                 phone.Tap("button: Save");
 
-                var follow = Read(phone, s => s.FindFollow(bob.Id, ann.Id));
+                var follow = phone.OnServer(s => s.FindFollow(bob.Id, ann.Id));
                 Assert.Equal((false, true, true), (follow.Notify, follow.PostScore, follow.Muted));
             }
         }
@@ -365,7 +312,7 @@ namespace ZaldeTra.Tests
                 Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
                 Change(phone, ann, u => u.CountryCode = "US");
                 Change(phone, bob, u => (u.CountryCode, u.CountryName) = ("US", "United States"));
-                SignIn(phone, ann);
+                phone.SignIn(ann.Email);
 
                 Assert.DoesNotContain("row:", FindFriends(phone, "Suggestions"));
                 phone.Run("back");
@@ -383,11 +330,11 @@ namespace ZaldeTra.Tests
             {
                 Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
                 new Golfer("Cid", "Moe");
-                SignIn(phone, ann);
+                phone.SignIn(ann.Email);
                 FindFriends(phone, "Search");
 
                 var screen = phone.Run($"search {phone.Number("search (Search by name)")} bob");
-                Assert.Equal(1, Count(screen, "row:"));
+                Assert.Equal(1, Rows(screen));
                 Assert.Contains("label: Bob Ray\n  [", screen);
             }
         }
@@ -397,14 +344,14 @@ namespace ZaldeTra.Tests
         {
             using (var phone = new PhoneFixture())
             {
-                SignIn(phone, new Golfer("Ann", "Lee"));
+                phone.SignIn(new Golfer("Ann", "Lee").Email);
                 phone.Run("contact dee@example.com +15550100 Dee Fox");
                 phone.Run("contact - +15550101 Eve Hart");
                 FindFriends(phone, "Contacts");
 
-                Assert.Contains("buttons: Email: dee@example.com | SMS: +15550100 | Cancel", TapOver(phone, "label: Dee Fox"));
+                Assert.Contains("buttons: Email: dee@example.com | SMS: +15550100 | Cancel", phone.TapNear("label: Dee Fox"));
                 phone.Run("answer Email: dee@example.com");
-                TapOver(phone, "label: Eve Hart");
+                phone.TapNear("label: Eve Hart");
                 Assert.Contains("email to dee@example.com: Join me on ZaldeTra / I use ZaldeTra for golf GPS and scoring. Join me!", phone.Phone.Output);
                 Assert.Contains("sms to +15550101: I use ZaldeTra for golf GPS and scoring. Join me!", phone.Phone.Output);
             }
@@ -418,17 +365,17 @@ namespace ZaldeTra.Tests
                 Golfer ann = new Golfer("Ann", "Lee"), bob = new Golfer("Bob", "Ray");
                 bob.Round(new DateTime(2025, 5, 1));
                 ann.Follow(bob);
-                SignIn(phone, ann);
+                phone.SignIn(ann.Email);
                 FindFriends(phone, "Search");
                 Assert.DoesNotContain("row:", phone.Run($"search {phone.Number("search (Search by name)")} "));
 
                 phone.Run("back");
-                Press(phone, "Feed");
-                TapOver(phone, "label: Kestrel Hollow Golf Club");
+                phone.Press("Feed");
+                phone.TapNear("label: Kestrel Hollow Golf Club");
                 phone.Tap("button: 0 (image glyph f075)");
                 phone.Tap("toolbar: Comments");
                 Assert.DoesNotContain("row:", phone.Tap("button: Submit"));
-                Assert.Empty(Read(phone, s => s.Comments));
+                Assert.Empty(phone.OnServer(s => s.Comments));
             }
         }
 
@@ -445,11 +392,11 @@ namespace ZaldeTra.Tests
                 ann.Follow(bob);
                 ann.Follow(cid);
 
-                var screen = SignIn(phone, ann);
-                Assert.Equal(2, Count(screen, "row:"));
+                var screen = phone.SignIn(ann.Email);
+                Assert.Equal(2, Rows(screen));
                 Assert.DoesNotContain("Cid Moe", screen);
-                Assert.Contains("page: NewsFeedPage", TapOver(phone, "label: Ann Lee"));
-                Assert.Contains("page: ViewUserPage \"Profile\"\nimage: https://portraits.example/Stock/Thumb/StockUserMA.png\nlabel: Bob Ray", TapOver(phone, "label: Bob Ray"));
+                Assert.Contains("page: NewsFeedPage", phone.TapNear("label: Ann Lee"));
+                Assert.Contains("page: ViewUserPage \"Profile\"\nimage: https://portraits.example/Stock/Thumb/StockUserMA.png\nlabel: Bob Ray", phone.TapNear("label: Bob Ray"));
             }
         }
 
@@ -458,13 +405,13 @@ namespace ZaldeTra.Tests
         {
             using (var phone = new PhoneFixture())
             {
-                SignIn(phone, new Golfer("Ann", "Lee"));
+                phone.SignIn(new Golfer("Ann", "Lee").Email);
                 phone.Run("contact dee@example.com - Dee Fox");
                 PhoneStandIn.ContactsPermission = PermissionStatus.Denied;
 
                 Assert.DoesNotContain("Dee Fox", FindFriends(phone, "Contacts"));
-                phone.Run($"toggle {Over(phone, "label: Search")}");
-                Assert.DoesNotContain("Dee Fox", phone.Run($"toggle {Over(phone, "label: Contacts")}"));
+                phone.Run($"toggle {phone.Near("label: Search")}");
+                Assert.DoesNotContain("Dee Fox", phone.Run($"toggle {phone.Near("label: Contacts")}"));
                 Assert.Equal(2, phone.Phone.Output.Count(l => l == "permission ContactsRead: Denied"));
             }
         }
