@@ -1,10 +1,10 @@
+// Stand-in hooks of the Xamarin.Essentials replacement through which the device stand-in (stubs/Device) plays the phone; the app never touches them.
 using System;
 using System.Collections.Generic;
 using System.IO;
 
 namespace Xamarin.Essentials
 {
-    // Stand-in hooks through which the device stand-in (stubs/Device) plays the phone; the app never touches them.
     public static class PhoneStandIn
     {
         public static string AppDataDirectory { get; set; } = Path.Combine(Path.GetTempPath(), "phone-appdata");   // FileSystem.AppDataDirectory returns it
