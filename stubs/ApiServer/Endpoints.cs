@@ -74,7 +74,9 @@ namespace ApiServer
                     && (u.GhinPassword is { Length: > 0 } p && p == b.Password || store.CheckPassword(u, b.Password))) is User u
                 ? Results.Ok(store.Login(u)) : Results.Json(new { success = false, message = "Wrong handicap number or password." }, statusCode: 401));
             api.MapPost("appletokenlogin", (Body b) => Results.Ok(store.Login(store.Provider("Apple", out _))));
-            api.MapPost("register", (Body b) => store.FindEmail(b.Email) != null
+            api.MapPost("register", (Body b) => string.IsNullOrWhiteSpace(b.Email) || string.IsNullOrEmpty(b.Password)
+                ? Results.BadRequest(new { success = false, message = "An email address and a password are required." })
+                : store.FindEmail(b.Email) != null
                 ? Results.BadRequest(new { success = false, message = "An account with this email address already exists." })
                 : Results.Ok(store.Login(store.AddUser(b.Email, b.FirstName, b.LastName, b.Password))));
             api.MapGet("user", (HttpContext c) =>

@@ -38,7 +38,8 @@ namespace DeviceStandIn
             thread.Start();
         }
 
-        public bool Idle(TimeSpan quiet) => pending == 0 && HttpWatch.InFlight == 0 && Stopwatch.GetElapsedTime(Math.Max(lastWork, HttpWatch.LastEvent)) >= quiet;
+        // A web reply is still read and handed on after its headers arrive, so the quiet after one is four times as long.
+        public bool Idle(TimeSpan quiet) => pending == 0 && HttpWatch.InFlight == 0 && Stopwatch.GetElapsedTime(lastWork) >= quiet && Stopwatch.GetElapsedTime(HttpWatch.LastEvent) >= 4 * quiet;
 
         public override void Post(SendOrPostCallback d, object state)
         {

@@ -141,6 +141,19 @@ namespace ZaldeTra.Tests
                 phone.Tap("button: Hole #");
                 Assert.Contains("button: Hole #3", phone.TapNear("label: Auto detect"));
                 Assert.Equal(12, phone.Phone.Invoke(() => Preferences.Get("gps_current_hole", 0)));
+
+                // In a Back 9 round, a fix on a front-nine hole keeps the hole shown, and Next scores that hole.
+                phone.CloseGps();
+                phone.PlayCourse("Kestrel");
+                phone.TapNear("label: Back 9");
+                phone.TapNear("White");
+                phone.Tap("toolbar: Save");
+                phone.Tap("button: Hole #");
+                phone.TapNear("label: Hole 13 - Par 5");
+                phone.Run("geo fix 40.11456 -83.16134");
+                phone.Tap("button: Hole #");
+                Assert.Contains("button: Hole #13", phone.TapNear("label: Auto detect"));
+                Assert.Contains("Hole #13", phone.Tap("button: Next"));
             }
         }
 

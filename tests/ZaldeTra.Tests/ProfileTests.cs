@@ -96,6 +96,7 @@ namespace ZaldeTra.Tests
                 {
                     Assert.Equal((200, 200), (png.Width, png.Height));
                 }
+                Assert.Contains("/images/Portraits/Thumb/" + key + "\n", phone.Tap("button: Edit profile"));
             }
         }
 

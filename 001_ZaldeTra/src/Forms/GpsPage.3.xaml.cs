@@ -53,9 +53,10 @@ namespace ZaldeTra.Forms
                 // chosen hole order.
                 if (selectedHole.Detect)
                 {
-                    // The closest hole number becomes its order in the round, the first at or after the current one.
+                    // The closest hole number becomes its order in the round, the first at or after the current one;
+                    // a closest hole outside the round keeps the current one.
                     int closestHole = GetClosestHole();
-                    holeNumber = holeSequence.Where(h => h.HoleNumber == closestHole).OrderBy(h => h.HoleOrder < GetSelectedHole().HoleOrder).Select(h => h.HoleOrder).FirstOrDefault();
+                    holeNumber = holeSequence.Where(h => h.HoleNumber == closestHole).OrderBy(h => h.HoleOrder < GetSelectedHole().HoleOrder).Select(h => h.HoleOrder).DefaultIfEmpty(GetSelectedHole().HoleOrder).First();
                 }
                 else
                 {

@@ -200,9 +200,9 @@ namespace ZaldeTra.Forms
                         // The upload response can arrive as a JSON-quoted string, so quotation
                         // marks are stripped before the value is used as a portrait key.
                         newKey = newKey.Replace("\"", "");
-                        // Only the model field changes here; the saved profile data keeps the old
-                        // key until the next refresh in OnAppearing replaces the model.
+                        // The saved profile data is refreshed too, so the edit page shows the new portrait.
                         model.PortraitKey = newKey;
+                        await App.UpdateUserInfoAsync(Preferences.Get("session_token", ""), false);
                     }
                 }
 

@@ -236,6 +236,7 @@ namespace ZaldeTra.Models
         {
             if (userInfo != null)
             {
+                PortraitKey = userInfo.PortraitKey;
                 FirstName = userInfo.FirstName;
                 LastName = userInfo.LastName;
                 CountryCode = userInfo.CountryCode;
