@@ -56,7 +56,8 @@ namespace ZaldeTra.Forms
                     // The closest hole number becomes its order in the round, the first at or after the current one;
                     // a closest hole outside the round keeps the current one.
                     int closestHole = GetClosestHole();
-                    holeNumber = holeSequence.Where(h => h.HoleNumber == closestHole).OrderBy(h => h.HoleOrder < GetSelectedHole().HoleOrder).Select(h => h.HoleOrder).DefaultIfEmpty(GetSelectedHole().HoleOrder).First();
+                    int currentOrder = GetSelectedHole().HoleOrder;
+                    holeNumber = holeSequence.Where(h => h.HoleNumber == closestHole).OrderBy(h => h.HoleOrder < currentOrder).Select(h => h.HoleOrder).DefaultIfEmpty(currentOrder).First();
                 }
                 else
                 {
