@@ -213,7 +213,7 @@ namespace ZaldeTra.Tests
                 p.FindCourse("Dublin");
                 p.TapNear("Kestrel Hollow Golf Club");
                 p.Run("answer Get directions");
-                Assert.Contains("map: 40.11548,-83.1731 United States", p.Phone.Output);
+                Assert.Contains("map: 40.11548,-83.1731 Kestrel Hollow Golf Club", p.Phone.Output);
             }
         }
 

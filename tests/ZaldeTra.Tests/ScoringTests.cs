@@ -40,8 +40,12 @@ namespace ZaldeTra.Tests
                 phone.TapNear("label: Match play");
                 phone.TapNear("label: Custom tee");
                 phone.Type("entry ()", "Blue");
-                phone.Run($"type {phone.Number("entry ()") + 1} 34.2");
                 phone.Run($"type {phone.Number("entry ()") + 2} 121");
+                // A rating that is not a number keeps the popup open.
+                phone.Run($"type {phone.Number("entry ()") + 1} high");
+                Assert.Contains("popup: CustomTeeModalPage", phone.Tap("button: Continue"));
+                Assert.DoesNotContain(phone.Phone.Output, l => l.StartsWith("crash"));
+                phone.Run($"type {phone.Number("entry ()") + 1} 34.2");
                 Assert.Contains("label: Blue - 34.2/121", phone.Tap("button: Continue"));
                 phone.Type("entry (): 54", "12.4");
                 var screen = phone.Tap("toolbar: Save");
@@ -190,6 +194,24 @@ namespace ZaldeTra.Tests
                 Assert.Contains("label: Resume existing round?", phone.Run("answer Yes"));
                 Assert.DoesNotContain("Resume existing round?", phone.Tap("button: Cancel"));
                 Assert.Null(Current(phone));
+
+                // A round whose course can no longer be loaded is not resumed, and the page stays usable.
+                phone.PlayCourse("Hilliard");
+                phone.Tap("toolbar: Save");
+                phone.Run("answer Continue");
+                phone.CloseGps();
+                phone.Run($"toggle {phone.Near("label: Stored")}");
+                phone.TapNear("label: Millbrook Nine");
+                phone.Run("answer Remove course");
+                phone.OnServer(s => s.Courses.RemoveAll(c => c.CourseId == Guid.Parse(Api.Millbrook)));
+                screen = phone.Tap("button: Resume");
+                Assert.StartsWith("tabs:", screen);
+                Assert.Contains("label: Resume existing round?", screen);
+
+                // Playing without scoring drops the round in progress, and its banner with it.
+                phone.PlayCourse("Kestrel", "Play golf");
+                phone.CloseGps();
+                Assert.DoesNotContain("Resume existing round?", phone.Phone.Screen);
             }
         }
 
@@ -267,12 +289,20 @@ namespace ZaldeTra.Tests
                 Assert.Contains("label: 5\n[3] image: http://127.0.0.1", screen);
                 Assert.Contains("label: Second nine was wet\nlabel: Date\nlabel: 01 May 2024\n", screen);
                 Assert.Contains("label: Slope\nlabel: 116\n", screen);
+                Assert.Contains("label: Career\nlabel: Score\nlabel: 5\n", screen);
                 phone.OnServer(store =>
                 {
                     var round = store.Rounds.Values.Single();
                     Assert.Equal((116, 5, 1), (round.Slope, round.TotalScore, store.Photos.Count));
                 });
                 Assert.Contains("label:  Score\nlabel: 25\nlabel: 5\n", phone.Tap("toolbar: Scorecard"));
+
+                // A save the server refuses keeps the edit page open and says so.
+                phone.Run("back");
+                phone.Tap("toolbar: Edit");
+                phone.OnServer(s => s.Sessions.Clear());
+                Assert.StartsWith("alert: Error\n  There was a problem saving your score.", phone.Tap("toolbar: Save"));
+                Assert.Contains("page: EditScorePage", phone.Run("answer Close"));
             }
         }
 

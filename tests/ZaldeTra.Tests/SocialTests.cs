@@ -85,6 +85,16 @@ namespace ZaldeTra.Tests
                 Assert.Equal(12, Rows(screen));
                 Assert.True(screen.IndexOf("01 Jun 2025") < screen.IndexOf("11 May 2025"));
                 Assert.DoesNotContain("No news", screen);
+
+                // A scroll load that fails (the server cannot answer for an account it lost) ends the loading; the feed stays as it was.
+                var cid = new Golfer("Cid", "Moe");
+                cid.Round(new DateTime(2025, 4, 1));
+                ann.Follow(cid);
+                phone.OnServer(s => s.Users.Remove(cid.Id));
+                screen = phone.Run($"pan {phone.Number("list (pull to refresh)")} 0 300");
+                Assert.Equal(10, Rows(screen));
+                Assert.StartsWith("tabs:", screen);
+                Assert.DoesNotContain(phone.Phone.Output, l => l.StartsWith("crash"));
             }
         }
 
@@ -216,6 +226,12 @@ namespace ZaldeTra.Tests
                 Assert.Contains("button: Unfollow", screen);
                 Assert.Contains("chart DonutChart: Eagles and birdies 0.0%, Pars 55.6%", screen);
                 Assert.DoesNotContain("This account is private", screen);
+
+                // Unfollowing hides the private profile again.
+                phone.Tap("button: Unfollow");
+                screen = phone.Run("answer Yes");
+                Assert.Contains("label: This account is private", screen);
+                Assert.DoesNotContain("chart", screen);
             }
         }
 
@@ -336,6 +352,10 @@ namespace ZaldeTra.Tests
                 var screen = phone.Run($"search {phone.Number("search (Search by name)")} bob");
                 Assert.Equal(1, Rows(screen));
                 Assert.Contains("label: Bob Ray\n  [", screen);
+                // A new search replaces the results of the last one.
+                screen = phone.Run($"search {phone.Number("search (Search by name)")} cid");
+                Assert.Equal(1, Rows(screen));
+                Assert.Contains("label: Cid Moe\n  [", screen);
             }
         }
 

@@ -722,7 +722,9 @@ namespace ZaldeTra.Components
 
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    loginResponse = response.Data;
+                    // An empty or unreadable body is reported like any other unexpected answer.
+                    loginResponse = response.Data ?? throw new ApplicationException(string.Format(Language.an_unexpected_error_occurred,
+                        response.StatusCode.ToString()));
                     // Success is set on the client from the 200 status alone. The server body does
                     // not decide it.
                     loginResponse.Success = true;
@@ -767,7 +769,8 @@ namespace ZaldeTra.Components
 
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    loginResponse = response.Data;
+                    loginResponse = response.Data ?? throw new ApplicationException(string.Format(Language.an_unexpected_error_occurred,
+                        response.StatusCode.ToString()));
                     loginResponse.Success = true;
 
                 }
@@ -805,7 +808,8 @@ namespace ZaldeTra.Components
 
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    loginResponse = response.Data;
+                    loginResponse = response.Data ?? throw new ApplicationException(string.Format(Language.an_unexpected_error_occurred,
+                        response.StatusCode.ToString()));
                     loginResponse.Success = true;
 
                 }
@@ -844,15 +848,16 @@ namespace ZaldeTra.Components
 
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    registerResponse = response.Data;
+                    registerResponse = response.Data ?? throw new ApplicationException(string.Format(Language.an_unexpected_error_occurred,
+                        response.StatusCode.ToString()));
                     registerResponse.Success = true;
 
                 }
                 else if (response.StatusCode == System.Net.HttpStatusCode.BadRequest)
                 {
-                    // A 400 keeps the server's body, such as a validation message, but Success
-                    // stays false. Only 200 counts as registered.
-                    registerResponse = response.Data;
+                    // A 400 keeps the server's body, such as a validation message (a plain-text
+                    // body becomes the Message), but Success stays false. Only 200 counts as registered.
+                    registerResponse = response.Data ?? new LoginResponse { Message = response.Content };
                 }
                 else
                 {

@@ -140,7 +140,7 @@ namespace ZaldeTra.Components
 			double lat2 = Math.Asin(Math.Sin(lat1) * Math.Cos(depth / R) + Math.Cos(lat1) * Math.Sin(depth / R) * Math.Cos(brng));
 			double lon2 = lon1 + Math.Atan2(Math.Sin(brng) * Math.Sin(depth / R) * Math.Cos(lat1), Math.Cos(depth / R) - Math.Sin(lat1) * Math.Sin(lat2));
 			// Wraps the longitude into -pi to pi, so crossing the antimeridian stays in range.
-			lon2 = (lon2 + Math.PI) % (Math.PI * 2) - Math.PI;
+			lon2 = (lon2 + 3 * Math.PI) % (Math.PI * 2) - Math.PI;
 			// A result exactly on the equator or prime meridian is returned as the zero position.
 			if (lat2 == 0.0 || lon2 == 0.0)
 			{

@@ -35,12 +35,14 @@ namespace ZaldeTra.Forms
             if (CustomTeeUpdated != null)
             {
                 // Parsing uses the current culture, as the ToString calls in PopulateValues do.
-                // Empty or non-numeric text throws here, before PopAsync, so the popup stays open.
+                // Empty or non-numeric text is not taken, and the popup stays open.
+                if (!double.TryParse(txtCustomCourseRating.Text, out double courseRating) || !int.TryParse(txtCustomSlope.Text, out int slope))
+                    return;
                 CustomTeeUpdated(this, new CustomTeeModalPageResult
                 {
                     TeeName = txtCustomTeeName.Text,
-                    CourseRating = Convert.ToDouble(txtCustomCourseRating.Text),
-                    Slope = Convert.ToInt32(txtCustomSlope.Text)
+                    CourseRating = courseRating,
+                    Slope = slope
                 });
             }
             Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);

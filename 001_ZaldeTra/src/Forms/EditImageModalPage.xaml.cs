@@ -94,7 +94,7 @@ namespace ZaldeTra.Forms
                 // gives 4000 rows.
                 var height = (int)(screenInfo.Height * screenCropRatio);
 
-                var screenCrop = new SKBitmap((int)width, (int)height);
+                using var screenCrop = new SKBitmap((int)width, (int)height);
 
                 using (var canvas = new SKCanvas(screenCrop))
                 {
@@ -160,7 +160,7 @@ namespace ZaldeTra.Forms
 
                 if (result != null)
                 {
-                    var stream = await result.OpenReadAsync();
+                    using var stream = await result.OpenReadAsync();
                     using (var origStream = new MemoryStream())
                     {
                         await stream.CopyToAsync(origStream);
@@ -194,7 +194,7 @@ namespace ZaldeTra.Forms
 
                 if (result != null)
                 {
-                    var stream = await result.OpenReadAsync();
+                    using var stream = await result.OpenReadAsync();
                     using (var origStream = new MemoryStream())
                     {
                         await stream.CopyToAsync(origStream);
@@ -245,7 +245,7 @@ namespace ZaldeTra.Forms
 
             canvas.ResetMatrix();
 
-            var paint = new SKPaint();
+            using var paint = new SKPaint();
             paint.Color = SKColors.White;
             paint.StrokeWidth = 10;
             paint.Style = SKPaintStyle.Stroke;
@@ -314,7 +314,7 @@ namespace ZaldeTra.Forms
         private void DrawGridlines(SKCanvas canvas, SKImageInfo info)
         {
             //Draw a grid behind the avatar to make it easier to see the position difference
-            var paint = new SKPaint
+            using var paint = new SKPaint
             {
                 TextSize = 100,
                 IsAntialias = true,
@@ -409,9 +409,11 @@ namespace ZaldeTra.Forms
                     // panStart blocks Running updates that come without a Started event.
                     if (scale != null && panStart)
                     {
-                        // Finger movement is in screen pixels. Dividing by scale turns it into
-                        // image-space offset.
-                        UpdateImageProperties((float)e.TotalX / scale.Value + xStart, (float)e.TotalY / scale.Value + yStart, scale);
+                        // Finger movement is in device-independent units. The canvas's pixels per
+                        // unit turn it into screen pixels, and dividing by scale into image-space
+                        // offset.
+                        float pixels = screenInfo.Width / (float)screenCanvas.Width;
+                        UpdateImageProperties((float)e.TotalX * pixels / scale.Value + xStart, (float)e.TotalY * pixels / scale.Value + yStart, scale);
                     }
                     break;
 

@@ -195,6 +195,13 @@ namespace ZaldeTra.Forms
                     }
                 }
             }
+            else
+            {
+                // A failed save keeps the page open with the edits, as the submit page does.
+                await PopupNavigation.Instance.PopAsync();
+                await DisplayAlert(ZaldeTra.Resources.Language.error, ZaldeTra.Resources.Language.score_save_problem_message, ZaldeTra.Resources.Language.close);
+                return;
+            }
 
             // Fetch the saved round only when someone listens, so the caller gets the server's
             // copy.

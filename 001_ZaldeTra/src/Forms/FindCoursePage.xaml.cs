@@ -99,11 +99,12 @@ namespace ZaldeTra.Forms
             model.MeasurementUnit = Preferences.Get("measurement_unit", "YD");
             RefreshStoredTab();
             ScoreDBRecord scoreRecord = Utilities.GetCurrentScore();
+            // The banner follows the saved round, which playing without scoring also deletes.
+            HandleRoundInProgress(scoreRecord);
             if (scoreRecord != null)
             {
-                // A round in progress takes priority: the banner is shown and the update prompt is
-                // skipped until the round is resumed or cancelled.
-                HandleRoundInProgress(scoreRecord);
+                // A round in progress takes priority: the update prompt is skipped until the round
+                // is resumed or cancelled.
                 return;
             }
             if (model.UpdateCount > 0) {
@@ -182,8 +183,6 @@ namespace ZaldeTra.Forms
         {
             if (scoreRecord != null)
             {
-                // A non-null record is always passed from OnAppearing, so in practice this only
-                // shows the banner; hiding is done by btnCancelRound_Clicked.
                 ContentViewRoundInProgress.IsVisible = true;
             }
             else
@@ -208,16 +207,16 @@ namespace ZaldeTra.Forms
                     if (gpsPage.InitializePage(course))
                     {
                         // The push is queued on the main thread while the busy popup is closed
-                        // straight after; if the course cannot be loaded or the page will not
-                        // initialize, the busy popup stays open.
+                        // below, also when the round is gone, the course cannot be loaded or the
+                        // page will not initialize.
                         Device.BeginInvokeOnMainThread(async () =>
                         {
                             await Navigation.PushAsync(gpsPage);
                         });
-                        await PopupNavigation.Instance.PopAsync(true);
                     }
                 }
             }
+            await PopupNavigation.Instance.PopAsync(true);
         }
 
         #endregion
@@ -474,8 +473,7 @@ namespace ZaldeTra.Forms
                         {
                             App.Analytics.LogEvent("get_directions", "course_id", result.CourseID.ToString());
                             var location = new Location(result.MapLatitude, result.MapLongitude);
-                            // The map pin is labelled with the country name taken from the result.
-                            var options = new MapLaunchOptions { Name = result.CountryName };
+                            var options = new MapLaunchOptions { Name = result.CourseName };
                             await Xamarin.Essentials.Map.OpenAsync(location, options);
                         }
                         else if (selection == update_course)

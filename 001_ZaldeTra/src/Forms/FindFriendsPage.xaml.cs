@@ -247,9 +247,10 @@ namespace ZaldeTra.Forms
             {
                 await PopupNavigation.Instance.PushAsync(new ActivityModalPage(), true);
 
-                // Only the first page of results is requested. Results are appended; the list is
-                // cleared only when the search text becomes empty.
+                // Only the first page of results is requested. Each search replaces the results
+                // of the one before.
                 var friendSearch = await ApiClient.FindFriends(SessionToken, SearchBarName.Text, 1);
+                model.SearchResults.Clear();
                 if (friendSearch != null && friendSearch.Results != null && friendSearch.Results.Count > 0)
                 {
                     var results = new ObservableCollection<WebApiFriendResult>(friendSearch.Results);

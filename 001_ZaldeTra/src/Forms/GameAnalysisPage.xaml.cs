@@ -31,9 +31,11 @@ namespace ZaldeTra.Forms
             {
                 model = new GameAnalysisModel();
                 string sessionToken = Preferences.Get("session_token", "");
-                // Each appearance builds a fresh model. The stored token is not checked here, and
-                // new Guid throws on an empty or malformed value.
-                await model.PopulateFromUserInfo(new Guid(sessionToken), userDetail.UserInfo);
+                // Each appearance builds a fresh model. An empty or malformed stored token skips
+                // the load.
+                if (!Guid.TryParse(sessionToken, out Guid token))
+                    return;
+                await model.PopulateFromUserInfo(token, userDetail.UserInfo);
                 // Restores the choices saved by the last successful submit. Report and period fall
                 // back to defaults; course falls back to empty.
                 model.Report = Preferences.Get("game_analysis_report", "scoring_summary");

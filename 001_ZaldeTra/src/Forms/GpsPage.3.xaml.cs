@@ -213,7 +213,7 @@ namespace ZaldeTra.Forms
                     // there. A 720-wide screen gives 0.667, so the 280x520 panel becomes about
                     // 187x347.
                     float uiScale = (float)screenInfo.Width / (float)1080;
-                    SkiaSharp.SKPaint paint2 = new SkiaSharp.SKPaint
+                    using SkiaSharp.SKPaint paint2 = new SkiaSharp.SKPaint
                     {
                         Style = SkiaSharp.SKPaintStyle.Fill,
                         IsAntialias = true,
@@ -302,7 +302,7 @@ namespace ZaldeTra.Forms
                             TextPointPosition.CenterMiddle);
                     }
 
-                    SkiaSharp.SKPaint paint = new SkiaSharp.SKPaint
+                    using SkiaSharp.SKPaint paint = new SkiaSharp.SKPaint
                     {
                         TextSize = 100.0f,
                         IsAntialias = true,
@@ -614,7 +614,7 @@ namespace ZaldeTra.Forms
                     }
             }
 
-            SkiaSharp.SKPaint paint2 = new SkiaSharp.SKPaint
+            using SkiaSharp.SKPaint paint2 = new SkiaSharp.SKPaint
             {
                 Style = SkiaSharp.SKPaintStyle.Fill,
                 IsAntialias = true,
@@ -625,7 +625,7 @@ namespace ZaldeTra.Forms
 
         private void DrawGridlines(SkiaSharp.SKCanvas canvas, SkiaSharp.SKImageInfo info)
         {
-            SkiaSharp.SKPaint paint = new SkiaSharp.SKPaint
+            using SkiaSharp.SKPaint paint = new SkiaSharp.SKPaint
             {
                 TextSize = 100.0f,
                 IsAntialias = true,

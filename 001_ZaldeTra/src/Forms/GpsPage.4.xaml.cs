@@ -40,7 +40,7 @@ namespace ZaldeTra.Forms
 
                 PixPoint greenPixel = MapProjection.RotatePoint(projection.FromCoordinatesToPixel(new GeoPoint(gpsHole.GreenLatitude, gpsHole.GreenLongitude)), pixCenter, 360 - bearing);
 
-                SKPaint paint = new SKPaint
+                using SKPaint paint = new SKPaint
                 {
                     Color = SKColor.Parse("#FF0000"),
                     StrokeWidth = 1f,
@@ -118,7 +118,7 @@ namespace ZaldeTra.Forms
 
             PixPoint greenPixel = MapProjection.RotatePoint(projection.FromCoordinatesToPixel(new GeoPoint(gpsHole.GreenLatitude, gpsHole.GreenLongitude)), pixCenter, 360 - bearing);
 
-            SKPaint paint = new SKPaint
+            using SKPaint paint = new SKPaint
             {
                 Color = SKColor.Parse("#4F7F53"),
                 StrokeWidth = 100,
@@ -202,7 +202,7 @@ namespace ZaldeTra.Forms
                 // For example, size 30 gives 5 and size 80 gives 8.
                 strokeWidth = Math.Max(textSize * 0.1f, 5);
             }
-            SKPaint paint = new SKPaint
+            using SKPaint paint = new SKPaint
             {
                 TextSize = textSize,
                 IsAntialias = true,
@@ -276,7 +276,7 @@ namespace ZaldeTra.Forms
                 // On Android the outline is 5 % of the text size, with no minimum.
                 strokeWidth = textSize * 0.05f;
             }
-            SKPaint paint = new SKPaint
+            using SKPaint paint = new SKPaint
             {
                 TextSize = textSize,
                 IsAntialias = true,

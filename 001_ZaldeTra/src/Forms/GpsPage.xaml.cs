@@ -443,7 +443,7 @@ namespace ZaldeTra.Forms
 			ContentViewAutoAdvanceHole.IsVisible = false;
 
 
-			if (holeSequence != null)
+			if (holeSequence != null && holeSequence.Count > 0)
 			{
 
 				HoleSequenceItem selectedHole = GetSelectedHole();

@@ -4,6 +4,7 @@ using ZaldeTra.Resources;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -175,8 +176,7 @@ namespace ZaldeTra.Forms
 
                     var authService = DependencyService.Get<IAppleSignInService>();
                     // If no IAppleSignInService is registered the ?. yields a null task and
-                    // awaiting it throws; the outer catch swallows that and the busy popup stays
-                    // open.
+                    // awaiting it throws; the outer catch closes the busy popup and reports it.
                     var appleResponse = await authService?.SignInAsync();
 
                     // A null response from the service (for example a cancelled sheet) falls
@@ -214,14 +214,20 @@ namespace ZaldeTra.Forms
                     PerformWebAuth("/Home/AppleMobileAuth", "apple");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                App.Log.Error("LoginPage.xaml.cs", ex.Message);
+                if (PopupNavigation.Instance.PopupStack.Any(p => p is ActivityModalPage))
+                {
+                    await PopupNavigation.Instance.PopAsync();
+                    await DisplayAlert(Language.error, Language.signin_error, Language.ok);
+                }
             }
         }
 
         /// <summary>
         /// async void so callers fire and forget it; every failure, including a cancelled browser
-        /// sign-in, is caught here and shows nothing.
+        /// sign-in, is caught here. One after the busy popup is shown closes it and is reported.
         /// </summary>
         private async void PerformWebAuth(string apiMethod, string source)
         {
@@ -242,8 +248,7 @@ namespace ZaldeTra.Forms
                 {
                     await PopupNavigation.Instance.PushAsync(new ActivityModalPage());
                     // Convert.ToBoolean accepts only "True"/"False" in any case, so a different
-                    // value throws and is swallowed by the catch below, before the popup is
-                    // removed.
+                    // value throws and is reported by the catch below, which removes the popup.
                     var newUser = Convert.ToBoolean(authResult.Properties["newUser"]);
                     var session = authResult.Properties["session"];
 
@@ -264,8 +269,14 @@ namespace ZaldeTra.Forms
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                App.Log.Error("LoginPage.xaml.cs", ex.Message);
+                if (PopupNavigation.Instance.PopupStack.Any(p => p is ActivityModalPage))
+                {
+                    await PopupNavigation.Instance.PopAsync();
+                    await DisplayAlert(Language.error, Language.signin_error, Language.ok);
+                }
             }
         }
         private void btnSigninWithGoogle_Clicked(object sender, EventArgs e)

@@ -71,15 +71,15 @@ namespace ZaldeTra.Forms
                 {
                     // Pending requests go first so they sit at the top of the Followers tab, and
                     // accepted followers are appended after them. When the response has no pending
-                    // list, the accepted list is used as it is.
+                    // list, the accepted list is used as it is; a missing list counts as empty.
                     model.Followers = new ObservableCollection<FollowerItem>(getFollowersResponse.PendingFollowers);
                     if (getFollowersResponse.Followers != null)
                         foreach (FollowerItem item in getFollowersResponse.Followers)
                             model.Followers.Add(item);
                 }
                 else
-                    model.Followers = new ObservableCollection<FollowerItem>(getFollowersResponse.Followers);
-                model.Following = new ObservableCollection<FollowingItem>(getFollowersResponse.Following);
+                    model.Followers = new ObservableCollection<FollowerItem>(getFollowersResponse.Followers ?? new List<FollowerItem>());
+                model.Following = new ObservableCollection<FollowingItem>(getFollowersResponse.Following ?? new List<FollowingItem>());
             }
 
             ListViewFollowers.ItemsSource = model.Followers;
@@ -93,8 +93,8 @@ namespace ZaldeTra.Forms
         void UpdateTabHeaders()
         {
             // This count includes pending requests, because they share the Followers collection.
-            LabelFollowers.Text = $"{ZaldeTra.Resources.Language.followers} ({model.Followers.Count})";
-            LabelFollowing.Text = $"{ZaldeTra.Resources.Language.following} ({model.Following.Count})";
+            LabelFollowers.Text = $"{ZaldeTra.Resources.Language.followers} ({model.Followers?.Count ?? 0})";
+            LabelFollowing.Text = $"{ZaldeTra.Resources.Language.following} ({model.Following?.Count ?? 0})";
         }
 
         async void FindFriendsToolbarItem_Clicked(object sender, EventArgs e)

@@ -52,9 +52,10 @@ namespace ZaldeTra.Forms
                     // The page number is bumped before the request. After a refresh sets it to 1,
                     // the first scroll load fetches page 2.
                     model.FollowingPageNumber++;
-                    List<NewsFeedItem> items = await ApiClient.GetNewsFeedAsync(model.SessionToken, model.FollowingPageNumber, 0);
-                    // An empty page is the only end-of-feed signal. It turns off further loads for
-                    // this feed, and the empty list is still returned so nothing is appended.
+                    List<NewsFeedItem> items = await ApiClient.GetNewsFeedAsync(model.SessionToken, model.FollowingPageNumber, 0) ?? new List<NewsFeedItem>();
+                    // An empty page, or a failed request, ends the feed. It turns off further loads
+                    // for this feed until a refresh, and the empty list is still returned so nothing
+                    // is appended.
                     if (items.Count == 0)
                     {
                         model.FollowingLoadMore = false;
@@ -86,7 +87,7 @@ namespace ZaldeTra.Forms
                     model.PersonalPageNumber++;
                     // The last argument picks the feed: 0 is following and 1 is personal, the same
                     // as the tab index.
-                    List<NewsFeedItem> items = await ApiClient.GetNewsFeedAsync(model.SessionToken, model.PersonalPageNumber, 1);
+                    List<NewsFeedItem> items = await ApiClient.GetNewsFeedAsync(model.SessionToken, model.PersonalPageNumber, 1) ?? new List<NewsFeedItem>();
                     if (items.Count == 0)
                     {
                         model.PersonalLoadMore = false;

@@ -47,7 +47,7 @@ namespace ZaldeTra.Forms
                 UserDetail user = Utilities.GetUserDetail();
                 if (user != null)
                 {
-                    model.Handicap = user.UserInfo.Handicap.Value;
+                    model.Handicap = user.UserInfo.Handicap;
                     model.HandicapMode = user.UserInfo.HandicapMode;
                     if (user.UserInfo.LicenseLevel > 0)
                     {
@@ -109,25 +109,24 @@ namespace ZaldeTra.Forms
                 // fills them.
                 model.Tees.Add(new TeeRatingItem() { Display = TeeRatingItem.TeeRatingDisplay.total, TeeName = ZaldeTra.Resources.Language.custom_tee, IsCustom = true });
 
-                // One try covers all three partners. A stored handicap that does not parse as a
-                // double in the current culture ends the block, so the later partners are not
-                // restored.
+                // One try covers all three partners. A stored handicap that is empty or does not
+                // parse as a double in the current culture leaves that partner without one.
                 try
                 {
                     model.Player2Name = Preferences.Get("player_2_name", "");
                     if (!String.IsNullOrEmpty(model.Player2Name))
                     {
-                        model.Player2Handicap = Convert.ToDouble(Preferences.Get("player_2_handicap", ""));
+                        model.Player2Handicap = double.TryParse(Preferences.Get("player_2_handicap", ""), out double handicap2) ? handicap2 : (double?)null;
                     }
                     model.Player3Name = Preferences.Get("player_3_name", "");
                     if (!String.IsNullOrEmpty(model.Player3Name))
                     {
-                        model.Player3Handicap = Convert.ToDouble(Preferences.Get("player_3_handicap", ""));
+                        model.Player3Handicap = double.TryParse(Preferences.Get("player_3_handicap", ""), out double handicap3) ? handicap3 : (double?)null;
                     }
                     model.Player4Name = Preferences.Get("player_4_name", "");
                     if (!String.IsNullOrEmpty(model.Player4Name))
                     {
-                        model.Player4Handicap = Convert.ToDouble(Preferences.Get("player_4_handicap", ""));
+                        model.Player4Handicap = double.TryParse(Preferences.Get("player_4_handicap", ""), out double handicap4) ? handicap4 : (double?)null;
                     }
                 }
                 catch

@@ -188,9 +188,9 @@ namespace ZaldeTra.Forms
                                     CoursePortraitKey = scoreInfo.PortraitKey,
                                     CourseRegion= scoreInfo.CourseRegion,
                                     CourseName = scoreInfo.CourseName,
-                                    FirstName = userDetail.UserInfo.FirstName,
-                                    LastName = userDetail.UserInfo.LastName,
-                                    PersonPortraitKey = userDetail.UserInfo.PortraitKey,
+                                    FirstName = userDetail.UserInfo?.FirstName,
+                                    LastName = userDetail.UserInfo?.LastName,
+                                    PersonPortraitKey = userDetail.UserInfo?.PortraitKey,
                                     TotalScore = scoreInfo.Scores.Sum(s => s.Score ?? 0),
                                     RoundDate = scoreInfo.RoundDate,
                                     Notes = scoreInfo.Notes,
@@ -287,9 +287,14 @@ namespace ZaldeTra.Forms
 
                     var emptyHole = model.EmptyHoles.FirstOrDefault(h => h.HoleOrder == scoreHole.HoleOrder);
 
-                    if (emptyHole != null)
+                    // A hole still or again without a score stays in, or goes back to, the list.
+                    if (emptyHole != null && scoreHole.Score != null)
                     {
                         model.EmptyHoles.Remove(emptyHole);
+                    }
+                    else if (emptyHole == null && scoreHole.Score == null)
+                    {
+                        model.EmptyHoles.Add(new EmptyHoleItem() { HoleNumber = scoreHole.HoleNumber, HoleOrder = scoreHole.HoleOrder, Par = scoreHole.Par });
                     }
 
                     // Keeps the warning header in step with the remaining empty holes.
@@ -346,8 +351,10 @@ namespace ZaldeTra.Forms
                 if (result.EditedImage != null)
                 {
                     // Encoded as JPEG at quality 90. The result is kept both as bytes for upload
-                    // and as the preview stream.
-                    var data = SKImage.FromBitmap(result.EditedImage).Encode(SKEncodedImageFormat.Jpeg, 90);
+                    // and as the preview stream, which reads the encoded data, so only the image
+                    // is released here.
+                    using var image = SKImage.FromBitmap(result.EditedImage);
+                    var data = image.Encode(SKEncodedImageFormat.Jpeg, 90);
 
                     var stream = data.AsStream();
 

@@ -198,9 +198,11 @@ namespace ZaldeTra.Forms
                     if (scale.HasValue && panStart)
                     {
                         // TotalX and TotalY count from the start of the gesture, so they are added
-                        // to the start position, not to the current one. Dividing by scale turns
-                        // the screen distance into bitmap units.
-                        UpdateImageProperties((float)e.TotalX / scale.Value + xStart, (float)e.TotalY / scale.Value + yStart, scale);
+                        // to the start position, not to the current one. They are in
+                        // device-independent units: the canvas's pixels per unit turn them into
+                        // canvas pixels, and dividing by scale into bitmap units.
+                        float pixels = screenInfo.Width / (float)screenCanvas.Width;
+                        UpdateImageProperties((float)e.TotalX * pixels / scale.Value + xStart, (float)e.TotalY * pixels / scale.Value + yStart, scale);
                     }
                     System.Console.WriteLine("PanGestureRecognizer_PanUpdated Running");
                     break;

@@ -60,12 +60,9 @@ namespace ZaldeTra.Forms
                 if (model.ScoreDetail.Likes != null)
                 {
                     model.LikeCount = model.ScoreDetail.Likes.Count();
-                    // This sets UserLiked to true when the signed-in user has a like in the list.
-                    // It never sets it back to false, so a rebind keeps any earlier true value.
-                    if (model.ScoreDetail.Likes.Count(l => l.SubmitID == userDetail.UserInfo.UserId) > 0)
-                    {
-                        model.UserLiked = true;
-                    }
+                    // UserLiked follows whether the signed-in user has a like in the list, also on a
+                    // rebind.
+                    model.UserLiked = model.ScoreDetail.Likes.Count(l => l.SubmitID == userDetail.UserInfo.UserId) > 0;
                 }
 
                 if (model.ScoreDetail.Comments != null)

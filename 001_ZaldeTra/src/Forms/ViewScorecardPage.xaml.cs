@@ -67,6 +67,7 @@ namespace ZaldeTra.Forms
                 ContentViewScorecardBack.IsVisible = false;
                 RadioButtonScorecardFront.IsChecked = true;
                 RadioButtonScorecardBack.IsChecked = false;
+                RadioButtonScorecardBack.IsVisible = false;
                 LabelScorecardBack.Text = "";
             }
            

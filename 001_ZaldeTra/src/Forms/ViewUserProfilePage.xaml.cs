@@ -190,8 +190,9 @@ namespace ZaldeTra.Forms
                 if (result.EditedImage != null)
                 {
                     //Upload the image
-                    var data = SKImage.FromBitmap(result.EditedImage).Encode(SKEncodedImageFormat.Png, 90);
-                    var imageStream = data.AsStream();
+                    using var image = SKImage.FromBitmap(result.EditedImage);
+                    using var data = image.Encode(SKEncodedImageFormat.Png, 90);
+                    using var imageStream = data.AsStream();
                     var newKey = await ApiClient.UploadPortrait(Preferences.Get("session_token", ""), imageStream);
                     
                     //Parse the response and replace

@@ -67,7 +67,8 @@ namespace ZaldeTra.Models
 
             set
             {
-                CountryCode = value.Id;
+                // Clearing the picker stores an empty string, as for the region.
+                CountryCode = value != null ? value.Id : "";
                 // The region picker is refiltered for the new country, but RegionCode is left as
                 // it was. SelectedRegion then reads null until a region of the new country is
                 // picked, because its lookup also requires a matching ParentId.

@@ -189,13 +189,15 @@ namespace ZaldeTra.Models
         public void RaiseAllProperties()
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("ScoreDetail"));
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("ScoreInformation"));
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Notes"));
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("RoundDate"));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("RoundStatistics"));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("HoleTypeDisplay"));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("PlayTypeDisplay"));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("BackgroundPhotoUri"));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("HasBackgroundPhoto"));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("HasNotes"));
 
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("ShowStatPutts"));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("ShowStatFairways"));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("FairwaysLeft"));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("FairwaysHit"));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("FairwaysRight"));

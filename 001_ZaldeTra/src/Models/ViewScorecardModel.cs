@@ -715,8 +715,8 @@ namespace ZaldeTra.Models
             if (holeIndex <= courseHandicap) { return 1; }
             // A handicap below zero gives strokes back. For holes with index above 18, the
             // handicap has to be that far under the index for this branch to match.
-            if (holeIndex - 18 > courseHandicap) { return -1; }
             if (holeIndex - 36 > courseHandicap) { return -2; }
+            if (holeIndex - 18 > courseHandicap) { return -1; }
 
             return null;
         }

@@ -95,9 +95,11 @@ namespace ZaldeTra.Models
             {
                 _ispending = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsPending"));
-                // The label depends on both flags. IsFollowing, IsProfileVisible and
-                // IsProfileHidden are not raised here, so bindings to them keep their old value.
+                // The label and the profile's visibility depend on both flags.
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("ToggleFollowingLabel"));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsFollowing"));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsProfileVisible"));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsProfileHidden"));
             }
         }
         public bool IsExisting
@@ -108,6 +110,9 @@ namespace ZaldeTra.Models
                 _isexisting = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsExisting"));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("ToggleFollowingLabel"));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsFollowing"));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsProfileVisible"));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsProfileHidden"));
             }
         }
 

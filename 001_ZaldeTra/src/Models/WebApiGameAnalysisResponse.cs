@@ -155,10 +155,10 @@ namespace ZaldeTra.Models
                 switch (PlayTypeCode)
                 {
                     case "ST":
-                        // A null Score fails every comparison, so an unrecorded stroke hole falls
-                        // through to "Other". Anything two or more under par, including a hole in
-                        // one on a par 4, counts as "Eagle".
-                        if (Score <= Par - 2)
+                        // A null or zero Score is not recorded, as in ScoreClass, and falls through
+                        // to "Other". Anything two or more under par, including a hole in one on a
+                        // par 4, counts as "Eagle".
+                        if (Score > 0 && Score <= Par - 2)
                             return "Eagle";
                         if (Score == Par - 1)
                             return "Birdie";

@@ -13,8 +13,8 @@ namespace ZaldeTra.Droid.Helpers
 
         public void KeyboardClick()
         {
-            // The view is cached on first use and kept after that, even when the activity changes.
-            if (root == null)
+            // The view is cached on first use and looked up again when the activity changes.
+            if (root == null || root.Context != Platform.CurrentActivity)
                 root = Platform.CurrentActivity.FindViewById(Android.Resource.Id.Content);
 
             root.PlaySoundEffect(SoundEffects.Click);
