@@ -8,10 +8,3 @@ namespace Sharpnado.Shades
         }
     }
 }
-
-namespace Sharpnado.Shadows
-{
-    public static class Marker
-    {
-    }
-}

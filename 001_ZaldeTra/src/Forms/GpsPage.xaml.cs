@@ -4,7 +4,7 @@ using Microcharts;
 using Newtonsoft.Json;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
-using Sharpnado.Shadows;
+using Sharpnado.Shades;
 using SQLite;
 using RestSharp;
 using System;
