@@ -20,6 +20,7 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        O = 26,
         Tiramisu = 33
     }
 

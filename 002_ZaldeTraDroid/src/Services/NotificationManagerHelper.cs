@@ -70,7 +70,7 @@ namespace ZaldeTra.Droid.Services
         {
             manager = (NotificationManager)Android.App.Application.Context.GetSystemService(Context.NotificationService);
 
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 // An existing channel is left as it is, since its settings stay fixed after
                 // creation, so changed constants here take effect only on a fresh install.
