@@ -360,7 +360,7 @@ namespace ZaldeTra.Forms
                         scoreInfo.Player2Name = model.Player2Name;
                         if (model.Player2Handicap.HasValue)
                         {
-                            scoreInfo.Player2Handicap = Utilities.Calculate_CourseHandicap(Convert.ToDouble(model.Player2Handicap), scoreInfo);
+                            scoreInfo.Player2Handicap = Utilities.Calculate_CourseHandicap(model.Player2Handicap, scoreInfo);
                         }
                         Preferences.Set("player_2_name", model.Player2Name);
                         // A null handicap is stored as the empty string. Name and handicap are
@@ -380,7 +380,7 @@ namespace ZaldeTra.Forms
                         scoreInfo.Player3Name = model.Player3Name;
                         if (model.Player3Handicap.HasValue)
                         {
-                            scoreInfo.Player3Handicap = Utilities.Calculate_CourseHandicap(Convert.ToDouble(model.Player3Handicap), scoreInfo);
+                            scoreInfo.Player3Handicap = Utilities.Calculate_CourseHandicap(model.Player3Handicap, scoreInfo);
                         }
                         Preferences.Set("player_3_name", model.Player3Name);
                         Preferences.Set("player_3_handicap", model.Player3Handicap.ToString());
@@ -397,7 +397,7 @@ namespace ZaldeTra.Forms
                         scoreInfo.Player4Name = model.Player4Name;
                         if (model.Player4Handicap.HasValue)
                         {
-                            scoreInfo.Player4Handicap = Utilities.Calculate_CourseHandicap(Convert.ToDouble(model.Player4Handicap), scoreInfo);
+                            scoreInfo.Player4Handicap = Utilities.Calculate_CourseHandicap(model.Player4Handicap, scoreInfo);
                         }
                         Preferences.Set("player_4_name", model.Player4Name);
                         Preferences.Set("player_4_handicap", model.Player4Handicap.ToString());
