@@ -166,8 +166,8 @@ namespace ZaldeTra.Forms
                         // at each update, so the zoom builds up over the whole gesture.
                         float newScale = scale.Value  *(float)e.Scale;
 
-                        float deltaX = (float)(xPosPct * viewImage.Width * newScale);
-                        float deltaY = (float)(yPosPct * viewImage.Height * newScale);
+                        float deltaX = xPosPct * viewImage.Width * newScale;
+                        float deltaY = yPosPct * viewImage.Height * newScale;
 
                         // Places the recorded fraction back at the screen centre, then divides by
                         // newScale to convert to unscaled bitmap units.
