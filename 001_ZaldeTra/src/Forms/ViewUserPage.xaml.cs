@@ -90,7 +90,7 @@ namespace ZaldeTra.Forms
                     model.FairwaysNotSpecified = profileDetail.UserStats.FairwaysNotSpecifiedDisplay;
 
                     int chartFontSize = Utilities.GetChartFontSize();
-                    model.CareerStatisticsChart = Utilities.GetScoringBreakdownChart((float)profileDetail.UserStats.TotalScore, ZaldeTra.Resources.Language.avg_score, 10,
+                    model.CareerStatisticsChart = Utilities.GetScoringBreakdownChart(profileDetail.UserStats.TotalScore, ZaldeTra.Resources.Language.avg_score, 10,
                         profileDetail.UserStats.Eagles, profileDetail.UserStats.Birdies, profileDetail.UserStats.Pars, profileDetail.UserStats.Bogeys,
                         profileDetail.UserStats.DoubleBogeys, profileDetail.UserStats.Others, profileDetail.UserStats.NotRecorded, profileDetail.UserStats.TotalHoles, chartFontSize);
 
