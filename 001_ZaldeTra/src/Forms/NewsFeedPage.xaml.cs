@@ -112,8 +112,8 @@ namespace ZaldeTra.Forms
                     ListViewPersonal.ScrollTo(message.NewsItem, ScrollToPosition.Start, false);
                     // Assumes the main page is a NavigationPage whose root is a TabbedPage. The
                     // casts throw if that layout changes.
-                    TabbedPage tp = (TabbedPage)((NavigationPage)Application.Current.MainPage).RootPage;
-                    tp.CurrentPage = this;
+                    TabbedPage tabbedPage = (TabbedPage)((NavigationPage)Application.Current.MainPage).RootPage;
+                    tabbedPage.CurrentPage = this;
                     // Only a newly created round counts toward the rating prompt.
                     CheckShowRateAppDialog();
                 }
