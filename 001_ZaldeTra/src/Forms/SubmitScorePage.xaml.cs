@@ -100,9 +100,9 @@ namespace ZaldeTra.Forms
             {   
                 // Counts unscored holes from scoreInfo, not from model.EmptyHoles. The
                 // ScoreUpdated handler keeps both in step by HoleOrder.
-                var emptyHoles = scoreInfo.Scores.Count(s => s.Score == null);
+                var emptyHoleCount = scoreInfo.Scores.Count(s => s.Score == null);
 
-                if (emptyHoles > 0)
+                if (emptyHoleCount > 0)
                 {
                     submitScore = await DisplayAlert(Language.submit_score, Language.empty_scores_submit_anyways, Language._continue, Language.cancel);
                 }
