@@ -34,7 +34,7 @@ namespace ZaldeTra.Forms
 
         async void btnUpdate_Clicked(object sender, EventArgs e)
         {
-            int Selected_Records = 0;
+            int recordsNeedingUpdate = 0;
             // Both buttons stay hidden for the rest of the popup's life, so a second update can't
             // start and the popup can't be closed while downloads run.
             btnUpdate.IsVisible = false;
@@ -53,14 +53,14 @@ namespace ZaldeTra.Forms
                     foreach (CourseDBRecord r in records)
                     {
                         // Counted first so the progress step is known before any download starts.
-                        if (r.NeedsUpdate) Selected_Records++;
+                        if (r.NeedsUpdate) recordsNeedingUpdate++;
                     }
 
                     // If we have at least 1 record to handle
-                    if (Selected_Records > 0)
+                    if (recordsNeedingUpdate > 0)
                     {
                         // Caclulate the increment for the progress bar
-                        double increment = 1.0 / Selected_Records;
+                        double increment = 1.0 / recordsNeedingUpdate;
 
                         // Show the progress bar
                         ProgressBarStatus.IsVisible = true;
