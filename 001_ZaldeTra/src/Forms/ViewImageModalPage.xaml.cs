@@ -66,12 +66,12 @@ namespace ZaldeTra.Forms
                     // finishes.
                     await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new ActivityModalPage(), true);
                     var client = new HttpClient();
-                    var ImageStream = await client.GetByteArrayAsync(url);
+                    var imageBytes = await client.GetByteArrayAsync(url);
                     // An empty response leaves viewImage unset, and the paint handler then draws
                     // nothing.
-                    if (ImageStream.Length > 0)
+                    if (imageBytes.Length > 0)
                     {
-                        using (var imageStream = new System.IO.MemoryStream(ImageStream))
+                        using (var imageStream = new System.IO.MemoryStream(imageBytes))
                         {
                             viewImage = SKBitmap.Decode(imageStream);
                             UpdateImageProperties(0, 0);
@@ -201,8 +201,8 @@ namespace ZaldeTra.Forms
                         // to the start position, not to the current one. They are in
                         // device-independent units: the canvas's pixels per unit turn them into
                         // canvas pixels, and dividing by scale into bitmap units.
-                        float pixels = screenInfo.Width / (float)screenCanvas.Width;
-                        UpdateImageProperties((float)e.TotalX * pixels / scale.Value + xStart, (float)e.TotalY * pixels / scale.Value + yStart, scale);
+                        float pixelsPerUnit = screenInfo.Width / (float)screenCanvas.Width;
+                        UpdateImageProperties((float)e.TotalX * pixelsPerUnit / scale.Value + xStart, (float)e.TotalY * pixelsPerUnit / scale.Value + yStart, scale);
                     }
                     System.Console.WriteLine("PanGestureRecognizer_PanUpdated Running");
                     break;
