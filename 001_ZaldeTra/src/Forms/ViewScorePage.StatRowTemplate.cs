@@ -18,11 +18,11 @@ namespace ZaldeTra.Forms
                     new ColumnDefinition { Width = new GridLength(100) }, 
                     new ColumnDefinition { Width = new GridLength(100) } };
 
-                var lblname = new Label { FontSize = 18, HorizontalTextAlignment = TextAlignment.Start, VerticalTextAlignment = TextAlignment.Center, LineBreakMode = LineBreakMode.TailTruncation };
+                var lblName = new Label { FontSize = 18, HorizontalTextAlignment = TextAlignment.Start, VerticalTextAlignment = TextAlignment.Center, LineBreakMode = LineBreakMode.TailTruncation };
                 // Binding paths are strings, so renaming the item properties Name, RoundValue or
                 // CareerValue silently leaves the labels blank.
-                lblname.SetBinding(Label.TextProperty, "Name");
-                grid.Children.Add(lblname, 0, 0);
+                lblName.SetBinding(Label.TextProperty, "Name");
+                grid.Children.Add(lblName, 0, 0);
 
                 var lblRound = new Label { FontSize = 18, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center, LineBreakMode = LineBreakMode.TailTruncation };
                 lblRound.SetBinding(Label.TextProperty, "RoundValue");
