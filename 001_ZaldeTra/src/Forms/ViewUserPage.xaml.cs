@@ -110,8 +110,8 @@ namespace ZaldeTra.Forms
         {
             // Handicap history opens only when Utilities.GetUserDetail returns a value; otherwise
             // the tap does nothing.
-            var userId = Utilities.GetUserDetail();
-            if (userId != null)
+            var userDetail = Utilities.GetUserDetail();
+            if (userDetail != null)
             {
                 App.Effect.KeyboardClick();
                 var handicapPage = new HandicapPage() { PersonId = model.UserId };
