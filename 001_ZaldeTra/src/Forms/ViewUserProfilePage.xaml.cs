@@ -148,17 +148,17 @@ namespace ZaldeTra.Forms
                     model.FairwaysNotSpecified = model.Detail.UserStats.FairwaysNotSpecifiedDisplay;
                     
                     //Charts
-                    int temp = Utilities.GetChartFontSize();
+                    int chartFontSize = Utilities.GetChartFontSize();
                     // The scoring chart receives 10 and the putting chart 5 as their third
                     // argument.
                     model.CareerStatisticsChart = Utilities.GetScoringBreakdownChart(model.Detail.UserStats.TotalScore, Language.avg_score, 10, model.Detail.UserStats.Eagles,
                         model.Detail.UserStats.Birdies, model.Detail.UserStats.Pars,
                         model.Detail.UserStats.Bogeys, model.Detail.UserStats.DoubleBogeys,
                         model.Detail.UserStats.Others, model.Detail.UserStats.NotRecorded,
-                        model.Detail.UserStats.TotalHoles, temp);
+                        model.Detail.UserStats.TotalHoles, chartFontSize);
                     model.PuttingStatisticsChart = Utilities.GetPuttingBreakdownChart(model.Detail.UserStats.Putts, Language.putts_per_hole, 5,
                         model.Detail.UserStats.PuttsLess2, model.Detail.UserStats.PuttsEqual2,
-                        model.Detail.UserStats.PuttsGreater2, model.Detail.UserStats.PuttsHoles, temp);
+                        model.Detail.UserStats.PuttsGreater2, model.Detail.UserStats.PuttsHoles, chartFontSize);
                 }
             }
 
@@ -236,10 +236,10 @@ namespace ZaldeTra.Forms
             if (detail != null)
             {
                 App.Effect.KeyboardClick();
-                var user = new HandicapPage();
+                var handicapPage = new HandicapPage();
                 // The handicap page is opened for the signed-in player's own user id.
-                user.PersonId = detail.UserInfo.UserId;
-                await Navigation.PushAsync(user);
+                handicapPage.PersonId = detail.UserInfo.UserId;
+                await Navigation.PushAsync(handicapPage);
             }
         }
 
@@ -247,8 +247,8 @@ namespace ZaldeTra.Forms
         private async void ViewGameAnalysisGestureRecognizer_Tapped(object sender, EventArgs e)
         {
             App.Effect.KeyboardClick();
-            var newPage = new GameAnalysisPage();
-            await Navigation.PushAsync(newPage);
+            var gameAnalysisPage = new GameAnalysisPage();
+            await Navigation.PushAsync(gameAnalysisPage);
         }
 
         //Follower/following click handlers
@@ -284,14 +284,14 @@ namespace ZaldeTra.Forms
         {
             //Push an activity page first
             await PopupNavigation.Instance.PushAsync(new ActivityModalPage());
-            var personPage = new FindFriendsPage();
+            var findFriendsPage = new FindFriendsPage();
             // The list is passed empty, so the find friends page starts with no following data; it
             // is only pushed when its initialisation reports success.
-            if (await personPage.InitializePage(new List<FollowingItem>()
+            if (await findFriendsPage.InitializePage(new List<FollowingItem>()
             {
             }))
             {
-                await Navigation.PushAsync(personPage);
+                await Navigation.PushAsync(findFriendsPage);
             }
             // The activity popup is popped whether or not the page was pushed, so the spinner
             // never stays on screen after a failed load.
