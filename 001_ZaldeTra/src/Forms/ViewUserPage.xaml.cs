@@ -90,7 +90,7 @@ namespace ZaldeTra.Forms
                     model.FairwaysNotSpecified = profileDetail.UserStats.FairwaysNotSpecifiedDisplay;
 
                     int chartFontSize = Utilities.GetChartFontSize();
-                    model.CareerStatisticsChart = Utilities.GetScoringBreakdownChart((float)profileDetail.UserStats.TotalScore, ZaldeTra.Resources.Language.avg_score, 10,
+                    model.CareerStatisticsChart = Utilities.GetScoringBreakdownChart(profileDetail.UserStats.TotalScore, ZaldeTra.Resources.Language.avg_score, 10,
                         profileDetail.UserStats.Eagles, profileDetail.UserStats.Birdies, profileDetail.UserStats.Pars, profileDetail.UserStats.Bogeys,
                         profileDetail.UserStats.DoubleBogeys, profileDetail.UserStats.Others, profileDetail.UserStats.NotRecorded, profileDetail.UserStats.TotalHoles, chartFontSize);
 
@@ -110,8 +110,8 @@ namespace ZaldeTra.Forms
         {
             // Handicap history opens only when Utilities.GetUserDetail returns a value; otherwise
             // the tap does nothing.
-            var userId = Utilities.GetUserDetail();
-            if (userId != null)
+            var userDetail = Utilities.GetUserDetail();
+            if (userDetail != null)
             {
                 App.Effect.KeyboardClick();
                 var handicapPage = new HandicapPage() { PersonId = model.UserId };
