@@ -59,8 +59,7 @@ namespace ZaldeTra.Models
                 // loaded the list.
                 if (_countries != null)
                 {
-                    PickerItem selectedItem = _countries.FirstOrDefault(c => c.Id == CountryCode);
-                    return selectedItem;
+                    return _countries.FirstOrDefault(c => c.Id == CountryCode);
                 }
                 return null;
             }
@@ -90,8 +89,7 @@ namespace ZaldeTra.Models
                 // a new filtered list is built on every read.
                 if (!String.IsNullOrEmpty(CountryCode))
                 {
-                    var thisRegions = _regions.Where(r => r.ParentId == CountryCode).ToList();
-                    return thisRegions;
+                    return _regions.Where(r => r.ParentId == CountryCode).ToList();
                 }
                 return null;
             }
@@ -105,8 +103,7 @@ namespace ZaldeTra.Models
                 // full list.
                 if (_regions != null)
                 {
-                    PickerItem selectedItem = _regions.FirstOrDefault(c => c.Id == RegionCode && c.ParentId == CountryCode);
-                    return selectedItem;
+                    return _regions.FirstOrDefault(c => c.Id == RegionCode && c.ParentId == CountryCode);
                 }
                 return null;
             }
@@ -158,8 +155,7 @@ namespace ZaldeTra.Models
                 // the lookup.
                 if (HandicapModes != null)
                 {
-                    PickerItem selectedItem = HandicapModes.FirstOrDefault(c => c.Id == HandicapMode);
-                    return selectedItem;
+                    return HandicapModes.FirstOrDefault(c => c.Id == HandicapMode);
                 }
                 return null;
             }

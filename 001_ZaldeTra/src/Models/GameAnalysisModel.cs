@@ -55,8 +55,7 @@ namespace ZaldeTra.Models
                 // getter has run. SelectedPeriod behaves the same way.
                 if (_reports != null)
                 {
-                    PickerItem selectedItem = _reports.FirstOrDefault(c => c.Id == Report);
-                    return selectedItem;
+                    return _reports.FirstOrDefault(c => c.Id == Report);
                 }
                 return null;
             }
@@ -92,8 +91,7 @@ namespace ZaldeTra.Models
             {
                 if (_courses != null)
                 {
-                    PickerItem selectedItem = _courses.FirstOrDefault(c => c.Id == Course);
-                    return selectedItem;
+                    return _courses.FirstOrDefault(c => c.Id == Course);
                 }
                 return null;
             }
@@ -138,8 +136,7 @@ namespace ZaldeTra.Models
             {
                 if (_periods != null)
                 {
-                    PickerItem selectedItem = _periods.FirstOrDefault(c => c.Id == Period);
-                    return selectedItem;
+                    return _periods.FirstOrDefault(c => c.Id == Period);
                 }
                 return null;
             }
