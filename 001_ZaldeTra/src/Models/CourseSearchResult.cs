@@ -103,7 +103,7 @@ namespace ZaldeTra.Models
             {
                 if (this.MeasurementUnit == "YD")
                 {
-                    return Convert.ToDouble(this.Ranking * 0.621371).ToString("0.0") + " " + Language.miles;
+                    return (this.Ranking * 0.621371).ToString("0.0") + " " + Language.miles;
                 }
                 else
                 {

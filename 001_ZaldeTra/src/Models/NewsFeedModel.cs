@@ -167,7 +167,7 @@ namespace ZaldeTra.Models
                     // PhotoPath gets no separator added, so it must end in a slash, giving e.g.
                     // PhotoPath + "Medium/" + the guid + ".jpg". new Uri throws if the result is
                     // not an absolute URI.
-                    var photoUri = (string)AppSettingsManager.Settings["PhotoPath"] + "Medium/" + PhotoS3ID.ToString() + ".jpg";
+                    var photoUri = AppSettingsManager.Settings["PhotoPath"] + "Medium/" + PhotoS3ID.ToString() + ".jpg";
                     return ImageSource.FromUri(new Uri(photoUri));
                 }
                 else
@@ -185,7 +185,7 @@ namespace ZaldeTra.Models
                 // Small size, course portraits use Thumb.
                 if (!string.IsNullOrEmpty(PersonPortraitKey))
                 {
-                    var photoUri = (string)AppSettingsManager.Settings["PortraitPath"] + "Portraits/Small/" + PersonPortraitKey;
+                    var photoUri = AppSettingsManager.Settings["PortraitPath"] + "Portraits/Small/" + PersonPortraitKey;
                     return ImageSource.FromUri(new Uri(photoUri));
                 }
                 else
@@ -211,7 +211,7 @@ namespace ZaldeTra.Models
             {
                 if (!string.IsNullOrEmpty(CoursePortraitKey))
                 {
-                    var photoUri = (string)AppSettingsManager.Settings["PortraitPath"] + "Portraits/Thumb/" + CoursePortraitKey;
+                    var photoUri = AppSettingsManager.Settings["PortraitPath"] + "Portraits/Thumb/" + CoursePortraitKey;
                     return ImageSource.FromUri(new Uri(photoUri));
                 }
                 else

@@ -103,7 +103,7 @@ namespace ZaldeTra.Models
                 {
                     // This uses the raw TotalScore, not TotalAdjScore or ConguAdjGross, and the
                     // trailing "- 0" subtracts nothing.
-                    return Math.Round(113 / Convert.ToDouble(Slope) * Convert.ToDouble(TotalScore - CourseRating - 0), 1);
+                    return Math.Round(113 / Convert.ToDouble(Slope) * (TotalScore - CourseRating - 0), 1);
                 }
 
                 return 0;
