@@ -252,7 +252,7 @@ namespace ZaldeTra.Models
             {
                 // A liked state takes priority over the theme colour.
                 if (_userLiked)
-                    return Color.FromHex("#F4A721");
+                    return Color.FromHex(Utilities.LIKE_COLOR);
 
                 // The resource must hold a Color or the cast throws.
                 if(App.CurrentTheme == OSAppTheme.Dark)

@@ -171,7 +171,7 @@ namespace ZaldeTra.Models
             get {
                 // A liked round gets a fixed accent; otherwise the colour follows the theme and
                 // the resource key must exist in the app resources.
-                if (_userLiked) return Color.FromHex("#F4A721");
+                if (_userLiked) return Color.FromHex(Utilities.LIKE_COLOR);
                 if (App.CurrentTheme == OSAppTheme.Dark)
                 {
                     return (Color)(Application.Current.Resources["ToolbarTextColorDark"]);
