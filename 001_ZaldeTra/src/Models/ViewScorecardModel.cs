@@ -469,11 +469,11 @@ namespace ZaldeTra.Models
                         // Sand saves are shown as saved over attempted. Only value 2 counts as
                         // saved, while any positive value counts as an attempt, so holes with 1
                         // and 2 give "1/2". When there were no attempts, the text is left unset.
-                        var total = scoreDetail.ScoreInfo.Scores.Where(s => s.HoleOrder <= 9).Count(s => s.SandSave == 2);
-                        var count = scoreDetail.ScoreInfo.Scores.Where(s => s.HoleOrder <= 9).Count(s => s.SandSave > 0);
-                        if (count > 0)
+                        var saves = scoreDetail.ScoreInfo.Scores.Where(s => s.HoleOrder <= 9).Count(s => s.SandSave == 2);
+                        var attempts = scoreDetail.ScoreInfo.Scores.Where(s => s.HoleOrder <= 9).Count(s => s.SandSave > 0);
+                        if (attempts > 0)
                         {
-                            row.Subtotal.Text = total.ToString() + "/" + count.ToString();
+                            row.Subtotal.Text = saves.ToString() + "/" + attempts.ToString();
                         }
                         break;
                     case "stableford":
@@ -554,11 +554,11 @@ namespace ZaldeTra.Models
                         row.Subtotal.Text = scoreDetail.ScoreInfo.Scores.Where(s => s.HoleOrder > 9).Sum(s => s.ChipPitchSand).ToString();
                         break;
                     case "sand_saves":
-                        var total = scoreDetail.ScoreInfo.Scores.Where(s => s.HoleOrder > 9).Count(s => s.SandSave == 2);
-                        var count = scoreDetail.ScoreInfo.Scores.Where(s => s.HoleOrder > 9).Count(s => s.SandSave > 0);
-                        if (count > 0)
+                        var saves = scoreDetail.ScoreInfo.Scores.Where(s => s.HoleOrder > 9).Count(s => s.SandSave == 2);
+                        var attempts = scoreDetail.ScoreInfo.Scores.Where(s => s.HoleOrder > 9).Count(s => s.SandSave > 0);
+                        if (attempts > 0)
                         {
-                            row.Subtotal.Text = total.ToString() + "/" + count.ToString();
+                            row.Subtotal.Text = saves.ToString() + "/" + attempts.ToString();
                         }
                         break;
                     case "stableford":
@@ -638,11 +638,11 @@ namespace ZaldeTra.Models
                     row.Total.Text = scoreDetail.ScoreInfo.Scores.Sum(s => s.ChipPitchSand).ToString();
                     break;
                 case "sand_saves":
-                    var total = scoreDetail.ScoreInfo.Scores.Count(s => s.SandSave == 2);
-                    var count = scoreDetail.ScoreInfo.Scores.Count(s => s.SandSave > 0);
-                    if (count > 0)
+                    var saves = scoreDetail.ScoreInfo.Scores.Count(s => s.SandSave == 2);
+                    var attempts = scoreDetail.ScoreInfo.Scores.Count(s => s.SandSave > 0);
+                    if (attempts > 0)
                     {
-                        row.Total.Text = total.ToString() + "/" + count.ToString();
+                        row.Total.Text = saves.ToString() + "/" + attempts.ToString();
                     }
                     break;
                 case "stableford":
