@@ -179,9 +179,9 @@ namespace ZaldeTra.Models
 
                 if (courses != null)
                 {
-                    foreach (var s in courses)
+                    foreach (var course in courses)
                     {
-                        _courses.Add(new PickerItem { Name = s.Name, Id = s.Value });
+                        _courses.Add(new PickerItem { Name = course.Name, Id = course.Value });
                     }
 
                     return true;
