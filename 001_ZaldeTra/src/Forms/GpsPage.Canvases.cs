@@ -473,13 +473,13 @@ namespace ZaldeTra.Forms
                                 {
                                     // 1.09361 converts metres to yards. Example: 100 m gives about
                                     // 109 yd.
-                                    front = Convert.ToDouble(currentPosition.HaversineDistanceMeters(new GpsPosition(feature.FrontLatitude, feature.FrontLongitude)) * 1.09361);
-                                    back = Convert.ToDouble(currentPosition.HaversineDistanceMeters(new GpsPosition(feature.BackLatitude, feature.BackLongitude)) * 1.09361);
+                                    front = currentPosition.HaversineDistanceMeters(new GpsPosition(feature.FrontLatitude, feature.FrontLongitude)) * 1.09361;
+                                    back = currentPosition.HaversineDistanceMeters(new GpsPosition(feature.BackLatitude, feature.BackLongitude)) * 1.09361;
                                 }
                                 else
                                 {
-                                    front = Convert.ToDouble(currentPosition.HaversineDistanceMeters(new GpsPosition(feature.FrontLatitude, feature.FrontLongitude)));
-                                    back = Convert.ToDouble(currentPosition.HaversineDistanceMeters(new GpsPosition(feature.BackLatitude, feature.BackLongitude)));
+                                    front = currentPosition.HaversineDistanceMeters(new GpsPosition(feature.FrontLatitude, feature.FrontLongitude));
+                                    back = currentPosition.HaversineDistanceMeters(new GpsPosition(feature.BackLatitude, feature.BackLongitude));
                                 }
 
                                 string F_Value = "--";
@@ -687,13 +687,13 @@ namespace ZaldeTra.Forms
                         GpsPosition greenPos = new GpsPosition(gpsHole.GreenLatitude, gpsHole.GreenLongitude);
                         if (measurementUnit == "YD")
                         {
-                            mapPosition.CenterToGreen = Convert.ToDouble(centerPos.HaversineDistanceMeters(greenPos) * 1.09361);
-                            mapPosition.CenterToCurrent = Convert.ToDouble(centerPos.HaversineDistanceMeters(currentPosition) * 1.09361);
+                            mapPosition.CenterToGreen = centerPos.HaversineDistanceMeters(greenPos) * 1.09361;
+                            mapPosition.CenterToCurrent = centerPos.HaversineDistanceMeters(currentPosition) * 1.09361;
                         }
                         else
                         {
-                            mapPosition.CenterToGreen = Convert.ToDouble(centerPos.HaversineDistanceMeters(greenPos));
-                            mapPosition.CenterToCurrent = Convert.ToDouble(centerPos.HaversineDistanceMeters(currentPosition));
+                            mapPosition.CenterToGreen = centerPos.HaversineDistanceMeters(greenPos);
+                            mapPosition.CenterToCurrent = centerPos.HaversineDistanceMeters(currentPosition);
                         }
 
                         // Label size shrinks as the zoom grows, because the labels are drawn after

@@ -317,11 +317,11 @@ namespace ZaldeTra.Forms
                 {
                     // Converts metres to yards, e.g. 50 m gives 54.7 yd. The result is 0 when no
                     // start has been marked.
-                    return Convert.ToDouble(currentPosition.HaversineDistanceMeters(markedPositionStart) * 1.09361);
+                    return currentPosition.HaversineDistanceMeters(markedPositionStart) * 1.09361;
                 }
                 else
                 {
-                    return Convert.ToDouble(currentPosition.HaversineDistanceMeters(markedPositionStart));
+                    return currentPosition.HaversineDistanceMeters(markedPositionStart);
                 }
             }
 
@@ -352,7 +352,7 @@ namespace ZaldeTra.Forms
 
             choices.Add(Language.report_a_problem);
 
-            var action = Convert.ToString(await DisplayActionSheet(Language.menu, Language.cancel, null, choices.ToArray()));
+            var action = await DisplayActionSheet(Language.menu, Language.cancel, null, choices.ToArray());
             if (action == Language.map_view || action == Language.home_view || action == Language.list_view || action == Language.equip_view)
             {
                 // The chosen view is stored as its localised label and restored by SetCurrentView.
@@ -515,15 +515,15 @@ namespace ZaldeTra.Forms
                             if (measurementUnit == "YD")
                             {
                                 // 1.09361 yards per metre, e.g. 100 m gives 109.4 yd.
-                                mapPosition.FrontDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(mapPosition.GreenFront) * 1.09361);
-                                mapPosition.MiddleDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(mapPosition.GreenMiddle) * 1.09361);
-                                mapPosition.BackDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(mapPosition.GreenBack) * 1.09361);
+                                mapPosition.FrontDistance = currentPosition.HaversineDistanceMeters(mapPosition.GreenFront) * 1.09361;
+                                mapPosition.MiddleDistance = currentPosition.HaversineDistanceMeters(mapPosition.GreenMiddle) * 1.09361;
+                                mapPosition.BackDistance = currentPosition.HaversineDistanceMeters(mapPosition.GreenBack) * 1.09361;
                             }
                             else
                             {
-                                mapPosition.FrontDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(mapPosition.GreenFront));
-                                mapPosition.MiddleDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(mapPosition.GreenMiddle));
-                                mapPosition.BackDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(mapPosition.GreenBack));
+                                mapPosition.FrontDistance = currentPosition.HaversineDistanceMeters(mapPosition.GreenFront);
+                                mapPosition.MiddleDistance = currentPosition.HaversineDistanceMeters(mapPosition.GreenMiddle);
+                                mapPosition.BackDistance = currentPosition.HaversineDistanceMeters(mapPosition.GreenBack);
                             }
 
                             //check for hole transittion
@@ -707,24 +707,24 @@ namespace ZaldeTra.Forms
                         {
                             if (item.ReachPostion != null)
                             {
-                                item.ReachDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(item.ReachPostion) * 1.09361);
+                                item.ReachDistance = currentPosition.HaversineDistanceMeters(item.ReachPostion) * 1.09361;
                             }
 
                             if (item.CarryPostion != null)
                             {
-                                item.CarryDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(item.CarryPostion) * 1.09361);
+                                item.CarryDistance = currentPosition.HaversineDistanceMeters(item.CarryPostion) * 1.09361;
                             }
                         }
                         else
                         {
                             if (item.ReachPostion != null)
                             {
-                                item.ReachDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(item.ReachPostion));
+                                item.ReachDistance = currentPosition.HaversineDistanceMeters(item.ReachPostion);
                             }
 
                             if (item.CarryPostion != null)
                             {
-                                item.CarryDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(item.CarryPostion));
+                                item.CarryDistance = currentPosition.HaversineDistanceMeters(item.CarryPostion);
                             }
                         }
                     }
