@@ -171,8 +171,8 @@ namespace ZaldeTra.Forms
                         // set the initial zoom based on the size of the device and
                         // degree to which we want to fill it
 
-                        float zoomAmtVert = (float)screenInfo.Width / (float)gpsHole.HoleImage.Width;
-                        float zoomAmtHoriz = (float)screenInfo.Height / (float)gpsHole.HoleImage.Height;
+                        float zoomAmtVert = (float)screenInfo.Width / gpsHole.HoleImage.Width;
+                        float zoomAmtHoriz = (float)screenInfo.Height / gpsHole.HoleImage.Height;
 
                         // The smaller of the two ratios is picked so the whole image fits on
                         // screen. Example: a 1080x1920 screen with a 600x1600 image gives 1.8 and
@@ -212,7 +212,7 @@ namespace ZaldeTra.Forms
                     // Overlay sizes are designed for a 1080-pixel-wide screen and scaled from
                     // there. A 720-wide screen gives 0.667, so the 280x520 panel becomes about
                     // 187x347.
-                    float uiScale = (float)screenInfo.Width / (float)1080;
+                    float uiScale = (float)screenInfo.Width / 1080;
                     using SkiaSharp.SKPaint paint2 = new SkiaSharp.SKPaint
                     {
                         Style = SkiaSharp.SKPaintStyle.Fill,

@@ -347,16 +347,16 @@ namespace ZaldeTra.Forms
                         case GestureStatus.Started:
                             // At pinch start, the position is stored as a fraction of the unscaled
                             // image size, so it can be re-applied at any scale.
-                            mapPosition.xPosPct = (float)((mapPosition.xPos / mapPosition.Scale) / courseHole.HoleImage.Width);
-                            mapPosition.yPosPct = (float)((mapPosition.yPos / mapPosition.Scale) / courseHole.HoleImage.Height);
+                            mapPosition.xPosPct = (mapPosition.xPos / mapPosition.Scale) / courseHole.HoleImage.Width;
+                            mapPosition.yPosPct = (mapPosition.yPos / mapPosition.Scale) / courseHole.HoleImage.Height;
                             break;
                         case GestureStatus.Running:
                             // Scale is updated on every Running event, so successive e.Scale
                             // factors multiply. For example, a fraction of 0.25 on an 800 px wide
                             // image at newScale 2 gives xPos 400.
                             float newScale = mapPosition.Scale * (float)e.Scale;
-                            float xPos = (float)(mapPosition.xPosPct * courseHole.HoleImage.Width * newScale);
-                            float yPos = (float)(mapPosition.yPosPct * courseHole.HoleImage.Height * newScale);
+                            float xPos = mapPosition.xPosPct * courseHole.HoleImage.Width * newScale;
+                            float yPos = mapPosition.yPosPct * courseHole.HoleImage.Height * newScale;
                             
                             UpdateImageProperties(xPos, yPos, newScale);
                             break;
