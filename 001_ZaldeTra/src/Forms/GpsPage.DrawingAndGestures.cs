@@ -322,8 +322,7 @@ namespace ZaldeTra.Forms
                 lat = (gpsHole.TeeLatitude + gpsHole.GreenLatitude) / 2,
                 lng = (gpsHole.TeeLongitude + gpsHole.GreenLongitude) / 2
             };
-            PixPoint pixCenter = projection.FromCoordinatesToPixel(holeCenter);
-            return pixCenter;
+            return projection.FromCoordinatesToPixel(holeCenter);
         }
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
