@@ -171,19 +171,19 @@ namespace ZaldeTra.Forms
                         // set the initial zoom based on the size of the device and
                         // degree to which we want to fill it
 
-                        float zoomAmtVert = (float)screenInfo.Width / gpsHole.HoleImage.Width;
-                        float zoomAmtHoriz = (float)screenInfo.Height / gpsHole.HoleImage.Height;
+                        float zoomAmtHoriz = (float)screenInfo.Width / gpsHole.HoleImage.Width;
+                        float zoomAmtVert = (float)screenInfo.Height / gpsHole.HoleImage.Height;
 
                         // The smaller of the two ratios is picked so the whole image fits on
                         // screen. Example: a 1080x1920 screen with a 600x1600 image gives 1.8 and
                         // 1.2, so the scale is 1.2.
-                        if (zoomAmtHoriz < zoomAmtVert)
+                        if (zoomAmtVert < zoomAmtHoriz)
                         {
-                            mapPosition.FullScale = zoomAmtHoriz;
+                            mapPosition.FullScale = zoomAmtVert;
                         }
                         else
                         {
-                            mapPosition.FullScale = zoomAmtVert;
+                            mapPosition.FullScale = zoomAmtHoriz;
                         }
 
                         mapPosition.Scale = (float)mapPosition.FullScale;
@@ -213,14 +213,14 @@ namespace ZaldeTra.Forms
                     // there. A 720-wide screen gives 0.667, so the 280x520 panel becomes about
                     // 187x347.
                     float uiScale = (float)screenInfo.Width / 1080;
-                    using SkiaSharp.SKPaint paint2 = new SkiaSharp.SKPaint
+                    using SkiaSharp.SKPaint panelPaint = new SkiaSharp.SKPaint
                     {
                         Style = SkiaSharp.SKPaintStyle.Fill,
                         IsAntialias = true,
                         Color = SkiaSharp.SKColor.Parse("#44222222")
                     };
 
-                    canvas.DrawRoundRect(10, 10, 280 * uiScale, 520 * uiScale, 20, 20, paint2);
+                    canvas.DrawRoundRect(10, 10, 280 * uiScale, 520 * uiScale, 20, 20, panelPaint);
 
                     DrawOutlinedText(canvas,
                             "GREEN",
@@ -614,13 +614,13 @@ namespace ZaldeTra.Forms
                     }
             }
 
-            using SkiaSharp.SKPaint paint2 = new SkiaSharp.SKPaint
+            using SkiaSharp.SKPaint paint = new SkiaSharp.SKPaint
             {
                 Style = SkiaSharp.SKPaintStyle.Fill,
                 IsAntialias = true,
                 Color = SkiaSharp.SKColor.Parse(color)
             };
-            canvas.DrawCircle(screenInfo.Width / 2, screenInfo.Height / 2, difference, paint2);
+            canvas.DrawCircle(screenInfo.Width / 2, screenInfo.Height / 2, difference, paint);
         }
 
         private void DrawGridlines(SkiaSharp.SKCanvas canvas, SkiaSharp.SKImageInfo info)
@@ -660,14 +660,14 @@ namespace ZaldeTra.Forms
                         // coordinate conversions agree with the image.
                         MapProjection projection = new MapProjection(gpsHole.StencilInfo.Zoom);
                         Double bearing = MapProjection.GetBearing(gpsHole.TeeLatitude, gpsHole.TeeLongitude, gpsHole.GreenLatitude, gpsHole.GreenLongitude);
-                        PixPoint p2 = this.GetHoleCenterPointPixel(projection, gpsHole);
-                        this.DrawHoleCenterline(canvas, gpsHole, projection, bearing, p2);
+                        PixPoint holeCenterPixel = this.GetHoleCenterPointPixel(projection, gpsHole);
+                        this.DrawHoleCenterline(canvas, gpsHole, projection, bearing, holeCenterPixel);
 
                         // Pixel points are rotated by 360 - bearing around the hole centre so that
                         // tee-to-green runs up the image. Subtracting the stencil offset turns the
                         // full projection pixel into an image-relative one. Half the icon size is
                         // also subtracted so the icon is centred on the fix.
-                        PixPoint p = MapProjection.RotatePoint(projection.FromCoordinatesToPixel(new GeoPoint(currentPosition.Latitude, currentPosition.Longitude)), p2, 360 - bearing);
+                        PixPoint p = MapProjection.RotatePoint(projection.FromCoordinatesToPixel(new GeoPoint(currentPosition.Latitude, currentPosition.Longitude)), holeCenterPixel, 360 - bearing);
                         canvas.DrawBitmap(currentPositionIcon, p.X - gpsHole.StencilInfo.XOffset - (currentPositionIcon.Width / 2), p.Y - gpsHole.StencilInfo.YOffset - (currentPositionIcon.Height / 2));
 
                         // Recovers the map position under the screen centre crosshair. The pan
@@ -680,7 +680,7 @@ namespace ZaldeTra.Forms
                         // This rotation uses +bearing, the inverse of the 360 - bearing applied
                         // when drawing. Swapping the two would put the crosshair distance at the
                         // mirrored location.
-                        PixPoint centerRotated = MapProjection.RotatePoint(centerInfo, p2, bearing);
+                        PixPoint centerRotated = MapProjection.RotatePoint(centerInfo, holeCenterPixel, bearing);
                         GeoPoint geoCenter = projection.FromPixelToCoordinates(centerRotated);
                         GpsPosition centerPos = new GpsPosition(geoCenter.lat, geoCenter.lng);
 
@@ -758,7 +758,7 @@ namespace ZaldeTra.Forms
                                 if (holeFeature.ShowMarker == 0 || holeFeature.ShowMarker == 1)
                                 {
                                     float front;
-                                    PixPoint frontPoint = MapProjection.RotatePoint(projection.FromCoordinatesToPixel(new GeoPoint(holeFeature.FrontLatitude, holeFeature.FrontLongitude)), p2, 360 - bearing);
+                                    PixPoint frontPoint = MapProjection.RotatePoint(projection.FromCoordinatesToPixel(new GeoPoint(holeFeature.FrontLatitude, holeFeature.FrontLongitude)), holeCenterPixel, 360 - bearing);
 
                                     if (measurementUnit == "YD")
                                     {
@@ -786,7 +786,7 @@ namespace ZaldeTra.Forms
                                 if (holeFeature.ShowMarker == 0 || holeFeature.ShowMarker == 2)
                                 {
                                     float back;
-                                    PixPoint backPoint = MapProjection.RotatePoint(projection.FromCoordinatesToPixel(new GeoPoint(holeFeature.BackLatitude, holeFeature.BackLongitude)), p2, 360 - bearing);
+                                    PixPoint backPoint = MapProjection.RotatePoint(projection.FromCoordinatesToPixel(new GeoPoint(holeFeature.BackLatitude, holeFeature.BackLongitude)), holeCenterPixel, 360 - bearing);
                                     if (measurementUnit == "YD")
                                     {
                                         back = Convert.ToSingle(currentPosition.HaversineDistanceMeters(new GpsPosition(holeFeature.BackLatitude, holeFeature.BackLongitude)) * 1.09361);

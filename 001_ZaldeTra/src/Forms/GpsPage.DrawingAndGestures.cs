@@ -84,14 +84,14 @@ namespace ZaldeTra.Forms
                 // GreenDepth is used directly as the circle radius in pixels.
                 canvas.DrawCircle(greenPixel.X - gpsHole.StencilInfo.XOffset, greenPixel.Y - gpsHole.StencilInfo.YOffset, Convert.ToSingle(gpsHole.GreenDepth), paint);
 
-                double bearingTeeToGreen = MapProjection.GetBearing(gpsHole.TeeLatitude, gpsHole.TeeLongitude, gpsHole.HoleLatitude, gpsHole.HoleLongitude);
+                double bearingTeeToHole = MapProjection.GetBearing(gpsHole.TeeLatitude, gpsHole.TeeLongitude, gpsHole.HoleLatitude, gpsHole.HoleLongitude);
                 canvas.Save();
                 canvas.Translate(teePixel.X - gpsHole.StencilInfo.XOffset, teePixel.Y - gpsHole.StencilInfo.YOffset);
                 // The two rotations add up to the tee-to-hole bearing minus the map bearing. For
                 // example, a map bearing of 40 and a tee-to-hole bearing of 55 turn the tee box by
                 // 15 degrees relative to the screen.
                 canvas.RotateDegrees(Convert.ToSingle(360 - bearing));
-                canvas.RotateDegrees(Convert.ToSingle(bearingTeeToGreen));
+                canvas.RotateDegrees(Convert.ToSingle(bearingTeeToHole));
 
                 // This is a 20 by 30 box centred on the tee point, because Translate moved the
                 // origin to the tee.
@@ -167,11 +167,11 @@ namespace ZaldeTra.Forms
             // The tee box takes this colour; the paint stays in Fill style from the green.
             paint.Color = SKColor.Parse("#7BA728");
 
-            double bearingTeeToGreen = MapProjection.GetBearing(gpsHole.TeeLatitude, gpsHole.TeeLongitude, gpsHole.HoleLatitude, gpsHole.HoleLongitude);
+            double bearingTeeToHole = MapProjection.GetBearing(gpsHole.TeeLatitude, gpsHole.TeeLongitude, gpsHole.HoleLatitude, gpsHole.HoleLongitude);
             canvas.Save();
             canvas.Translate(teePixel.X - gpsHole.StencilInfo.XOffset, teePixel.Y - gpsHole.StencilInfo.YOffset);
             canvas.RotateDegrees(Convert.ToSingle(360 - bearing));
-            canvas.RotateDegrees(Convert.ToSingle(bearingTeeToGreen));
+            canvas.RotateDegrees(Convert.ToSingle(bearingTeeToHole));
             canvas.DrawRect(-10, -15, 20, 30, paint);
             canvas.Restore();
         }
