@@ -86,20 +86,20 @@ namespace ZaldeTra.Forms
                     closestHoleNumber = courseDetail.Holes[0].HoleNumber;
                     closestDistance = currentPosition.HaversineDistanceMeters(new GpsPosition(courseDetail.Holes[0].HoleLatitude, courseDetail.Holes[0].HoleLongitude));
 
-                    foreach (CourseMapHole holeDetailItem in courseDetail.Holes)
+                    foreach (CourseMapHole courseHole in courseDetail.Holes)
                     {
                         List<GpsPosition> line = new List<GpsPosition>();
-                        line.Add(new GpsPosition(holeDetailItem.TeeLatitude, holeDetailItem.TeeLongitude));
-                        line.Add(new GpsPosition(holeDetailItem.HoleLatitude, holeDetailItem.HoleLongitude));
+                        line.Add(new GpsPosition(courseHole.TeeLatitude, courseHole.TeeLongitude));
+                        line.Add(new GpsPosition(courseHole.HoleLatitude, courseHole.HoleLongitude));
 
                         // An extra point counts only when both its latitude and longitude are
                         // non-zero. A 0 in either is treated as no extra point.
-                        if (holeDetailItem.ExtraLatitude != 0 && holeDetailItem.ExtraLongitude != 0)
+                        if (courseHole.ExtraLatitude != 0 && courseHole.ExtraLongitude != 0)
                         {
-                            line.Add(new GpsPosition(holeDetailItem.ExtraLatitude, holeDetailItem.ExtraLongitude));
+                            line.Add(new GpsPosition(courseHole.ExtraLatitude, courseHole.ExtraLongitude));
                         }
 
-                        line.Add(new GpsPosition(holeDetailItem.GreenLatitude, holeDetailItem.GreenLongitude));
+                        line.Add(new GpsPosition(courseHole.GreenLatitude, courseHole.GreenLongitude));
 
                         GpsPosition p = GpsPosition.GetClosestPointOnLines(currentPosition, line);
                         // A null closest point leaves that hole out of the comparison.
@@ -108,7 +108,7 @@ namespace ZaldeTra.Forms
                             Double dist = currentPosition.HaversineDistanceMeters(p);
                             if (dist < closestDistance)
                             {
-                                closestHoleNumber = holeDetailItem.HoleNumber;
+                                closestHoleNumber = courseHole.HoleNumber;
                                 closestDistance = dist;
                             }
                         }
@@ -151,7 +151,7 @@ namespace ZaldeTra.Forms
 
             if (courseDetail != null && currentHole != null)
             {
-                CourseMapHole gpsHole = courseDetail.Holes.FirstOrDefault(HoleDetailItem => HoleDetailItem.HoleNumber == currentHole.HoleNumber);
+                CourseMapHole gpsHole = courseDetail.Holes.FirstOrDefault(h => h.HoleNumber == currentHole.HoleNumber);
                 if (gpsHole != null)
                 {
                     // Returning before screenInfo is set and FullScale is initialised leaves only

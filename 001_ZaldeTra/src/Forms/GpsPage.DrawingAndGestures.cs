@@ -334,10 +334,10 @@ namespace ZaldeTra.Forms
 
         private void PinchGestureRecognizer_PinchUpdated(object sender, PinchGestureUpdatedEventArgs e)
         {
-            HoleSequenceItem gpsHole = GetSelectedHole();
-            if (courseDetail != null && gpsHole != null )
+            HoleSequenceItem selectedHole = GetSelectedHole();
+            if (courseDetail != null && selectedHole != null )
             {
-                CourseMapHole courseHole = courseDetail.Holes.FirstOrDefault(HoleDetailItem => HoleDetailItem.HoleNumber == gpsHole.HoleNumber);
+                CourseMapHole courseHole = courseDetail.Holes.FirstOrDefault(h => h.HoleNumber == selectedHole.HoleNumber);
 
                 if (courseHole != null)
                 {

@@ -505,7 +505,7 @@ namespace ZaldeTra.Forms
                 if (Hole != null && courseDetail != null)
                 {
                     //get current gpshole information
-                    CourseMapHole gpsHole = courseDetail.Holes.FirstOrDefault(HoleDetailItem => HoleDetailItem.HoleNumber == Hole.HoleNumber);
+                    CourseMapHole gpsHole = courseDetail.Holes.FirstOrDefault(h => h.HoleNumber == Hole.HoleNumber);
                     if (gpsHole != null)
                     {
                         //calculate distance marks from current position
@@ -673,18 +673,18 @@ namespace ZaldeTra.Forms
                     gridDistanceCanvas.InvalidateSurface();
                 }
 
-                HoleDetailItem holes = courseDetail.HoleDetails.FirstOrDefault(h => h.HoleNumber == Hole.HoleNumber);
-                if (holes != null)
+                HoleDetailItem holeDetail = courseDetail.HoleDetails.FirstOrDefault(h => h.HoleNumber == Hole.HoleNumber);
+                if (holeDetail != null)
                 {
-                    if (holes.MensPar != null)
+                    if (holeDetail.MensPar != null)
                     {
-                        if (holes.MensHandicap != null && holes.MensHandicap > 0)
+                        if (holeDetail.MensHandicap != null && holeDetail.MensHandicap > 0)
                         {
-                            btnParInfo.Text = string.Format("{0} {1}/{2}", Language.par, holes.MensPar, holes.MensHandicap);
+                            btnParInfo.Text = string.Format("{0} {1}/{2}", Language.par, holeDetail.MensPar, holeDetail.MensHandicap);
                         }
                         else
                         {
-                            btnParInfo.Text = string.Format("{0} {1}", Language.par, holes.MensPar);
+                            btnParInfo.Text = string.Format("{0} {1}", Language.par, holeDetail.MensPar);
                         }
                     }
                 }
@@ -816,25 +816,25 @@ namespace ZaldeTra.Forms
             if (currentScore != null)
             {
                 // The seed comes from a new GUID, so each run produces different data.
-                Random seed = new Random(Guid.NewGuid().GetHashCode());
-                ScoreInformation scorinfo = JsonConvert.DeserializeObject<ScoreInformation>(currentScore.ScoreInfo);
-                foreach (ScoreListItem item in scorinfo.Scores)
+                Random random = new Random(Guid.NewGuid().GetHashCode());
+                ScoreInformation scoreInfo = JsonConvert.DeserializeObject<ScoreInformation>(currentScore.ScoreInfo);
+                foreach (ScoreListItem item in scoreInfo.Scores)
                 {
                     //last item is a total
-                    if (scorinfo.Scores.Last() != item)
+                    if (scoreInfo.Scores.Last() != item)
                     {
                         // A missing par defaults to 4.
                         item.Par = item.Par ?? 4;
                         // Random.Next has an exclusive upper bound, so par 4 gives scores 3 to 7.
-                        item.Score = seed.Next(item.Par.Value - 1, item.Par.Value + 4);
+                        item.Score = random.Next(item.Par.Value - 1, item.Par.Value + 4);
                         if (item.Par > 3)
                         {
                             // Fairway values 0 to 3 are set only on holes with par above 3.
-                            item.Fairway = seed.Next(0, 4);
+                            item.Fairway = random.Next(0, 4);
                         }
 
                         // Green is 0 or 1.
-                        item.Green = seed.Next(0, 2);
+                        item.Green = random.Next(0, 2);
                         item.Entered = true;
                     }
                     else
@@ -845,7 +845,7 @@ namespace ZaldeTra.Forms
 
                 using (var conn = new SQLiteConnection(App.DB_PATH, true))
                 {
-                    currentScore.ScoreInfo = JsonConvert.SerializeObject(scorinfo);
+                    currentScore.ScoreInfo = JsonConvert.SerializeObject(scoreInfo);
                     conn.InsertOrReplace(currentScore);
                 }
             }

@@ -457,9 +457,9 @@ namespace ZaldeTra.Forms
 				else
 				{
 					// we need to get the previous one
-					int currentPosition = holeSequence.IndexOf(selectedHole);
+					int selectedIndex = holeSequence.IndexOf(selectedHole);
 
-					UpdateHoleNumber(holeSequence.ElementAt(currentPosition - 1).HoleOrder);
+					UpdateHoleNumber(holeSequence.ElementAt(selectedIndex - 1).HoleOrder);
 				}
 			}
 		}
@@ -577,9 +577,9 @@ namespace ZaldeTra.Forms
 					else
 					{
 						// we need to get the "next" one
-						int currentPosition = holeSequence.IndexOf(selectedHole);
+						int selectedIndex = holeSequence.IndexOf(selectedHole);
 
-						UpdateHoleNumber(holeSequence.ElementAt(currentPosition + 1).HoleOrder);
+						UpdateHoleNumber(holeSequence.ElementAt(selectedIndex + 1).HoleOrder);
 					}
 				}
 			}
@@ -636,27 +636,27 @@ namespace ZaldeTra.Forms
 					// NOTE: we cannot retrieve this based off of HoleOrder, as the HoleNumber in the courseDetail is the actual hole number
 					//       and not the HoleOrder that we want to search for..
 
-					CourseMapHole HoleDetailItem = courseDetail.Holes.FirstOrDefault(HoleDetailItem => HoleDetailItem.HoleNumber == selectedHole.HoleNumber);
+					CourseMapHole courseHole = courseDetail.Holes.FirstOrDefault(h => h.HoleNumber == selectedHole.HoleNumber);
 
 
-					if (HoleDetailItem != null)
+					if (courseHole != null)
 					{
 						// update par
-						btnParInfo.Text = String.Format("{0} {1}*", Language.par, HoleDetailItem.Par.ToString());
+						btnParInfo.Text = String.Format("{0} {1}*", Language.par, courseHole.Par.ToString());
 
 						// Middle of the green comes from the course's green coordinates; front and
 						// back are then projected from it along the line of play.
-						mapPosition.GreenMiddle = new GpsPosition(HoleDetailItem.GreenLatitude, HoleDetailItem.GreenLongitude);
+						mapPosition.GreenMiddle = new GpsPosition(courseHole.GreenLatitude, courseHole.GreenLongitude);
 
 						// Bearing is measured from the hole position (or the extra coordinate
 						// below) toward the green middle, so the front point lands on the side
 						// facing the player's approach.
-						GpsPosition holePosition = new GpsPosition(HoleDetailItem.HoleLatitude, HoleDetailItem.HoleLongitude);
+						GpsPosition holePosition = new GpsPosition(courseHole.HoleLatitude, courseHole.HoleLongitude);
 
 						// check to see if there are extra hole GPS ccordinate
-						if (HoleDetailItem.ExtraLatitude != 0 && HoleDetailItem.ExtraLongitude != 0)
+						if (courseHole.ExtraLatitude != 0 && courseHole.ExtraLongitude != 0)
 						{
-							holePosition = new GpsPosition(HoleDetailItem.ExtraLatitude, HoleDetailItem.ExtraLongitude);
+							holePosition = new GpsPosition(courseHole.ExtraLatitude, courseHole.ExtraLongitude);
 						}
 
 						// calculate bearing from hole
@@ -666,7 +666,7 @@ namespace ZaldeTra.Forms
 						// GreenDepth is halved and scaled by .001 to get kilometres, the unit
 						// GetDestinationPoint is given here. Example: a depth of 30 gives 15 *
 						// .001 = 0.015 km from the middle to each edge.
-						double halfGreenDepth = HoleDetailItem.GreenDepth / 2 * .001;    // convert to km ( * .001)
+						double halfGreenDepth = courseHole.GreenDepth / 2 * .001;    // convert to km ( * .001)
 
 						// A negative distance steps back toward the hole position, which gives the
 						// front edge; the positive distance on the next line gives the back edge.
@@ -677,7 +677,7 @@ namespace ZaldeTra.Forms
 						// the list view model reads all three.
 						SetListViewModel();
 						SetEquipmentViewModel();
-						SetMapViewImage(HoleDetailItem);
+						SetMapViewImage(courseHole);
 
 					}
 
