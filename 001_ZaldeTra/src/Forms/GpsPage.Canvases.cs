@@ -86,20 +86,20 @@ namespace ZaldeTra.Forms
                     closestHoleNumber = courseDetail.Holes[0].HoleNumber;
                     closestDistance = currentPosition.HaversineDistanceMeters(new GpsPosition(courseDetail.Holes[0].HoleLatitude, courseDetail.Holes[0].HoleLongitude));
 
-                    foreach (CourseMapHole holeDetailItem in courseDetail.Holes)
+                    foreach (CourseMapHole courseHole in courseDetail.Holes)
                     {
                         List<GpsPosition> line = new List<GpsPosition>();
-                        line.Add(new GpsPosition(holeDetailItem.TeeLatitude, holeDetailItem.TeeLongitude));
-                        line.Add(new GpsPosition(holeDetailItem.HoleLatitude, holeDetailItem.HoleLongitude));
+                        line.Add(new GpsPosition(courseHole.TeeLatitude, courseHole.TeeLongitude));
+                        line.Add(new GpsPosition(courseHole.HoleLatitude, courseHole.HoleLongitude));
 
                         // An extra point counts only when both its latitude and longitude are
                         // non-zero. A 0 in either is treated as no extra point.
-                        if (holeDetailItem.ExtraLatitude != 0 && holeDetailItem.ExtraLongitude != 0)
+                        if (courseHole.ExtraLatitude != 0 && courseHole.ExtraLongitude != 0)
                         {
-                            line.Add(new GpsPosition(holeDetailItem.ExtraLatitude, holeDetailItem.ExtraLongitude));
+                            line.Add(new GpsPosition(courseHole.ExtraLatitude, courseHole.ExtraLongitude));
                         }
 
-                        line.Add(new GpsPosition(holeDetailItem.GreenLatitude, holeDetailItem.GreenLongitude));
+                        line.Add(new GpsPosition(courseHole.GreenLatitude, courseHole.GreenLongitude));
 
                         GpsPosition p = GpsPosition.GetClosestPointOnLines(currentPosition, line);
                         // A null closest point leaves that hole out of the comparison.
@@ -108,7 +108,7 @@ namespace ZaldeTra.Forms
                             Double dist = currentPosition.HaversineDistanceMeters(p);
                             if (dist < closestDistance)
                             {
-                                closestHoleNumber = holeDetailItem.HoleNumber;
+                                closestHoleNumber = courseHole.HoleNumber;
                                 closestDistance = dist;
                             }
                         }
@@ -151,7 +151,7 @@ namespace ZaldeTra.Forms
 
             if (courseDetail != null && currentHole != null)
             {
-                CourseMapHole gpsHole = courseDetail.Holes.FirstOrDefault(HoleDetailItem => HoleDetailItem.HoleNumber == currentHole.HoleNumber);
+                CourseMapHole gpsHole = courseDetail.Holes.FirstOrDefault(h => h.HoleNumber == currentHole.HoleNumber);
                 if (gpsHole != null)
                 {
                     // Returning before screenInfo is set and FullScale is initialised leaves only
@@ -171,19 +171,19 @@ namespace ZaldeTra.Forms
                         // set the initial zoom based on the size of the device and
                         // degree to which we want to fill it
 
-                        float zoomAmtVert = (float)screenInfo.Width / (float)gpsHole.HoleImage.Width;
-                        float zoomAmtHoriz = (float)screenInfo.Height / (float)gpsHole.HoleImage.Height;
+                        float zoomAmtHoriz = (float)screenInfo.Width / gpsHole.HoleImage.Width;
+                        float zoomAmtVert = (float)screenInfo.Height / gpsHole.HoleImage.Height;
 
                         // The smaller of the two ratios is picked so the whole image fits on
                         // screen. Example: a 1080x1920 screen with a 600x1600 image gives 1.8 and
                         // 1.2, so the scale is 1.2.
-                        if (zoomAmtHoriz < zoomAmtVert)
+                        if (zoomAmtVert < zoomAmtHoriz)
                         {
-                            mapPosition.FullScale = zoomAmtHoriz;
+                            mapPosition.FullScale = zoomAmtVert;
                         }
                         else
                         {
-                            mapPosition.FullScale = zoomAmtVert;
+                            mapPosition.FullScale = zoomAmtHoriz;
                         }
 
                         mapPosition.Scale = (float)mapPosition.FullScale;
@@ -212,15 +212,15 @@ namespace ZaldeTra.Forms
                     // Overlay sizes are designed for a 1080-pixel-wide screen and scaled from
                     // there. A 720-wide screen gives 0.667, so the 280x520 panel becomes about
                     // 187x347.
-                    float uiScale = (float)screenInfo.Width / (float)1080;
-                    using SkiaSharp.SKPaint paint2 = new SkiaSharp.SKPaint
+                    float uiScale = (float)screenInfo.Width / 1080;
+                    using SkiaSharp.SKPaint panelPaint = new SkiaSharp.SKPaint
                     {
                         Style = SkiaSharp.SKPaintStyle.Fill,
                         IsAntialias = true,
                         Color = SkiaSharp.SKColor.Parse("#44222222")
                     };
 
-                    canvas.DrawRoundRect(10, 10, 280 * uiScale, 520 * uiScale, 20, 20, paint2);
+                    canvas.DrawRoundRect(10, 10, 280 * uiScale, 520 * uiScale, 20, 20, panelPaint);
 
                     DrawOutlinedText(canvas,
                             "GREEN",
@@ -473,13 +473,13 @@ namespace ZaldeTra.Forms
                                 {
                                     // 1.09361 converts metres to yards. Example: 100 m gives about
                                     // 109 yd.
-                                    front = Convert.ToDouble(currentPosition.HaversineDistanceMeters(new GpsPosition(feature.FrontLatitude, feature.FrontLongitude)) * 1.09361);
-                                    back = Convert.ToDouble(currentPosition.HaversineDistanceMeters(new GpsPosition(feature.BackLatitude, feature.BackLongitude)) * 1.09361);
+                                    front = currentPosition.HaversineDistanceMeters(new GpsPosition(feature.FrontLatitude, feature.FrontLongitude)) * 1.09361;
+                                    back = currentPosition.HaversineDistanceMeters(new GpsPosition(feature.BackLatitude, feature.BackLongitude)) * 1.09361;
                                 }
                                 else
                                 {
-                                    front = Convert.ToDouble(currentPosition.HaversineDistanceMeters(new GpsPosition(feature.FrontLatitude, feature.FrontLongitude)));
-                                    back = Convert.ToDouble(currentPosition.HaversineDistanceMeters(new GpsPosition(feature.BackLatitude, feature.BackLongitude)));
+                                    front = currentPosition.HaversineDistanceMeters(new GpsPosition(feature.FrontLatitude, feature.FrontLongitude));
+                                    back = currentPosition.HaversineDistanceMeters(new GpsPosition(feature.BackLatitude, feature.BackLongitude));
                                 }
 
                                 string F_Value = "--";
@@ -614,13 +614,13 @@ namespace ZaldeTra.Forms
                     }
             }
 
-            using SkiaSharp.SKPaint paint2 = new SkiaSharp.SKPaint
+            using SkiaSharp.SKPaint paint = new SkiaSharp.SKPaint
             {
                 Style = SkiaSharp.SKPaintStyle.Fill,
                 IsAntialias = true,
                 Color = SkiaSharp.SKColor.Parse(color)
             };
-            canvas.DrawCircle(screenInfo.Width / 2, screenInfo.Height / 2, difference, paint2);
+            canvas.DrawCircle(screenInfo.Width / 2, screenInfo.Height / 2, difference, paint);
         }
 
         private void DrawGridlines(SkiaSharp.SKCanvas canvas, SkiaSharp.SKImageInfo info)
@@ -660,14 +660,14 @@ namespace ZaldeTra.Forms
                         // coordinate conversions agree with the image.
                         MapProjection projection = new MapProjection(gpsHole.StencilInfo.Zoom);
                         Double bearing = MapProjection.GetBearing(gpsHole.TeeLatitude, gpsHole.TeeLongitude, gpsHole.GreenLatitude, gpsHole.GreenLongitude);
-                        PixPoint p2 = this.GetHoleCenterPointPixel(projection, gpsHole);
-                        this.DrawHoleCenterline(canvas, gpsHole, projection, bearing, p2);
+                        PixPoint holeCenterPixel = this.GetHoleCenterPointPixel(projection, gpsHole);
+                        this.DrawHoleCenterline(canvas, gpsHole, projection, bearing, holeCenterPixel);
 
                         // Pixel points are rotated by 360 - bearing around the hole centre so that
                         // tee-to-green runs up the image. Subtracting the stencil offset turns the
                         // full projection pixel into an image-relative one. Half the icon size is
                         // also subtracted so the icon is centred on the fix.
-                        PixPoint p = MapProjection.RotatePoint(projection.FromCoordinatesToPixel(new GeoPoint(currentPosition.Latitude, currentPosition.Longitude)), p2, 360 - bearing);
+                        PixPoint p = MapProjection.RotatePoint(projection.FromCoordinatesToPixel(new GeoPoint(currentPosition.Latitude, currentPosition.Longitude)), holeCenterPixel, 360 - bearing);
                         canvas.DrawBitmap(currentPositionIcon, p.X - gpsHole.StencilInfo.XOffset - (currentPositionIcon.Width / 2), p.Y - gpsHole.StencilInfo.YOffset - (currentPositionIcon.Height / 2));
 
                         // Recovers the map position under the screen centre crosshair. The pan
@@ -680,20 +680,20 @@ namespace ZaldeTra.Forms
                         // This rotation uses +bearing, the inverse of the 360 - bearing applied
                         // when drawing. Swapping the two would put the crosshair distance at the
                         // mirrored location.
-                        PixPoint centerRotated = MapProjection.RotatePoint(centerInfo, p2, bearing);
+                        PixPoint centerRotated = MapProjection.RotatePoint(centerInfo, holeCenterPixel, bearing);
                         GeoPoint geoCenter = projection.FromPixelToCoordinates(centerRotated);
                         GpsPosition centerPos = new GpsPosition(geoCenter.lat, geoCenter.lng);
 
                         GpsPosition greenPos = new GpsPosition(gpsHole.GreenLatitude, gpsHole.GreenLongitude);
                         if (measurementUnit == "YD")
                         {
-                            mapPosition.CenterToGreen = Convert.ToDouble(centerPos.HaversineDistanceMeters(greenPos) * 1.09361);
-                            mapPosition.CenterToCurrent = Convert.ToDouble(centerPos.HaversineDistanceMeters(currentPosition) * 1.09361);
+                            mapPosition.CenterToGreen = centerPos.HaversineDistanceMeters(greenPos) * 1.09361;
+                            mapPosition.CenterToCurrent = centerPos.HaversineDistanceMeters(currentPosition) * 1.09361;
                         }
                         else
                         {
-                            mapPosition.CenterToGreen = Convert.ToDouble(centerPos.HaversineDistanceMeters(greenPos));
-                            mapPosition.CenterToCurrent = Convert.ToDouble(centerPos.HaversineDistanceMeters(currentPosition));
+                            mapPosition.CenterToGreen = centerPos.HaversineDistanceMeters(greenPos);
+                            mapPosition.CenterToCurrent = centerPos.HaversineDistanceMeters(currentPosition);
                         }
 
                         // Label size shrinks as the zoom grows, because the labels are drawn after
@@ -758,7 +758,7 @@ namespace ZaldeTra.Forms
                                 if (holeFeature.ShowMarker == 0 || holeFeature.ShowMarker == 1)
                                 {
                                     float front;
-                                    PixPoint frontPoint = MapProjection.RotatePoint(projection.FromCoordinatesToPixel(new GeoPoint(holeFeature.FrontLatitude, holeFeature.FrontLongitude)), p2, 360 - bearing);
+                                    PixPoint frontPoint = MapProjection.RotatePoint(projection.FromCoordinatesToPixel(new GeoPoint(holeFeature.FrontLatitude, holeFeature.FrontLongitude)), holeCenterPixel, 360 - bearing);
 
                                     if (measurementUnit == "YD")
                                     {
@@ -786,7 +786,7 @@ namespace ZaldeTra.Forms
                                 if (holeFeature.ShowMarker == 0 || holeFeature.ShowMarker == 2)
                                 {
                                     float back;
-                                    PixPoint backPoint = MapProjection.RotatePoint(projection.FromCoordinatesToPixel(new GeoPoint(holeFeature.BackLatitude, holeFeature.BackLongitude)), p2, 360 - bearing);
+                                    PixPoint backPoint = MapProjection.RotatePoint(projection.FromCoordinatesToPixel(new GeoPoint(holeFeature.BackLatitude, holeFeature.BackLongitude)), holeCenterPixel, 360 - bearing);
                                     if (measurementUnit == "YD")
                                     {
                                         back = Convert.ToSingle(currentPosition.HaversineDistanceMeters(new GpsPosition(holeFeature.BackLatitude, holeFeature.BackLongitude)) * 1.09361);

@@ -84,14 +84,14 @@ namespace ZaldeTra.Forms
                 // GreenDepth is used directly as the circle radius in pixels.
                 canvas.DrawCircle(greenPixel.X - gpsHole.StencilInfo.XOffset, greenPixel.Y - gpsHole.StencilInfo.YOffset, Convert.ToSingle(gpsHole.GreenDepth), paint);
 
-                double bearingTeeToGreen = MapProjection.GetBearing(gpsHole.TeeLatitude, gpsHole.TeeLongitude, gpsHole.HoleLatitude, gpsHole.HoleLongitude);
+                double bearingTeeToHole = MapProjection.GetBearing(gpsHole.TeeLatitude, gpsHole.TeeLongitude, gpsHole.HoleLatitude, gpsHole.HoleLongitude);
                 canvas.Save();
                 canvas.Translate(teePixel.X - gpsHole.StencilInfo.XOffset, teePixel.Y - gpsHole.StencilInfo.YOffset);
                 // The two rotations add up to the tee-to-hole bearing minus the map bearing. For
                 // example, a map bearing of 40 and a tee-to-hole bearing of 55 turn the tee box by
                 // 15 degrees relative to the screen.
                 canvas.RotateDegrees(Convert.ToSingle(360 - bearing));
-                canvas.RotateDegrees(Convert.ToSingle(bearingTeeToGreen));
+                canvas.RotateDegrees(Convert.ToSingle(bearingTeeToHole));
 
                 // This is a 20 by 30 box centred on the tee point, because Translate moved the
                 // origin to the tee.
@@ -167,11 +167,11 @@ namespace ZaldeTra.Forms
             // The tee box takes this colour; the paint stays in Fill style from the green.
             paint.Color = SKColor.Parse("#7BA728");
 
-            double bearingTeeToGreen = MapProjection.GetBearing(gpsHole.TeeLatitude, gpsHole.TeeLongitude, gpsHole.HoleLatitude, gpsHole.HoleLongitude);
+            double bearingTeeToHole = MapProjection.GetBearing(gpsHole.TeeLatitude, gpsHole.TeeLongitude, gpsHole.HoleLatitude, gpsHole.HoleLongitude);
             canvas.Save();
             canvas.Translate(teePixel.X - gpsHole.StencilInfo.XOffset, teePixel.Y - gpsHole.StencilInfo.YOffset);
             canvas.RotateDegrees(Convert.ToSingle(360 - bearing));
-            canvas.RotateDegrees(Convert.ToSingle(bearingTeeToGreen));
+            canvas.RotateDegrees(Convert.ToSingle(bearingTeeToHole));
             canvas.DrawRect(-10, -15, 20, 30, paint);
             canvas.Restore();
         }
@@ -322,8 +322,7 @@ namespace ZaldeTra.Forms
                 lat = (gpsHole.TeeLatitude + gpsHole.GreenLatitude) / 2,
                 lng = (gpsHole.TeeLongitude + gpsHole.GreenLongitude) / 2
             };
-            PixPoint pixCenter = projection.FromCoordinatesToPixel(holeCenter);
-            return pixCenter;
+            return projection.FromCoordinatesToPixel(holeCenter);
         }
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
@@ -335,10 +334,10 @@ namespace ZaldeTra.Forms
 
         private void PinchGestureRecognizer_PinchUpdated(object sender, PinchGestureUpdatedEventArgs e)
         {
-            HoleSequenceItem gpsHole = GetSelectedHole();
-            if (courseDetail != null && gpsHole != null )
+            HoleSequenceItem selectedHole = GetSelectedHole();
+            if (courseDetail != null && selectedHole != null )
             {
-                CourseMapHole courseHole = courseDetail.Holes.FirstOrDefault(HoleDetailItem => HoleDetailItem.HoleNumber == gpsHole.HoleNumber);
+                CourseMapHole courseHole = courseDetail.Holes.FirstOrDefault(h => h.HoleNumber == selectedHole.HoleNumber);
 
                 if (courseHole != null)
                 {
@@ -347,16 +346,16 @@ namespace ZaldeTra.Forms
                         case GestureStatus.Started:
                             // At pinch start, the position is stored as a fraction of the unscaled
                             // image size, so it can be re-applied at any scale.
-                            mapPosition.xPosPct = (float)((mapPosition.xPos / mapPosition.Scale) / courseHole.HoleImage.Width);
-                            mapPosition.yPosPct = (float)((mapPosition.yPos / mapPosition.Scale) / courseHole.HoleImage.Height);
+                            mapPosition.xPosPct = (mapPosition.xPos / mapPosition.Scale) / courseHole.HoleImage.Width;
+                            mapPosition.yPosPct = (mapPosition.yPos / mapPosition.Scale) / courseHole.HoleImage.Height;
                             break;
                         case GestureStatus.Running:
                             // Scale is updated on every Running event, so successive e.Scale
                             // factors multiply. For example, a fraction of 0.25 on an 800 px wide
                             // image at newScale 2 gives xPos 400.
                             float newScale = mapPosition.Scale * (float)e.Scale;
-                            float xPos = (float)(mapPosition.xPosPct * courseHole.HoleImage.Width * newScale);
-                            float yPos = (float)(mapPosition.yPosPct * courseHole.HoleImage.Height * newScale);
+                            float xPos = mapPosition.xPosPct * courseHole.HoleImage.Width * newScale;
+                            float yPos = mapPosition.yPosPct * courseHole.HoleImage.Height * newScale;
                             
                             UpdateImageProperties(xPos, yPos, newScale);
                             break;

@@ -317,11 +317,11 @@ namespace ZaldeTra.Forms
                 {
                     // Converts metres to yards, e.g. 50 m gives 54.7 yd. The result is 0 when no
                     // start has been marked.
-                    return Convert.ToDouble(currentPosition.HaversineDistanceMeters(markedPositionStart) * 1.09361);
+                    return currentPosition.HaversineDistanceMeters(markedPositionStart) * 1.09361;
                 }
                 else
                 {
-                    return Convert.ToDouble(currentPosition.HaversineDistanceMeters(markedPositionStart));
+                    return currentPosition.HaversineDistanceMeters(markedPositionStart);
                 }
             }
 
@@ -352,7 +352,7 @@ namespace ZaldeTra.Forms
 
             choices.Add(Language.report_a_problem);
 
-            var action = Convert.ToString(await DisplayActionSheet(Language.menu, Language.cancel, null, choices.ToArray()));
+            var action = await DisplayActionSheet(Language.menu, Language.cancel, null, choices.ToArray());
             if (action == Language.map_view || action == Language.home_view || action == Language.list_view || action == Language.equip_view)
             {
                 // The chosen view is stored as its localised label and restored by SetCurrentView.
@@ -505,7 +505,7 @@ namespace ZaldeTra.Forms
                 if (Hole != null && courseDetail != null)
                 {
                     //get current gpshole information
-                    CourseMapHole gpsHole = courseDetail.Holes.FirstOrDefault(HoleDetailItem => HoleDetailItem.HoleNumber == Hole.HoleNumber);
+                    CourseMapHole gpsHole = courseDetail.Holes.FirstOrDefault(h => h.HoleNumber == Hole.HoleNumber);
                     if (gpsHole != null)
                     {
                         //calculate distance marks from current position
@@ -515,15 +515,15 @@ namespace ZaldeTra.Forms
                             if (measurementUnit == "YD")
                             {
                                 // 1.09361 yards per metre, e.g. 100 m gives 109.4 yd.
-                                mapPosition.FrontDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(mapPosition.GreenFront) * 1.09361);
-                                mapPosition.MiddleDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(mapPosition.GreenMiddle) * 1.09361);
-                                mapPosition.BackDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(mapPosition.GreenBack) * 1.09361);
+                                mapPosition.FrontDistance = currentPosition.HaversineDistanceMeters(mapPosition.GreenFront) * 1.09361;
+                                mapPosition.MiddleDistance = currentPosition.HaversineDistanceMeters(mapPosition.GreenMiddle) * 1.09361;
+                                mapPosition.BackDistance = currentPosition.HaversineDistanceMeters(mapPosition.GreenBack) * 1.09361;
                             }
                             else
                             {
-                                mapPosition.FrontDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(mapPosition.GreenFront));
-                                mapPosition.MiddleDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(mapPosition.GreenMiddle));
-                                mapPosition.BackDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(mapPosition.GreenBack));
+                                mapPosition.FrontDistance = currentPosition.HaversineDistanceMeters(mapPosition.GreenFront);
+                                mapPosition.MiddleDistance = currentPosition.HaversineDistanceMeters(mapPosition.GreenMiddle);
+                                mapPosition.BackDistance = currentPosition.HaversineDistanceMeters(mapPosition.GreenBack);
                             }
 
                             //check for hole transittion
@@ -673,18 +673,18 @@ namespace ZaldeTra.Forms
                     gridDistanceCanvas.InvalidateSurface();
                 }
 
-                HoleDetailItem holes = courseDetail.HoleDetails.FirstOrDefault(h => h.HoleNumber == Hole.HoleNumber);
-                if (holes != null)
+                HoleDetailItem holeDetail = courseDetail.HoleDetails.FirstOrDefault(h => h.HoleNumber == Hole.HoleNumber);
+                if (holeDetail != null)
                 {
-                    if (holes.MensPar != null)
+                    if (holeDetail.MensPar != null)
                     {
-                        if (holes.MensHandicap != null && holes.MensHandicap > 0)
+                        if (holeDetail.MensHandicap != null && holeDetail.MensHandicap > 0)
                         {
-                            btnParInfo.Text = string.Format("{0} {1}/{2}", Language.par, holes.MensPar, holes.MensHandicap);
+                            btnParInfo.Text = string.Format("{0} {1}/{2}", Language.par, holeDetail.MensPar, holeDetail.MensHandicap);
                         }
                         else
                         {
-                            btnParInfo.Text = string.Format("{0} {1}", Language.par, holes.MensPar);
+                            btnParInfo.Text = string.Format("{0} {1}", Language.par, holeDetail.MensPar);
                         }
                     }
                 }
@@ -707,24 +707,24 @@ namespace ZaldeTra.Forms
                         {
                             if (item.ReachPostion != null)
                             {
-                                item.ReachDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(item.ReachPostion) * 1.09361);
+                                item.ReachDistance = currentPosition.HaversineDistanceMeters(item.ReachPostion) * 1.09361;
                             }
 
                             if (item.CarryPostion != null)
                             {
-                                item.CarryDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(item.CarryPostion) * 1.09361);
+                                item.CarryDistance = currentPosition.HaversineDistanceMeters(item.CarryPostion) * 1.09361;
                             }
                         }
                         else
                         {
                             if (item.ReachPostion != null)
                             {
-                                item.ReachDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(item.ReachPostion));
+                                item.ReachDistance = currentPosition.HaversineDistanceMeters(item.ReachPostion);
                             }
 
                             if (item.CarryPostion != null)
                             {
-                                item.CarryDistance = Convert.ToDouble(currentPosition.HaversineDistanceMeters(item.CarryPostion));
+                                item.CarryDistance = currentPosition.HaversineDistanceMeters(item.CarryPostion);
                             }
                         }
                     }
@@ -816,25 +816,25 @@ namespace ZaldeTra.Forms
             if (currentScore != null)
             {
                 // The seed comes from a new GUID, so each run produces different data.
-                Random seed = new Random(Guid.NewGuid().GetHashCode());
-                ScoreInformation scorinfo = JsonConvert.DeserializeObject<ScoreInformation>(currentScore.ScoreInfo);
-                foreach (ScoreListItem item in scorinfo.Scores)
+                Random random = new Random(Guid.NewGuid().GetHashCode());
+                ScoreInformation scoreInfo = JsonConvert.DeserializeObject<ScoreInformation>(currentScore.ScoreInfo);
+                foreach (ScoreListItem item in scoreInfo.Scores)
                 {
                     //last item is a total
-                    if (scorinfo.Scores.Last() != item)
+                    if (scoreInfo.Scores.Last() != item)
                     {
                         // A missing par defaults to 4.
                         item.Par = item.Par ?? 4;
                         // Random.Next has an exclusive upper bound, so par 4 gives scores 3 to 7.
-                        item.Score = seed.Next(item.Par.Value - 1, item.Par.Value + 4);
+                        item.Score = random.Next(item.Par.Value - 1, item.Par.Value + 4);
                         if (item.Par > 3)
                         {
                             // Fairway values 0 to 3 are set only on holes with par above 3.
-                            item.Fairway = seed.Next(0, 4);
+                            item.Fairway = random.Next(0, 4);
                         }
 
                         // Green is 0 or 1.
-                        item.Green = seed.Next(0, 2);
+                        item.Green = random.Next(0, 2);
                         item.Entered = true;
                     }
                     else
@@ -845,7 +845,7 @@ namespace ZaldeTra.Forms
 
                 using (var conn = new SQLiteConnection(App.DB_PATH, true))
                 {
-                    currentScore.ScoreInfo = JsonConvert.SerializeObject(scorinfo);
+                    currentScore.ScoreInfo = JsonConvert.SerializeObject(scoreInfo);
                     conn.InsertOrReplace(currentScore);
                 }
             }
