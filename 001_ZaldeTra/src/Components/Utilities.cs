@@ -81,7 +81,7 @@ namespace ZaldeTra.Components
             }
             else
             {
-                return ((double)(numerator / denominator) * factor).ToString(format);
+                return ((numerator / denominator) * factor).ToString(format);
             }
         }
 
@@ -95,7 +95,7 @@ namespace ZaldeTra.Components
             }
             else
             {
-                return (float)((double)(numerator / denominator) * factor);
+                return (float)((numerator / denominator) * factor);
             }
         }
 
@@ -628,7 +628,7 @@ namespace ZaldeTra.Components
                 c.HoleText = new ChartEntry((float)score)
                 {
                     Label = scoreLabel,
-                    ValueLabel = Utilities.FormatStat((double)score, (double)holes, 18.0, "#0.0"),
+                    ValueLabel = Utilities.FormatStat((double)score, holes, 18.0, "#0.0"),
                     Color = backgroundColor,
                     ValueLabelColor = backgroundColor
                 };
