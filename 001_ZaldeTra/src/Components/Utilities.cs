@@ -600,22 +600,20 @@ namespace ZaldeTra.Components
             SKColor backgroundColor;
             SKColor fontColor;
 
-            // The palette is inverted: in the dark theme the chart itself is light. fontColor
-            // fills the chart background, and backgroundColor is used for text.
             if (App.CurrentTheme == OSAppTheme.Dark)
             {
-                backgroundColor = SKColor.Parse("#FAFAFA");
-                fontColor = SKColor.Parse("#000000");
+                fontColor = SKColor.Parse("#FAFAFA");
+                backgroundColor = SKColor.Parse("#000000");
             }
             else
             {
-                backgroundColor = SKColor.Parse("#222222");
-                fontColor = SKColor.Parse("#FFFFFF");
+                fontColor = SKColor.Parse("#222222");
+                backgroundColor = SKColor.Parse("#FFFFFF");
             }
 
-            var c = new DonutChart
+            var chart = new DonutChart
             {
-                BackgroundColor = fontColor,
+                BackgroundColor = backgroundColor,
                 LabelMode = LabelMode.RightOnly,
                 LabelTextSize = labelTextSize,
 
@@ -625,12 +623,12 @@ namespace ZaldeTra.Components
 
             if (score != null)
             {
-                c.HoleText = new ChartEntry((float)score)
+                chart.HoleText = new ChartEntry((float)score)
                 {
                     Label = scoreLabel,
                     ValueLabel = Utilities.FormatStat((double)score, holes, 18.0, "#0.0"),
-                    Color = backgroundColor,
-                    ValueLabelColor = backgroundColor
+                    Color = fontColor,
+                    ValueLabelColor = fontColor
                 };
             }
 
@@ -639,7 +637,7 @@ namespace ZaldeTra.Components
                     new ChartEntry(Utilities.FormatStat(eagles + birdies, holes, 100))
                     {
                         Label = ZaldeTra.Resources.Language.eagles_birdies,
-                        TextColor = backgroundColor,
+                        TextColor = fontColor,
                         ValueLabel = Utilities.FormatStat(eagles + birdies, holes, 1, "#0.0%"),
                         Color = SKColor.Parse("#8099D8E7"),
                         ValueLabelColor = SKColor.Parse("#99D8E7")
@@ -647,7 +645,7 @@ namespace ZaldeTra.Components
                     new ChartEntry(Utilities.FormatStat(pars, holes, 100))
                     {
                         Label = ZaldeTra.Resources.Language.pars,
-                        TextColor = backgroundColor,
+                        TextColor = fontColor,
                         ValueLabel =  Utilities.FormatStat(pars, holes, 1, "#0.0%"),
                         Color = SKColor.Parse("#80A8A8A8"),
                         ValueLabelColor = SKColor.Parse("#A8A8A8")
@@ -655,7 +653,7 @@ namespace ZaldeTra.Components
                     new ChartEntry(Utilities.FormatStat(bogeys, holes, 100))
                     {
                         Label = ZaldeTra.Resources.Language.bogeys,
-                        TextColor = backgroundColor,
+                        TextColor = fontColor,
                         ValueLabel =  Utilities.FormatStat(bogeys, holes, 1, "#0.0%"),
                         Color = SKColor.Parse("#80F9C877"),
                         ValueLabelColor = SKColor.Parse("#F9C877")
@@ -663,7 +661,7 @@ namespace ZaldeTra.Components
                     new ChartEntry(Utilities.FormatStat(doubleBogeys, holes, 100))
                     {
                         Label = ZaldeTra.Resources.Language.double_bogeys,
-                        TextColor = backgroundColor,
+                        TextColor = fontColor,
                         ValueLabel =  Utilities.FormatStat(doubleBogeys, holes, 1, "#0.0%"),
                         Color = SKColor.Parse("#80FC8341"),
                         ValueLabelColor = SKColor.Parse("#FC8341")
@@ -671,7 +669,7 @@ namespace ZaldeTra.Components
                     new ChartEntry(Utilities.FormatStat(others, holes, 100))
                     {
                         Label = ZaldeTra.Resources.Language.others,
-                        TextColor = backgroundColor,
+                        TextColor = fontColor,
                         ValueLabel =  Utilities.FormatStat(others, holes, 1, "#0.0%"),
                         Color = SKColor.Parse("#80FF0000"),
                         ValueLabelColor = SKColor.Parse("#FF0000")
@@ -685,16 +683,16 @@ namespace ZaldeTra.Components
                 entries.Add(new ChartEntry(Utilities.FormatStat(notRecorded, holes, 100))
                 {
                     Label = ZaldeTra.Resources.Language.not_recorded,
-                    TextColor = backgroundColor,
+                    TextColor = fontColor,
                     ValueLabel = Utilities.FormatStat(notRecorded, holes, 1, "#0.0%") + " (" + notRecorded.ToString() + ")",
                     Color = SKColor.Parse("#7F0000"),
                     ValueLabelColor = SKColor.Parse("#7F0000")
                 });
             }
 
-            c.Entries = entries;
+            chart.Entries = entries;
 
-            return c;
+            return chart;
         }
 
         public static DonutChart GetPuttingBreakdownChart(float putts, string puttsLabel, float minValue, int lessThan2, int equal2, int greaterThan2, int holes, int labelTextSize)
@@ -704,18 +702,18 @@ namespace ZaldeTra.Components
 
             if (App.CurrentTheme == OSAppTheme.Dark)
             {
-                backgroundColor = SKColor.Parse("#FAFAFA");
-                fontColor = SKColor.Parse("#000000");
+                fontColor = SKColor.Parse("#FAFAFA");
+                backgroundColor = SKColor.Parse("#000000");
             }
             else
             {
-                backgroundColor = SKColor.Parse("#222222");
-                fontColor = SKColor.Parse("#FFFFFF");
+                fontColor = SKColor.Parse("#222222");
+                backgroundColor = SKColor.Parse("#FFFFFF");
             }
 
-            var c = new DonutChart
+            var chart = new DonutChart
             {
-                BackgroundColor = fontColor,
+                BackgroundColor = backgroundColor,
                 LabelMode = LabelMode.RightOnly,
                 LabelTextSize = labelTextSize,
 
@@ -726,8 +724,8 @@ namespace ZaldeTra.Components
                 {
                     Label = puttsLabel,
                     ValueLabel = Utilities.FormatStat(putts, holes, 1, "#0.00"),
-                    Color = backgroundColor,
-                    ValueLabelColor = backgroundColor
+                    Color = fontColor,
+                    ValueLabelColor = fontColor
                 }
             };
 
@@ -736,7 +734,7 @@ namespace ZaldeTra.Components
                     new ChartEntry(Utilities.FormatStat(lessThan2, holes, 100))
                     {
                         Label = ZaldeTra.Resources.Language.less_2_putts,
-                        TextColor = backgroundColor,
+                        TextColor = fontColor,
                         ValueLabel = Utilities.FormatStat(lessThan2, holes, 1, "#0.0%"),
                         Color = SKColor.Parse("#8099D8E7"),
                         ValueLabelColor = SKColor.Parse("#99D8E7")
@@ -744,7 +742,7 @@ namespace ZaldeTra.Components
                     new ChartEntry(Utilities.FormatStat(equal2, holes,100))
                     {
                         Label = ZaldeTra.Resources.Language._2_putts,
-                        TextColor = backgroundColor,
+                        TextColor = fontColor,
                         ValueLabel = Utilities.FormatStat(equal2, holes, 1, "#0.0%"),
                         Color = SKColor.Parse("#80A8A8A8"),
                         ValueLabelColor = SKColor.Parse("#A8A8A8")
@@ -752,16 +750,16 @@ namespace ZaldeTra.Components
                     new ChartEntry(Utilities.FormatStat(greaterThan2, holes, 100))
                     {
                         Label = ZaldeTra.Resources.Language._2_plus_putts,
-                        TextColor = backgroundColor,
+                        TextColor = fontColor,
                         ValueLabel = Utilities.FormatStat(greaterThan2, holes, 1, "#0.0%"),
                         Color = SKColor.Parse("#80FF0000"),
                         ValueLabelColor = SKColor.Parse("#FF0000")
                     }
             };
 
-            c.Entries = entries;
+            chart.Entries = entries;
 
-            return c;
+            return chart;
         }
 
 
