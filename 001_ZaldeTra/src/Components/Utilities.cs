@@ -381,7 +381,7 @@ namespace ZaldeTra.Components
 
         public static string GetClubText(List<SelectedEquipmentItem> equipment, int eqIndex)
         {
-            string search = "";
+            string clubText = "";
 
             if (equipment != null)
             {
@@ -389,11 +389,11 @@ namespace ZaldeTra.Components
 
                 if (eq != null)
                 {
-                    search = eq.ShortDescription;
+                    clubText = eq.ShortDescription;
                 }
             }
 
-            return search;
+            return clubText;
         }
 
 
@@ -410,11 +410,11 @@ namespace ZaldeTra.Components
 
                 if (current != null)
                 {
-                    var userInfo = JsonConvert.DeserializeObject<UserDetail>(current.UserDetail);
+                    var userDetail = JsonConvert.DeserializeObject<UserDetail>(current.UserDetail);
 
-                    if (userInfo != null)
+                    if (userDetail != null)
                     {
-                        return userInfo;
+                        return userDetail;
                     }
                 }
             }
@@ -775,13 +775,13 @@ namespace ZaldeTra.Components
 
                 // Parsing uses the current culture, so "12,5" parses in cultures with a comma
                 // decimal. Unparseable text is returned as typed.
-                double d = Double.Parse(value, System.Globalization.CultureInfo.CurrentCulture);
+                double handicapIndex = Double.Parse(value, System.Globalization.CultureInfo.CurrentCulture);
 
                 //If the handicap index exceeds 54, display and use a value of 54.0.
-                if (d > 54.0)
-                    d = 54.0;
+                if (handicapIndex > 54.0)
+                    handicapIndex = 54.0;
 
-                return d.ToString();
+                return handicapIndex.ToString();
 
             }
             catch
@@ -810,12 +810,12 @@ namespace ZaldeTra.Components
         public static int GetChartFontSize()
         {
             int chartFontSize = 42;
-            float screenDensity = Utilities.GetScaleFactor();
+            float scaleFactor = Utilities.GetScaleFactor();
 
             // Example: a scale of 0.6 gives 36, and 1.0 or above keeps 42.
-            if (screenDensity < 0.5)
+            if (scaleFactor < 0.5)
                 chartFontSize = 21;
-            else if (screenDensity < 0.75)
+            else if (scaleFactor < 0.75)
                 chartFontSize = 36;
 
             return chartFontSize;
