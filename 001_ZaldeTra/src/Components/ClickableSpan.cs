@@ -12,12 +12,12 @@ namespace ZaldeTra.Components
 			// Application resources must already hold HyperlinkTextColor as a hex string, or
 			// construction fails.
 			TextColor = Color.FromHex(Application.Current.Resources["HyperlinkTextColor"].ToString());
-			var _tap = new TapGestureRecognizer();
-			_tap.Tapped += (s, e) =>
+			var tap = new TapGestureRecognizer();
+			tap.Tapped += (s, e) =>
 			{
 				Clicked?.Invoke(this, new EventArgs());
 			};
-			GestureRecognizers.Add(_tap);
+			GestureRecognizers.Add(tap);
 
 		}
 	}

@@ -17,9 +17,9 @@ namespace ZaldeTra.Components
 		{
 			if (value is double)
 			{
-				var c = (double)value;
-				if (c >= 1.0)
-					return Decimal.Round((decimal)c, 1, MidpointRounding.AwayFromZero);
+				var rating = (double)value;
+				if (rating >= 1.0)
+					return Decimal.Round((decimal)rating, 1, MidpointRounding.AwayFromZero);
 			}
 			return value;
 		}
@@ -28,10 +28,10 @@ namespace ZaldeTra.Components
 		{
 			if (value is double)
 			{
-				var c = (double)value;
+				var rating = (double)value;
 				// The reverse direction rounds any positive value, not only those of 1.0 or more.
-				if (c > 0.0)
-					return Decimal.Round((decimal)c, 1, MidpointRounding.AwayFromZero);
+				if (rating > 0.0)
+					return Decimal.Round((decimal)rating, 1, MidpointRounding.AwayFromZero);
 			}
 			return value;
 		}

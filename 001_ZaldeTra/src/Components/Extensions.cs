@@ -12,16 +12,16 @@ namespace ZaldeTra.Components
 		/// </summary>
 		public static double ToDouble(this string value)
 		{
-			double r = 0;
-			double.TryParse(value, out r);
-			return r;
+			double result = 0;
+			double.TryParse(value, out result);
+			return result;
 		}
 
 		public static int ToInt32(this string value)
 		{
-			int r = 0;
-			int.TryParse(value, out r);
-			return r;
+			int result = 0;
+			int.TryParse(value, out result);
+			return result;
 		}
 
 		/// <summary>
