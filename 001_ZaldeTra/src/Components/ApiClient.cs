@@ -199,7 +199,7 @@ namespace ZaldeTra.Components
         {
             // Null, not an empty list, signals failure. An empty list means the server returned no
             // dates.
-            List<WebApiUpdateDateResponse> searchResults = null;
+            List<WebApiUpdateDateResponse> updateDates = null;
             try
             {
                 var client = new RestClient(AppSettingsManager.Settings["ApiPath"]);
@@ -218,7 +218,7 @@ namespace ZaldeTra.Components
 
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    searchResults = response.Data;
+                    updateDates = response.Data;
                 }
 
             }
@@ -226,7 +226,7 @@ namespace ZaldeTra.Components
             {
                 App.Log.Error("ApiClient.cs", ex.Message);
             }
-            return searchResults;
+            return updateDates;
         }
 
         // GetCourseStatistics - Get course statistics

@@ -125,14 +125,14 @@ namespace ZaldeTra.Components
 
             var rotatedBitmap = new SKBitmap(rotatedWidth, rotatedHeight);
 
-            using (var surface = new SKCanvas(rotatedBitmap))
+            using (var canvas = new SKCanvas(rotatedBitmap))
             {
                 // Moves to the new centre, rotates, then backs off by half the original size so
                 // the image turns about its own centre.
-                surface.Translate(rotatedWidth / 2, rotatedHeight / 2);
-                surface.RotateDegrees((float)angle);
-                surface.Translate(-originalWidth / 2, -originalHeight / 2);
-                surface.DrawBitmap(bitmap, new SKPoint());
+                canvas.Translate(rotatedWidth / 2, rotatedHeight / 2);
+                canvas.RotateDegrees((float)angle);
+                canvas.Translate(-originalWidth / 2, -originalHeight / 2);
+                canvas.DrawBitmap(bitmap, new SKPoint());
             }
             return rotatedBitmap;
         }

@@ -151,12 +151,12 @@ namespace ZaldeTra.Components
             List<ListDataItem> manufacturer_types = await ApiClient.GetListAsync(new Guid(Xamarin.Essentials.Preferences.Get("session_token", "")), "manufacturers");
             if (manufacturer_types != null)
             {
-                foreach (ListDataItem t in manufacturer_types)
+                foreach (ListDataItem manufacturer in manufacturer_types)
                 {
                     listItems.Add(new PickerItem()
                     {
-                        Name = t.Name,
-                        Id = t.Value
+                        Name = manufacturer.Name,
+                        Id = manufacturer.Value
                     });
                 }
             }
