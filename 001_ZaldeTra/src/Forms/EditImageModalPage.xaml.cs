@@ -94,7 +94,7 @@ namespace ZaldeTra.Forms
                 // gives 4000 rows.
                 var height = (int)(screenInfo.Height * screenCropRatio);
 
-                using var screenCrop = new SKBitmap((int)width, (int)height);
+                using var screenCrop = new SKBitmap(width, height);
 
                 using (var canvas = new SKCanvas(screenCrop))
                 {
@@ -111,12 +111,12 @@ namespace ZaldeTra.Forms
                 int imageHeight;
                 if (Mode == EditImageMode.Circular)
                 {
-                    imageWidth = (int)width;
-                    imageHeight = (int)width;
+                    imageWidth = width;
+                    imageHeight = width;
                 }
                 else
                 {
-                    imageWidth = (int)width;
+                    imageWidth = width;
                     // Wide mode uses the same 1.78 aspect as the on-screen frame. For example,
                     // 2048 / 1.78 gives 1150 rows.
                     imageHeight = (int)(width / 1.78);
@@ -303,8 +303,8 @@ namespace ZaldeTra.Forms
         /// </summary>
         private float GetDefaultScale(SKImageInfo info, SKBitmap srcImage)
         {
-            var wScale = (float)info.Width / (float)srcImage.Width;
-            var hScale = (float)info.Height / (float)srcImage.Height;
+            var wScale = (float)info.Width / srcImage.Width;
+            var hScale = (float)info.Height / srcImage.Height;
 
             var bestScale = hScale < wScale ? hScale : wScale;
 
@@ -371,8 +371,8 @@ namespace ZaldeTra.Forms
                         // Running event compounds on the last one.
                         var newScale = scale.Value * (float)e.Scale;
 
-                        var newXPos = (float)(xPosPct * editImage.Width * newScale);
-                        var newYPos = (float)(yPosPct * editImage.Height * newScale);
+                        var newXPos = xPosPct * editImage.Width * newScale;
+                        var newYPos = yPosPct * editImage.Height * newScale;
 
 
                         // Turns the screen offset back into image space, to match how xPos is
