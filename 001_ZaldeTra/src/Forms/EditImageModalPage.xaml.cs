@@ -306,9 +306,7 @@ namespace ZaldeTra.Forms
             var wScale = (float)info.Width / srcImage.Width;
             var hScale = (float)info.Height / srcImage.Height;
 
-            var bestScale = hScale < wScale ? hScale : wScale;
-
-            return bestScale;
+            return hScale < wScale ? hScale : wScale;
         }
 
         private void DrawGridlines(SKCanvas canvas, SKImageInfo info)

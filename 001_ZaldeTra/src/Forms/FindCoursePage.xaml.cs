@@ -302,8 +302,7 @@ namespace ZaldeTra.Forms
                     CourseDBRecord courseRecord = conn.Table<CourseDBRecord>().FirstOrDefault(c => c.CourseID == sCourseId);
                     if (courseRecord != null)
                     {
-                        CourseDetail course = JsonConvert.DeserializeObject<CourseDetail>(courseRecord.CourseDetail);
-                        return course;
+                        return JsonConvert.DeserializeObject<CourseDetail>(courseRecord.CourseDetail);
                     }
                 }
             }
