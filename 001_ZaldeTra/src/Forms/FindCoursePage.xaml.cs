@@ -388,11 +388,11 @@ namespace ZaldeTra.Forms
                         {
                             // A dismissed sheet returns null, which becomes an empty string and
                             // matches none of the branches below.
-                            selection = Convert.ToString(await DisplayActionSheet(result.CourseName, cancel, null, play_golf_with_scoring, play_golf, call_course, get_directions, add_course_review, report_a_problem, update_course, remove_course));
+                            selection = await DisplayActionSheet(result.CourseName, cancel, null, play_golf_with_scoring, play_golf, call_course, get_directions, add_course_review, report_a_problem, update_course, remove_course);
                         }
                         else
                         {
-                            selection = Convert.ToString(await DisplayActionSheet(result.CourseName, cancel, null, play_golf_with_scoring, play_golf, add_to_stored_courses, call_course, get_directions, add_course_review));
+                            selection = await DisplayActionSheet(result.CourseName, cancel, null, play_golf_with_scoring, play_golf, add_to_stored_courses, call_course, get_directions, add_course_review);
                         }
                         if (selection == play_golf)
                         {

@@ -110,7 +110,7 @@ namespace ZaldeTra.Forms
                         // The action sheet returns the chosen button's text, so the Email and SMS
                         // prefixes tell the choice apart. Cancel or dismissal matches neither and
                         // does nothing.
-                        string action = System.Convert.ToString(await DisplayActionSheet(selectedContact.DisplayName, Language.cancel, null, Language.email + ": " + selectedContact.Email, Language.sms + ": " + selectedContact.Phone));
+                        string action = await DisplayActionSheet(selectedContact.DisplayName, Language.cancel, null, Language.email + ": " + selectedContact.Email, Language.sms + ": " + selectedContact.Phone);
                         if (!String.IsNullOrEmpty(action))
                         {
                             if (action.StartsWith(Language.email))
