@@ -22,15 +22,15 @@ namespace ZaldeTra.Forms
             ImageLogo.Source = ImageSource.FromResource(
                         "ZaldeTra.Resources.Images.logo.png",
                         typeof(LoginPage).GetTypeInfo().Assembly);
-            (btnSignUpWithGoogle as Button).ImageSource = ImageSource.FromResource(
+            btnSignUpWithGoogle.ImageSource = ImageSource.FromResource(
                         "ZaldeTra.Resources.Images.g-logo.png",
                         typeof(LoginPage).GetTypeInfo().Assembly);
 
-            (btnSignUpWithApple as Button).ImageSource = ImageSource.FromResource(
+            btnSignUpWithApple.ImageSource = ImageSource.FromResource(
                         "ZaldeTra.Resources.Images.a-logo.png",
                         typeof(LoginPage).GetTypeInfo().Assembly);
 
-            (btnSignInWithGhin as Button).ImageSource = ImageSource.FromResource(
+            btnSignInWithGhin.ImageSource = ImageSource.FromResource(
                         "ZaldeTra.Resources.Images.ghinlogo.png",
                         typeof(LoginPage).GetTypeInfo().Assembly);
         }
