@@ -237,7 +237,7 @@ namespace ZaldeTra.Forms
                     GridNoStoredCourses.IsVisible = false;
                     // Sorted by course name each time the tab refreshes; the query is deferred and
                     // enumerated by the list view.
-                    ListViewStoredCourses.ItemsSource = from a in sqlResults orderby a.CourseName select a;
+                    ListViewStoredCourses.ItemsSource = from course in sqlResults orderby course.CourseName select course;
                 }
                 else
                 {
