@@ -410,8 +410,8 @@ namespace ZaldeTra.Forms
                         // Finger movement is in device-independent units. The canvas's pixels per
                         // unit turn it into screen pixels, and dividing by scale into image-space
                         // offset.
-                        float pixels = screenInfo.Width / (float)screenCanvas.Width;
-                        UpdateImageProperties((float)e.TotalX * pixels / scale.Value + xStart, (float)e.TotalY * pixels / scale.Value + yStart, scale);
+                        float pixelsPerUnit = screenInfo.Width / (float)screenCanvas.Width;
+                        UpdateImageProperties((float)e.TotalX * pixelsPerUnit / scale.Value + xStart, (float)e.TotalY * pixelsPerUnit / scale.Value + yStart, scale);
                     }
                     break;
 
