@@ -94,7 +94,7 @@ namespace ZaldeTra.Forms
                 // gives 4000 rows.
                 var height = (int)(screenInfo.Height * screenCropRatio);
 
-                using var screenCrop = new SKBitmap((int)width, (int)height);
+                using var screenCrop = new SKBitmap(width, height);
 
                 using (var canvas = new SKCanvas(screenCrop))
                 {
@@ -111,12 +111,12 @@ namespace ZaldeTra.Forms
                 int imageHeight;
                 if (Mode == EditImageMode.Circular)
                 {
-                    imageWidth = (int)width;
-                    imageHeight = (int)width;
+                    imageWidth = width;
+                    imageHeight = width;
                 }
                 else
                 {
-                    imageWidth = (int)width;
+                    imageWidth = width;
                     // Wide mode uses the same 1.78 aspect as the on-screen frame. For example,
                     // 2048 / 1.78 gives 1150 rows.
                     imageHeight = (int)(width / 1.78);
@@ -303,12 +303,10 @@ namespace ZaldeTra.Forms
         /// </summary>
         private float GetDefaultScale(SKImageInfo info, SKBitmap srcImage)
         {
-            var wScale = (float)info.Width / (float)srcImage.Width;
-            var hScale = (float)info.Height / (float)srcImage.Height;
+            var wScale = (float)info.Width / srcImage.Width;
+            var hScale = (float)info.Height / srcImage.Height;
 
-            var bestScale = hScale < wScale ? hScale : wScale;
-
-            return bestScale;
+            return hScale < wScale ? hScale : wScale;
         }
 
         private void DrawGridlines(SKCanvas canvas, SKImageInfo info)
@@ -371,8 +369,8 @@ namespace ZaldeTra.Forms
                         // Running event compounds on the last one.
                         var newScale = scale.Value * (float)e.Scale;
 
-                        var newXPos = (float)(xPosPct * editImage.Width * newScale);
-                        var newYPos = (float)(yPosPct * editImage.Height * newScale);
+                        var newXPos = xPosPct * editImage.Width * newScale;
+                        var newYPos = yPosPct * editImage.Height * newScale;
 
 
                         // Turns the screen offset back into image space, to match how xPos is
@@ -412,8 +410,8 @@ namespace ZaldeTra.Forms
                         // Finger movement is in device-independent units. The canvas's pixels per
                         // unit turn it into screen pixels, and dividing by scale into image-space
                         // offset.
-                        float pixels = screenInfo.Width / (float)screenCanvas.Width;
-                        UpdateImageProperties((float)e.TotalX * pixels / scale.Value + xStart, (float)e.TotalY * pixels / scale.Value + yStart, scale);
+                        float pixelsPerUnit = screenInfo.Width / (float)screenCanvas.Width;
+                        UpdateImageProperties((float)e.TotalX * pixelsPerUnit / scale.Value + xStart, (float)e.TotalY * pixelsPerUnit / scale.Value + yStart, scale);
                     }
                     break;
 

@@ -237,7 +237,7 @@ namespace ZaldeTra.Forms
                     GridNoStoredCourses.IsVisible = false;
                     // Sorted by course name each time the tab refreshes; the query is deferred and
                     // enumerated by the list view.
-                    ListViewStoredCourses.ItemsSource = from a in sqlResults orderby a.CourseName select a;
+                    ListViewStoredCourses.ItemsSource = from course in sqlResults orderby course.CourseName select course;
                 }
                 else
                 {
@@ -302,8 +302,7 @@ namespace ZaldeTra.Forms
                     CourseDBRecord courseRecord = conn.Table<CourseDBRecord>().FirstOrDefault(c => c.CourseID == sCourseId);
                     if (courseRecord != null)
                     {
-                        CourseDetail course = JsonConvert.DeserializeObject<CourseDetail>(courseRecord.CourseDetail);
-                        return course;
+                        return JsonConvert.DeserializeObject<CourseDetail>(courseRecord.CourseDetail);
                     }
                 }
             }
@@ -389,11 +388,11 @@ namespace ZaldeTra.Forms
                         {
                             // A dismissed sheet returns null, which becomes an empty string and
                             // matches none of the branches below.
-                            selection = Convert.ToString(await DisplayActionSheet(result.CourseName, cancel, null, play_golf_with_scoring, play_golf, call_course, get_directions, add_course_review, report_a_problem, update_course, remove_course));
+                            selection = await DisplayActionSheet(result.CourseName, cancel, null, play_golf_with_scoring, play_golf, call_course, get_directions, add_course_review, report_a_problem, update_course, remove_course);
                         }
                         else
                         {
-                            selection = Convert.ToString(await DisplayActionSheet(result.CourseName, cancel, null, play_golf_with_scoring, play_golf, add_to_stored_courses, call_course, get_directions, add_course_review));
+                            selection = await DisplayActionSheet(result.CourseName, cancel, null, play_golf_with_scoring, play_golf, add_to_stored_courses, call_course, get_directions, add_course_review);
                         }
                         if (selection == play_golf)
                         {
