@@ -386,8 +386,8 @@ namespace ZaldeTra.Forms
                         // get "add to stored courses" instead.
                         if (currentView == ListViewStoredCourses)
                         {
-                            // A dismissed sheet returns null, which becomes an empty string and
-                            // matches none of the branches below.
+                            // A dismissed sheet returns null, which matches none of the branches
+                            // below.
                             selection = await DisplayActionSheet(result.CourseName, cancel, null, play_golf_with_scoring, play_golf, call_course, get_directions, add_course_review, report_a_problem, update_course, remove_course);
                         }
                         else
