@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -216,12 +217,7 @@ namespace ZaldeTra.Forms
             }
             catch (Exception ex)
             {
-                App.Log.Error("LoginPage.xaml.cs", ex.Message);
-                if (PopupNavigation.Instance.PopupStack.Any(p => p is ActivityModalPage))
-                {
-                    await PopupNavigation.Instance.PopAsync();
-                    await DisplayAlert(Language.error, Language.signin_error, Language.ok);
-                }
+                await ReportSignInFailure(ex);
             }
         }
 
@@ -271,17 +267,26 @@ namespace ZaldeTra.Forms
             }
             catch (Exception ex)
             {
-                App.Log.Error("LoginPage.xaml.cs", ex.Message);
-                if (PopupNavigation.Instance.PopupStack.Any(p => p is ActivityModalPage))
-                {
-                    await PopupNavigation.Instance.PopAsync();
-                    await DisplayAlert(Language.error, Language.signin_error, Language.ok);
-                }
+                await ReportSignInFailure(ex);
             }
         }
         private void btnSigninWithGoogle_Clicked(object sender, EventArgs e)
         {
             PerformWebAuth("/Home/GoogleMobileAuth", "google");
+        }
+
+        /// <summary>
+        /// Logs a failed Apple or browser sign-in; one that got as far as the busy popup closes it
+        /// and shows the sign-in error.
+        /// </summary>
+        private async Task ReportSignInFailure(Exception ex)
+        {
+            App.Log.Error("LoginPage.xaml.cs", ex.Message);
+            if (PopupNavigation.Instance.PopupStack.Any(p => p is ActivityModalPage))
+            {
+                await PopupNavigation.Instance.PopAsync();
+                await DisplayAlert(Language.error, Language.signin_error, Language.ok);
+            }
         }
 
         /// <summary>
